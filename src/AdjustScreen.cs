@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class AdjustScreen : MonoBehaviour {
+    public Image s;
+    // Use this for initialization
+    void Start() {
+        s.sprite= SceneDataController.Instance.background;
+        CC(SceneDataController.Instance.background);
+    }
+
+    // Update is called once per frame
+    void Update() {
+
+    }
+    public void CC(Sprite s)
+    {
+        // Despite the name, this is width divided by height. The camera viewport is letterboxed to
+        // the photo's aspect: a 2.0 photo on a 1.5 screen gets a height of 0.75 with y at 0.125.
+        float _imageOriginHeight = (float)s.texture.width / s.texture.height;//图片原始高宽比
+        float screenScale = (float)Screen.width / Screen.height;      //当前屏幕高宽比
+        if (_imageOriginHeight >= screenScale)
+        {
+            Camera.main.rect = new Rect(0, (1f - (screenScale / _imageOriginHeight)) / 2, 1, (screenScale / _imageOriginHeight));
+        }
+        if (_imageOriginHeight < screenScale)//图片铺满
+        {
+            Camera.main.rect = new Rect((1f - (_imageOriginHeight / screenScale)) / 2, 0.0f, (_imageOriginHeight / screenScale), 1);
+        }
+    }
+}

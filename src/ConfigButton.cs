@@ -1,0 +1,76 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class ConfigButton : MonoBehaviour
+{
+    public string index;
+    public string name;
+    public string IDname;
+    public string house_option;
+    public GameObject littleWindowsController;
+    public event Action<Sprite, string> action;
+    private Sprite s;
+    /// <summary>
+    /// Every assignment raises action with the sprite and IDname, cached sprites included.
+    /// </summary>
+    public Sprite S
+    {
+        get { return s; }
+        set { s = value; action(s, IDname); }
+    }
+
+    void Start()
+    {
+        transform.GetChild(0).GetComponent<Toggle>().onValueChanged.AddListener(ButtonClick);
+    }
+
+    /// <summary>
+    /// Turning a swatch on uses the cached sprite for its path, or else shows the loader and
+    /// downloads it. Turning it off greys the label.
+    /// </summary>
+    private void ButtonClick(bool b)
+    {
+        if (b)
+        {
+            string path2 = DataManager.Instance.ChangeBackgroundPath(house_option, index);
+            transform.GetChild(1).GetComponent<Text>().color = new Color(0.12f, 0.5f, 255f);
+            if (SceneDataController.Instance.dic_Background.ContainsKey(path2))
+            {
+                S = SceneDataController.Instance.dic_Background[path2];
+            }
+            else
+            {
+                littleWindowsController.GetComponent<LittleWindowsController>().LoadingShow(true, 0);
+                StartCoroutine(LoadTexture(path2));
+            }
+
+        }
+        else
+        {
+            transform.GetChild(1).GetComponent<Text>().color = new Color(102 / 255f, 102 / 255f, 102 / 255f);
+        }
+
+    }
+    /// <summary>
+    /// Fetches the image at size 600 through GetTheHttp. The sprite is cached under the undecorated
+    /// path, the same key ButtonClick looks up.
+    /// </summary>
+    IEnumerator LoadTexture(string path1)
+    {
+        //http下载  
+        string path2 = DataManager.Instance.GetTheHttp(path1, 600);
+        WWW www = new WWW(path2);
+        while (!www.isDone)
+        {
+            yield return null;
+        }
+        Debug.Log("load");
+        // The sprite covers the whole texture with a centred pivot.
+        S = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+        SceneDataController.Instance.dic_Background.Add(path1, S);
+    }
+}

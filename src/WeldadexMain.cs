@@ -1,0 +1,44 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Scene changes go through LoadingController by scene name. The button handlers only pick which
+/// name or panel to open.
+/// </summary>
+public class WeldadexMain : MonoBehaviour {
+    public Button AddModel;
+    public Button BoxTest;
+    public Button WeldadexAR;
+
+    void Start () {
+        AddModel.onClick.AddListener(OnAddModel);
+        BoxTest.onClick.AddListener(OnBoxTest);
+        WeldadexAR.onClick.AddListener(OnWeldadexAR);
+    }
+
+    #region 初始化视图界面
+
+    void OnAddModel()
+    {
+        // The scene name "2" has to match a scene name that LoadingController can load.
+        LoadingController.Instance.SwitchScene("2");
+    }
+
+    void OnBoxTest()
+    {
+        ProductPanel.Show(UIRoot.Instance.Center, ProductItemType.Normal);
+    }
+
+    void OnWeldadexAR()
+    {
+        // The scene name "3" has to match the scene that LoadingController loads for the AR view.
+        LoadingController.Instance.SwitchScene("3");
+    }
+
+    #endregion
+
+    // Update is called once per frame
+    void Update () {
+		
+	}
+}
