@@ -10,6 +10,8 @@ public class CameraData
     public float fov;
     public float near;
     public float far;
+    public Vector3 position;
+    public Quaternion rotation;
 }
 
 /// <summary>

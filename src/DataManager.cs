@@ -282,7 +282,7 @@ public class DataManager : MonoBehaviour
         {
             ProductItemData_AR.uid = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
             ProductItemData_AR.id = product_id;
-            ProductItemData_AR.type = product_id;
+            ProductItemData_AR.type = type;
             ProductItemData_AR.third_classify = product_third_classify;
             ProductItemData_AR.Init(true, () =>
             {

@@ -25,6 +25,21 @@ public class ProductItem : MonoBehaviour
     public object data;
 
     public Action<ProductItem> onclick;
+    public Action<ProductItem> OnClickCallBack { get { return onclick; } set { onclick = value; } }
+
+    private ProductItemInfo info;
+    /// <summary>
+    /// Binds the tile to one product-list entry: InitData fills the product data, name and picture.
+    /// </summary>
+    public ProductItemInfo Info
+    {
+        get { return info; }
+        set
+        {
+            info = value;
+            InitData(info.data, null);
+        }
+    }
 
     private Dictionary<string, bool> TempLoadFile = new Dictionary<string, bool>();
 
@@ -238,7 +253,7 @@ public class ProductItem : MonoBehaviour
                 yield return null;
             }
             oneover = false;
-            ResourceManager.Instance.LoadFile(item.Key, item.Value ? ResourceType.ObjZip : ResourceType.ImageZip, (file) =>
+            ResourceManager.Instance.LoadFile(item.Key, item.Value ? ResourceType.ImageZip : ResourceType.ObjZip, (file) =>
             {
                 finishnum++;
                 DownTip.SetValue(((float)(finishnum * 1f) / TempLoadFile.Count));
@@ -246,6 +261,11 @@ public class ProductItem : MonoBehaviour
             });
 
         } 
+        // The last file is waited for too, before the download counts as finished.
+        while (!oneover)
+        {
+            yield return null;
+        }
         if (OnAllDownFinish != null)
         {
             OnAllDownFinish();

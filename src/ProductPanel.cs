@@ -438,6 +438,7 @@ public class ProductPanel : MonoBehaviour
                 LayoutRebuilder.ForceRebuildLayoutImmediate(item.transform.GetComponent<RectTransform>());
                 productList.Add(item.gameObject);
                 item.OnClickCallBack = OnClick_ProductItem;
+                item.ShowLoadTip = productItemType == ProductItemType.DownTip;
 
                 // One item is added per frame so a long page does not stall the UI; Finish runs
                 // only after the last item, and never when data is null.

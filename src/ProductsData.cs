@@ -48,9 +48,9 @@ public partial class OBJFILEValidData
 public partial class OBJFILE
 {
     [SerializeField]
-    string objfile;
+    public string objfile;
     [SerializeField]
-    string picfile;
+    public string picfile;
     [SerializeField]
     string defaule_shader;
 

@@ -14,6 +14,10 @@ public class SceneDataController : MonoBehaviour
     public float scale = 1;
 
     public CameraData cameraData;
+    /// <summary>
+    /// 房间地面四角（世界坐标，v1 到 v4）；[0].y 为地面高度
+    /// </summary>
+    public List<Vector3> pointers = new List<Vector3>();
     public bool canAdjustBackground;
 
     static SceneDataController instance;

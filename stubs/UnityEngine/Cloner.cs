@@ -34,9 +34,11 @@ namespace UnityEngine
                 rootCopy.m_ActiveSelf = srcGo.m_ActiveSelf;
                 if (parent != null)
                 {
+                    object layout = srcGo.transform.SnapshotLayout();
                     EngineHost.RemoveRoot(rootCopy);
                     rootCopy.transform.m_Parent = parent;
                     parent.m_Children.Add(rootCopy.transform);
+                    rootCopy.transform.RestoreLayout(layout, !worldSpace && !pose.HasValue);
                 }
                 Transform t = rootCopy.transform;
                 if (pose.HasValue)
@@ -118,6 +120,29 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(src.GetType()))
                 f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map));
+            if (dst is MonoBehaviour) FillDefaults(dst, 0);
+        }
+
+        /// <summary>As Unity's serialization leaves a new or copied script: a serialized string, array, list or
+        /// [Serializable] class field is never null.</summary>
+        internal static void FillDefaults(object o, int depth)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(o) != null || t.IsValueType || typeof(Object).IsAssignableFrom(t)) continue;
+                object v;
+                if (t == typeof(string)) v = string.Empty;
+                else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+                else
+                {
+                    v = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                    FillDefaults(v, depth + 1);
+                }
+                f.SetValue(o, v);
+            }
         }
 
         static object CopyValue(object v, Type declared, Dictionary<object, object> map)

@@ -50,6 +50,10 @@ namespace UnityEngine
         /// <summary>Runs a call on the main thread at the start of the next frame (callable from any thread).</summary>
         public static void Post(Action action) { s_Posted.Enqueue(action); }
         internal static void AtEndOfFrame(Action action) { s_EndOfFrame.Add(action); }
+        /// <summary>Engine-internal work at the start of each frame, after input (canvas layout follows the screen).</summary>
+        internal static event Action FrameStarting;
+        /// <summary>Engine-internal statics to forget on Reset (physics settings, shader globals, event systems).</summary>
+        internal static event Action Resetting;
 
         internal static Object BuildAsset(string path)
         {
@@ -263,6 +267,7 @@ namespace UnityEngine
                 try { posted(); } catch (Exception ex) { Debug.LogException(ex); }
             }
             Input.BeginFrame();
+            FrameStarting?.Invoke();
 
             List<MonoBehaviour> all = Behaviours();
             foreach (MonoBehaviour mb in all)
@@ -345,6 +350,7 @@ namespace UnityEngine
             Time.time = 0f; Time.unscaledTime = 0f; Time.frameCount = 0;
             SceneManagement.SceneManager.ResetState();
             Input.ResetState();
+            Resetting?.Invoke();
             SetMainThread();
         }
 

@@ -148,6 +148,7 @@ namespace UnityEngine
                 return rt;
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour) Cloner.FillDefaults(c, 0);
             c.m_GameObject = this;
             m_Components.Add(c);
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))

@@ -17,6 +17,10 @@ namespace UnityEngine
 
         internal Transform() { }
 
+        /// <summary>UI layout kept across a change of parent (RectTransform: anchored positions); none for a plain Transform.</summary>
+        internal virtual object SnapshotLayout() { return null; }
+        internal virtual void RestoreLayout(object snapshot, bool includeSelf) { }
+
         internal virtual void CopyFrom(Transform other)
         {
             m_GameObject = other.m_GameObject;
@@ -142,6 +146,7 @@ namespace UnityEngine
             if (p == m_Parent) return;
             for (Transform t = p; t != null; t = t.m_Parent) if (t == this) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
+            object layout = SnapshotLayout();
             List<GameObject> before = EngineHost.ActiveSubtree(gameObject);
             if (m_Parent != null) m_Parent.m_Children.Remove(this);
             else EngineHost.RemoveRoot(gameObject);
@@ -155,6 +160,7 @@ namespace UnityEngine
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
                 m_LocalScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
             }
+            RestoreLayout(layout, !worldPositionStays);
             EngineHost.ActiveChanged(gameObject, before);
         }
         public int GetSiblingIndex() { return m_Parent == null ? EngineHost.RootIndex(gameObject) : m_Parent.m_Children.IndexOf(this); }
