@@ -345,7 +345,7 @@ namespace WeldadexServer
             string Mm(double m) { return Math.Round(m * 1000).ToString(System.Globalization.CultureInfo.InvariantCulture); }
             JsonObject corners = new JsonObject();
             int k = 1;
-            foreach ((double dx, double dz) in new[] { (-2.0, -2.0), (-2.0, 2.0), (2.0, 2.0), (2.0, -2.0) })
+            foreach ((double dx, double dz) in new[] { (2.0, -2.0), (2.0, 2.0), (-2.0, 2.0), (-2.0, -2.0) })
                 corners[(k++).ToString()] = new JsonObject { ["x"] = Mm(gx + dx), ["y"] = Mm(gz + dz) };
             string camId = "cam-" + next++;
             camerasets[camId] = new JsonObject

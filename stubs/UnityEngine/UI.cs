@@ -52,6 +52,7 @@ namespace UnityEngine
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public sealed partial class Canvas : Behaviour
     {
         [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
@@ -183,6 +184,7 @@ namespace UnityEngine.UI
 {
     public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 
+    [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
         public enum ScaleMode { ConstantPixelSize = 0, ScaleWithScreenSize = 1, ConstantPhysicalSize = 2 }
@@ -244,6 +246,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Something drawn on a canvas (here: its colour, material and raycast settings; nothing is drawn).</summary>
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         static Material s_DefaultUI;
@@ -422,6 +425,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>A mask's rect limits where the UI below it can be hit.</summary>
+    [RequireComponent(typeof(RectTransform))]
     public class Mask : UIBehaviour, ICanvasRaycastFilter
     {
         [SerializeField] bool m_ShowMaskGraphic = true;
@@ -434,6 +438,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class RectMask2D : UIBehaviour, ICanvasRaycastFilter
     {
         public RectTransform rectTransform { get { return transform as RectTransform; } }
@@ -443,6 +448,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
         public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
@@ -1010,6 +1016,7 @@ namespace UnityEngine.UI
     /// no inertia), and onValueChanged fires in LateUpdate when the content has moved or changed size, with the
     /// normalised position (0 = bottom/left, 1 = top/right), as in Unity.
     /// </summary>
+    [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }

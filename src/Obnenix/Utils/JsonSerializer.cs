@@ -18,7 +18,8 @@ namespace Obnenix.Utils
 	{
 		/// <summary>
 		/// Decoded tables hash their string keys the same way in every run (.NET randomizes string hashes per
-		/// process), so walking a reply's Keys gives the same order every time.
+		/// process), so walking a reply's Keys gives the same order every time; for a few keys "0", "1", "2"...
+		/// that order is ascending (a Hashtable walks its buckets from the top, hence the negative hash).
 		/// </summary>
 		sealed class StableKeys : IEqualityComparer
 		{
@@ -34,7 +35,7 @@ namespace Obnenix.Utils
 				int h = 0;
 				foreach (char c in s)
 				{
-					h = unchecked(h * 31 + c);
+					h = unchecked(h * 31 - c);
 				}
 				return h;
 			}
