@@ -2,6 +2,7 @@
 // run), and a booted player (example/) with a fresh data folder, quit after each test.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using WeldadexExample;
 using Xunit;
 
@@ -11,22 +12,18 @@ public abstract class JobTest : IDisposable
     protected StringWriter Output = new StringWriter();
     protected Settings Settings;
 
-    public static string Repo
-    {
-        get
-        {
-            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-                if (File.Exists(Path.Combine(d.FullName, "Weldadex.sln"))) return d.FullName;
-            throw new DirectoryNotFoundException("Weldadex.sln above " + AppContext.BaseDirectory);
-        }
-    }
+    public static readonly string Repo = RepoOf();
+    static string RepoOf([CallerFilePath] string file = "") { return Path.GetDirectoryName(Path.GetDirectoryName(file)); }
 
-    /// <summary>The backend stand-in at 127.0.0.1:8765, started once.</summary>
+    /// <summary>The backend's port: config.json's 8765, or WELDADEX_TEST_PORT (to run two test runs at once).</summary>
+    public static readonly int Port = int.TryParse(Environment.GetEnvironmentVariable("WELDADEX_TEST_PORT"), out int p) ? p : 8765;
+
+    /// <summary>The backend stand-in at 127.0.0.1, started once.</summary>
     public static void Backend()
     {
         if (s_Backend != null) return;
-        try { s_Backend = new WeldadexServer.Backend(8765, Path.Combine(Repo, "stubs", "Server", "data")); }
-        catch (System.Net.HttpListenerException ex) { throw new InvalidOperationException("port 8765 is taken (is a backend stand-in running?): " + ex.Message, ex); }
+        try { s_Backend = new WeldadexServer.Backend(Port, Path.Combine(Repo, "stubs", "Server", "data")); }
+        catch (System.Net.HttpListenerException ex) { throw new InvalidOperationException("port " + Port + " is taken (is a backend stand-in running?): " + ex.Message, ex); }
     }
 
     /// <summary>Boots the app with example/&lt;file&gt;, changed by edit, against the backend.</summary>
@@ -35,9 +32,11 @@ public abstract class JobTest : IDisposable
         Backend();
         Settings = Settings.Load(Path.Combine(Repo, "example", settingsFile));
         Settings.DataFolder = Path.Combine(Path.GetTempPath(), "weldadex-test-" + Guid.NewGuid().ToString("N"));
+        Settings.FileServer = Settings.FileServer.Replace(":8765/", ":" + Port + "/");
         if (edit != null) edit(Settings);
         Player.Out = TextWriter.Synchronized(Output);
         Player.Boot(Settings);
+        Obnenix.Url.Connection.GetConnection().serveraddress = "http://127.0.0.1:" + Port + "/";
     }
 
     /// <summary>Runs frames until the condition holds; fails with the screen and the log otherwise.</summary>
