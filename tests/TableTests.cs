@@ -209,6 +209,35 @@ public class TableTests
     }
 
     [Fact]
+    public void CameraSettingData_reads_a_designs_options_with_their_list_entries()
+    {
+        EngineHost.Reset();
+        EngineHost.RegisterAsset("DataManager", () => new GameObject("DataManager", typeof(DataManager)));
+        typeof(DataManager).GetProperty("Instance").SetValue(null, Resources.Load<DataManager>("DataManager"));
+        Hashtable V(string x, string y, string z) { return T("x", x, "y", y, "z", z); }
+        Hashtable option(string id, string type) { return T("id", id, "type", type, "name", id, "brand_id", "b01",
+            "position", V("1000", "NaN", "-2.5"), "rotation", V("0", "90", "0"), "zoom", V("1", "1", "1")); }
+        Hashtable val = T("camerset", T("options", T("g1", T("a", option("p101", "sku"), "b", option("p203", "spu")))),
+            "list", T("0", T("id", "p101", "pic", "p101.png", "anchor", "", "product", "sofa"),
+                      "1", T("id", "p203", "pic", "p203.png", "anchor", "3", "product", "lamp")));
+
+        CameraSettingData.Instace.InitData(val);
+
+        var list = CameraSettingData.Instace.LoginProductData;
+        Assert.Equal(2, list.Count);
+        Assert.Equal(1, Math.Abs(list[0].uid - list[1].uid));
+        ProductItemData sofa = list.Find(d => d.id == "p101"), lamp = list.Find(d => d.id == "p203");
+        Assert.Equal(new Vector3(1000, 0, -2.5f), sofa.model_Position);
+        Assert.Equal(new Vector3(0, 90, 0), sofa.model_angle);
+        Assert.Equal(0, sofa.productsType);
+        Assert.Equal(2, lamp.productsType);
+        Assert.Equal("p203.png", lamp.imageSrc);
+        Assert.Equal("lamp", lamp.third_classify);
+        Assert.Equal("spu", lamp.type);
+        EngineHost.Reset();
+    }
+
+    [Fact]
     public void CameraSettingData_converts_unity_axes_to_the_servers()
     {
         CameraSettingData c = CameraSettingData.Instace;
