@@ -39,6 +39,8 @@ namespace WeldadexExample
             EngineHost.SetScreen(settings.ScreenWidth, settings.ScreenHeight);
             EngineHost.DataRoot = settings.DataRoot;
             Directory.CreateDirectory(EngineHost.DataRoot);
+            // the phone's camera folder (MCamera saves pictures there)
+            Directory.CreateDirectory(Path.Combine(EngineHost.DataRoot, "DCIM"));
             string resources = Path.Combine(AppContext.BaseDirectory, "Resources");
             if (Directory.Exists(resources)) EngineHost.ResourcesPath = resources;
             Log.Hook();
@@ -158,6 +160,10 @@ namespace WeldadexExample
             Clear(typeof(ResourceManager), "instance");
             Clear(typeof(ProductsController), "callback_currentProduct");
             Clear(typeof(ModelTouch), "ModelTouchEvent");
+            // the SDK's local save (read from the data folder once) and GlobalData's quit flag (set by
+            // OnApplicationQuit, it keeps GlobalData from being made again)
+            Clear(typeof(Obnenix.Utils.ObnenixLocalSave), "s_instance");
+            Clear(typeof(Obnenix.Global.GlobalData), "isApplicationQuit");
             MToggle.toggles.Clear();
             // EventManager keeps one listener per key in its private dictionary.
             System.Reflection.FieldInfo dict = typeof(EventManager).GetField("eventDictionary", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);

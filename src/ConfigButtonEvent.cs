@@ -136,8 +136,8 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
                 configButton.IDname = IDname;
                 configButton.action += ConfigButton_action;
                 // All buttons share the content's ToggleGroup, so only one swatch per panel is on.
-                configButton.GetComponentInChildren<Toggle>().group = panal.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ToggleGroup>();
-                configButton.GetComponentInChildren<Toggle>().isOn = item.defult;
+                configButton.GetComponentInChildren<Toggle>(true).group = panal.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ToggleGroup>();
+                configButton.GetComponentInChildren<Toggle>(true).isOn = item.defult;
                 // The default label is coloured here because ButtonClick is only hooked up in the
                 // new button's Start, which has not run yet.
                 if (item.defult)

@@ -194,7 +194,7 @@ public class DataManager : MonoBehaviour
     {
         EventManager.Instance.RegisterEvent(ObnenixSDK.EventKey.OnReturnErr, ErrorCodeReturnWarning);
         ResourceManager.Instance.GetDownLoadData();
-        _callback += InitData;
+        _callback = InitData;
         LoadScene();
     }
 

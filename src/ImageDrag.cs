@@ -107,14 +107,14 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     
 
     /// <summary>
-    /// Builds a TRS matrix but never applies it, so the point comes back unchanged.
+    /// The world position of a point in trans's local space.
     /// </summary>
     private Vector3 CalculateWorldPosition(Transform trans, Vector3 v1)
     {
         Matrix4x4 matrix;
         matrix = new Matrix4x4();
         matrix.SetTRS(trans.position, trans.rotation, trans.localScale);
-        Vector4 vec4 = new Vector4(v1.x, v1.y, v1.z, 1);
+        Vector4 vec4 = matrix * new Vector4(v1.x, v1.y, v1.z, 1);
         Vector3 worldPosition = new Vector3(vec4.x, vec4.y, vec4.z);
         return worldPosition;
 

@@ -133,13 +133,6 @@ public class ModelPool : MonoBehaviour
             // Type 0 colliders rest on the pivot: 800 mm height gives a centre at 0.4 up.
             _gameObject.GetComponent<BoxCollider>().center = new Vector3(0, productItemData.Size.z / 2000.0f, 0);
         }
-        else
-        {
-            _gameObject = Instantiate(Resources.Load<GameObject>("Cube"),
-                productItemData.model_Position / 1000.0f,
-                Quaternion.Euler(new Vector3(productItemData.model_angle.x, productItemData.model_angle.z * -1,
-                    productItemData.model_angle.y * -1)));
-        }
 
         ProductsController.Instance.products.Add(_gameObject.transform);
         if (productItemData.sourceIndex == 1)
@@ -212,7 +205,7 @@ public class ModelPool : MonoBehaviour
         else
         {
             _gameObject = Instantiate(Resources.Load<GameObject>("BlueCube"),
-                item.model_Position / 1000.0f,
+                new Vector3(item.model_Position.x / 1000.0f, item.model_Position.z / 1000.0f, item.model_Position.y / 1000.0f),
                 Quaternion.Euler(new Vector3(item.model_angle.x, item.model_angle.z * -1, item.model_angle.y * -1)));
         }
         // Keyed by uid; adding the same uid twice throws.

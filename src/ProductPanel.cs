@@ -86,9 +86,6 @@ public class ProductPanel : MonoBehaviour
     void Start()
     {
         Debug.Log("--------Start-----------");
-        StartCoroutine(InitChildItem(ProductPanelData.Instance.data, () =>
-        {
-         }));
     }
 
     void ResetToBegin()
@@ -354,6 +351,8 @@ public class ProductPanel : MonoBehaviour
         {
             //Clear and create
             OnClearData();
+            //新的筛选从第一页开始
+            ProductPanelData.Instance.page = 0;
             getProductlist(null);
         }
 
@@ -395,6 +394,10 @@ public class ProductPanel : MonoBehaviour
 
         DataManager.Instance.CreateInterface().getproductlist(OBJ =>
         {
+            if (Finish != null)
+            {
+                Finish();
+            }
         }, module_tem, brand_tem, makeup_tem, category_tem);
     }
 

@@ -169,7 +169,9 @@ namespace UnityEngine
                 return n;
             }
             if (t.IsValueType) return v;
-            object copy = Activator.CreateInstance(t, true);
+            // as Unity's serializer: a class without a parameterless constructor is made without one
+            object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             foreach (FieldInfo f in SerializedFields(t))
                 f.SetValue(copy, CopyValue(f.GetValue(v), f.FieldType, map));
             if (copy is ICloneCallbacks cc) cc.AfterCopy(v, map);

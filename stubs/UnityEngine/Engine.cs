@@ -22,6 +22,8 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
         internal static readonly Dictionary<int, KeyValuePair<string, Action>> s_Scenes = new Dictionary<int, KeyValuePair<string, Action>>();
         static readonly HashSet<GameObject> s_Pending = new HashSet<GameObject>();
+        // scripts inside their Awake: OnEnable follows when Awake returns, also if Awake adds components
+        static readonly HashSet<MonoBehaviour> s_Awaking = new HashSet<MonoBehaviour>();
         static int s_DeferDepth;
         static int s_MainThread = Thread.CurrentThread.ManagedThreadId;
 
@@ -153,8 +155,11 @@ namespace UnityEngine
                 if (active && !mb.m_Awoken)
                 {
                     mb.m_Awoken = true;
-                    CallMessage(mb, "Awake", null);
+                    s_Awaking.Add(mb);
+                    try { CallMessage(mb, "Awake", null); }
+                    finally { s_Awaking.Remove(mb); }
                 }
+                if (s_Awaking.Contains(mb)) continue;
                 bool want = mb.enabled && go.activeInHierarchy && !mb.m_Destroyed;
                 if (want && !mb.m_EnableSent)
                 {

@@ -18,11 +18,14 @@ namespace Obnenix.Utils
 	{
 		/// <summary>
 		/// Decoded tables hash their string keys the same way in every run (.NET randomizes string hashes per
-		/// process), so walking a reply's Keys gives the same order every time; for a few keys "0", "1", "2"...
-		/// that order is ascending (a Hashtable walks its buckets from the top, hence the negative hash).
+		/// process), so walking a reply's Keys gives the same order every time; for keys "0", "1", "2"... that
+		/// order is ascending. A Hashtable walks its buckets from the top and puts a hash h in bucket h % size; a
+		/// number n hashes to NUMBER_BASE - n, and NUMBER_BASE + 1 is a multiple of every size a table of up to 141
+		/// keys takes (3, 7, 17, 37, 89, 197), so n lands in bucket size - 1 - n.
 		/// </summary>
 		sealed class StableKeys : IEqualityComparer
 		{
+			const int NUMBER_BASE = 3 * 7 * 17 * 37 * 89 * 197 - 1;
 			public static readonly StableKeys Instance = new StableKeys();
 			public new bool Equals(object _a, object _b) { return object.Equals(_a, _b); }
 			public int GetHashCode(object _o)
@@ -31,6 +34,11 @@ namespace Obnenix.Utils
 				if (s == null)
 				{
 					return _o.GetHashCode();
+				}
+				int n;
+				if (int.TryParse(s, NumberStyles.None, CultureInfo.InvariantCulture, out n))
+				{
+					return NUMBER_BASE - n;
 				}
 				int h = 0;
 				foreach (char c in s)

@@ -523,6 +523,7 @@ namespace Obnenix.Utils
 						{
 							isDataField = false;
 							ndataone = new ObnenixStringData(ndataValue.ToString());
+							ndataValue = new StringBuilder(string.Empty);
 						}
 					}
 					break;
