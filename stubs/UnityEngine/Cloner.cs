@@ -123,6 +123,14 @@ namespace UnityEngine
             if (dst is MonoBehaviour) FillDefaults(dst, 0);
         }
 
+        /// <summary>A new object of a serialized class, as Unity's serializer makes it: a class without a
+        /// parameterless constructor is made without one.</summary>
+        static object NewInstance(Type t)
+        {
+            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+        }
+
         /// <summary>As Unity's serialization leaves a new or copied script: a serialized string, array, list or
         /// [Serializable] class field is never null.</summary>
         internal static void FillDefaults(object o, int depth)
@@ -137,8 +145,7 @@ namespace UnityEngine
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                 else
                 {
-                    v = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                        ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+                    v = NewInstance(t);
                     FillDefaults(v, depth + 1);
                 }
                 f.SetValue(o, v);
@@ -170,8 +177,7 @@ namespace UnityEngine
             }
             if (t.IsValueType) return v;
             // as Unity's serializer: a class without a parameterless constructor is made without one
-            object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            object copy = NewInstance(t);
             foreach (FieldInfo f in SerializedFields(t))
                 f.SetValue(copy, CopyValue(f.GetValue(v), f.FieldType, map));
             if (copy is ICloneCallbacks cc) cc.AfterCopy(v, map);
