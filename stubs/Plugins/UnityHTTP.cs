@@ -74,6 +74,7 @@ namespace HTTP
             m_IsDone = false;
             m_Exception = null;
             m_Response = null;
+            int generation = EngineHost.Generation;
             Task.Run(async delegate
             {
                 try
@@ -86,7 +87,7 @@ namespace HTTP
                 }
                 m_IsDone = true;
                 if (callback != null)
-                    EngineHost.Post(delegate { callback(this); });
+                    EngineHost.Post(delegate { if (generation == EngineHost.Generation) callback(this); });
             });
         }
 

@@ -51,6 +51,8 @@ namespace UnityEngine
 
         /// <summary>Runs a call on the main thread at the start of the next frame (callable from any thread).</summary>
         public static void Post(Action action) { s_Posted.Enqueue(action); }
+        /// <summary>Counts Resets: an answer posted for one player is dropped once the next has started.</summary>
+        public static int Generation { get; private set; }
         internal static void AtEndOfFrame(Action action) { s_EndOfFrame.Add(action); }
         /// <summary>Engine-internal work at the start of each frame, after input (canvas layout follows the screen).</summary>
         internal static event Action FrameStarting;
@@ -352,6 +354,7 @@ namespace UnityEngine
             s_Pending.Clear();
             s_DeferDepth = 0;
             while (s_Posted.TryDequeue(out _)) { }
+            Generation++;
             Time.time = 0f; Time.unscaledTime = 0f; Time.frameCount = 0;
             SceneManagement.SceneManager.ResetState();
             Input.ResetState();

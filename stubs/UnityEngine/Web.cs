@@ -389,13 +389,13 @@ namespace UnityEngine.Networking
             string u = url, m = method ?? kHttpVerbGET;
             byte[] body = uploadData;
             Dictionary<string, string> h = new Dictionary<string, string>(m_Headers);
-            int t = timeout;
+            int t = timeout, generation = EngineHost.Generation;
             Task.Run(async delegate
             {
                 WebFetch.Result r;
                 try { r = await WebFetch.Fetch(u, m, body, h, t, token, p => m_Progress = p).ConfigureAwait(false); }
                 catch (Exception e) { r = new WebFetch.Result { error = e.Message, networkError = true, data = new byte[0] }; }
-                EngineHost.Post(delegate { Complete(r); });
+                EngineHost.Post(delegate { if (generation == EngineHost.Generation) Complete(r); });
             });
             return m_Op;
         }
