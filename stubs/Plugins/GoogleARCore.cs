@@ -85,12 +85,6 @@ namespace GoogleARCore
             return plane;
         }
 
-        /// <summary>Stand-in only: the host sets the tracking state (e.g. LostTracking).</summary>
-        public static void HostSetStatus(SessionStatus status)
-        {
-            Status = status;
-        }
-
         /// <summary>Stand-in only: forgets every plane; the status goes back to None.</summary>
         public static void HostReset()
         {
@@ -140,10 +134,6 @@ namespace GoogleARCore
     {
     }
 
-    /// <summary>Instant Preview's touch input (used in the editor only).</summary>
-    public static class InstantPreviewInput
-    {
-    }
 }
 
 namespace GoogleARCore.Examples.Common

@@ -19,9 +19,6 @@ public class HighlightableObject : MonoBehaviour
     /// <summary>Stand-in state: the renderers the highlight covers, collected again by ReinitMaterials.</summary>
     public Renderer[] Renderers { get; private set; }
 
-    /// <summary>Stand-in state: highlighted in any way.</summary>
-    public bool IsHighlighted { get { return IsConstant || IsFlashing; } }
-
     void Awake()
     {
         ReinitMaterials();

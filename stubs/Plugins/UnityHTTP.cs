@@ -137,13 +137,6 @@ namespace HTTP
         public Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         /// <summary>The body.</summary>
         public byte[] Bytes = new byte[0];
-        /// <summary>The body as UTF-8 text.</summary>
-        public string Text { get { return Bytes == null ? string.Empty : Encoding.UTF8.GetString(Bytes); } }
 
-        public string GetHeader(string name)
-        {
-            string v;
-            return headers.TryGetValue(name, out v) ? v : string.Empty;
-        }
     }
 }

@@ -19,9 +19,6 @@ namespace UnityEngine
         /// <summary>The host's activity (UnityPlayer.currentActivity); its public methods answer Call/Call&lt;T&gt; by name. Null: no activity.</summary>
         public static object Activity { get; set; }
 
-        /// <summary>A stand-in for a Java class: a System.Type (its static members answer, new AndroidJavaObject(name, args) calls its constructor) or an object (its members answer).</summary>
-        public static void RegisterClass(string className, object target) { lock (s_Classes) s_Classes[className] = target; }
-
         internal static bool TryGetClass(string className, out object target) { lock (s_Classes) return s_Classes.TryGetValue(className, out target); }
 
         /// <summary>Forgets the activity and the registered classes.</summary>
@@ -64,19 +61,10 @@ namespace UnityEngine
         }
 
         public void Dispose() { }
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
-        /// <summary>The .NET object behind this Java object (stand-in only).</summary>
-        public object Target { get { return m_Target; } }
 
         public void Call(string methodName, params object[] args) { Invoke(false, methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return ConvertResult<T>(Invoke(false, methodName, args)); }
-        public void CallStatic(string methodName, params object[] args) { Invoke(true, methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { return ConvertResult<T>(Invoke(true, methodName, args)); }
-        public T Get<T>(string fieldName) { return ConvertResult<T>(GetMember(false, fieldName)); }
-        public void Set<T>(string fieldName, T val) { SetMember(false, fieldName, val); }
         public virtual T GetStatic<T>(string fieldName) { return ConvertResult<T>(GetMember(true, fieldName)); }
-        public void SetStatic<T>(string fieldName, T val) { SetMember(true, fieldName, val); }
 
         // ---- reflection ----
         void Where(bool isStatic, out object instance, out Type type)
@@ -117,20 +105,6 @@ namespace UnityEngine
             throw new AndroidJavaException("java.lang.NoSuchFieldError: no field with name='" + name + "' in " + m_ClassName);
         }
 
-        void SetMember(bool isStatic, string name, object value)
-        {
-            object instance; Type type;
-            Where(isStatic, out instance, out type);
-            if (type == null) throw new AndroidJavaException("java.lang.NullPointerException: " + m_ClassName + "." + name);
-            BindingFlags flags = BindingFlags.Public | (instance == null ? BindingFlags.Static : BindingFlags.Instance | BindingFlags.Static);
-            value = value is AndroidJavaObject j ? j.m_Target : value;
-            FieldInfo f = type.GetField(name, flags);
-            if (f != null) { f.SetValue(f.IsStatic ? null : instance, ConvertTo(value, f.FieldType)); return; }
-            PropertyInfo p = type.GetProperty(name, flags);
-            if (p != null && p.CanWrite) { p.SetValue(p.GetSetMethod().IsStatic ? null : instance, ConvertTo(value, p.PropertyType)); return; }
-            throw new AndroidJavaException("java.lang.NoSuchFieldError: no field with name='" + name + "' in " + m_ClassName);
-        }
-
         static object[] Unwrap(object[] args)
         {
             if (args == null) return new object[0];
@@ -155,12 +129,6 @@ namespace UnityEngine
             }
             conv = c;
             return true;
-        }
-
-        static object ConvertTo(object v, Type t)
-        {
-            if (v == null || t.IsInstanceOfType(v)) return v;
-            return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
         }
 
         static T ConvertResult<T>(object r)

@@ -7,9 +7,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
-
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
 
     public sealed partial class AudioClip : Object
     {
@@ -23,10 +20,6 @@ namespace UnityEngine
         /// <summary>Samples per channel.</summary>
         public int samples { get { return m_Samples; } }
         public int channels { get { return m_Channels; } }
-        public int frequency { get { return m_Frequency; } }
-        /// <summary>Seconds.</summary>
-        public float length { get { return m_Frequency <= 0 ? 0f : (float)m_Samples / m_Frequency; } }
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
 
         [Obsolete("The _3D argument of AudioClip is deprecated. Use the spatialBlend property of AudioSource instead to morph between 2D and 3D playback.")]
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
@@ -67,9 +60,6 @@ namespace UnityEngine
             Array.Copy(m_Data, start, data, 0, n);
             return true;
         }
-
-        public bool LoadAudioData() { return true; }
-        public bool UnloadAudioData() { return true; }
 
         /// <summary>A clip from a file's bytes: WAV is decoded; anything else gives an empty clip and a warning.</summary>
         internal static AudioClip FromFileData(string name, byte[] bytes)

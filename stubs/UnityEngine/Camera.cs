@@ -9,7 +9,6 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public partial class Camera : Behaviour
     {
@@ -19,10 +18,6 @@ namespace UnityEngine
         [SerializeField] bool m_Orthographic;
         [SerializeField] float m_OrthographicSize = 5f;
         [SerializeField] Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-        [SerializeField] float m_Depth;
-        [SerializeField] CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
-        [SerializeField] Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        [SerializeField] int m_CullingMask = -1;
         [SerializeField] RenderTexture m_TargetTexture;
         [NonSerialized] float m_Aspect = -1f;
         [NonSerialized] readonly Dictionary<CameraEvent, List<CommandBuffer>> m_CommandBuffers = new Dictionary<CameraEvent, List<CommandBuffer>>();
@@ -40,32 +35,13 @@ namespace UnityEngine
                 return null;
             }
         }
-        /// <summary>The camera being rendered: none (there is no renderer).</summary>
-        public static Camera current { get { return null; } }
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Object o in EngineHost.AllLive(typeof(Camera), false)) if (((Camera)o).enabled) list.Add((Camera)o);
-                return list.ToArray();
-            }
-        }
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = Mathf.Clamp(value, 1e-5f, 179f); } }
         public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float depth { get { return m_Depth; } set { m_Depth = value; } }
-        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
-        public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
 
         /// <summary>Normalised viewport rect (0..1 of the screen or target texture), clamped to it.</summary>
         public Rect rect
@@ -97,10 +73,6 @@ namespace UnityEngine
                 rect = new Rect(value.x / s.x, value.y / s.y, value.width / s.x, value.height / s.y);
             }
         }
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
-        public int scaledPixelWidth { get { return pixelWidth; } }
-        public int scaledPixelHeight { get { return pixelHeight; } }
 
         /// <summary>Width over height of the pixel rect, unless set.</summary>
         public float aspect
@@ -113,13 +85,6 @@ namespace UnityEngine
             }
             set { m_Aspect = value; }
         }
-        public void ResetAspect() { m_Aspect = -1f; }
-
-        public Matrix4x4 worldToCameraMatrix
-        {
-            get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
-        }
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
 
         // ---- conversions ----
         float HalfHeightAt(float distance)
@@ -173,43 +138,21 @@ namespace UnityEngine
             if (!m_CommandBuffers.TryGetValue(evt, out list)) m_CommandBuffers[evt] = list = new List<CommandBuffer>();
             list.Add(buffer);
         }
-        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
-        {
-            List<CommandBuffer> list;
-            if (m_CommandBuffers.TryGetValue(evt, out list)) list.Remove(buffer);
-        }
-        public void RemoveCommandBuffers(CameraEvent evt) { m_CommandBuffers.Remove(evt); }
-        public void RemoveAllCommandBuffers() { m_CommandBuffers.Clear(); }
         public CommandBuffer[] GetCommandBuffers(CameraEvent evt)
         {
             List<CommandBuffer> list;
             return m_CommandBuffers.TryGetValue(evt, out list) ? list.ToArray() : new CommandBuffer[0];
         }
-        public int commandBufferCount { get { int n = 0; foreach (List<CommandBuffer> l in m_CommandBuffers.Values) n += l.Count; return n; } }
     }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum CameraEvent
-    {
-        BeforeDepthTexture = 0, AfterDepthTexture = 1, BeforeDepthNormalsTexture = 2, AfterDepthNormalsTexture = 3,
-        BeforeGBuffer = 4, AfterGBuffer = 5, BeforeLighting = 6, AfterLighting = 7, BeforeFinalPass = 8, AfterFinalPass = 9,
-        BeforeForwardOpaque = 10, AfterForwardOpaque = 11, BeforeImageEffectsOpaque = 12, AfterImageEffectsOpaque = 13,
-        BeforeSkybox = 14, AfterSkybox = 15, BeforeForwardAlpha = 16, AfterForwardAlpha = 17, BeforeImageEffects = 18,
-        AfterImageEffects = 19, AfterEverything = 20, BeforeReflections = 21, AfterReflections = 22,
-        BeforeHaloAndLensFlares = 23, AfterHaloAndLensFlares = 24
-    }
+    public enum CameraEvent { BeforeForwardOpaque = 10 }
 
     /// <summary>A list of rendering commands: held, never executed (no renderer).</summary>
     public class CommandBuffer : IDisposable
     {
-        public string name { get; set; } = string.Empty;
-        public int sizeInBytes { get { return 0; } }
-        public void Clear() { }
-        public void Release() { }
         public void Dispose() { }
-        public void Blit(Texture source, RenderTexture dest) { }
-        public void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 }

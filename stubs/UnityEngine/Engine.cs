@@ -36,8 +36,6 @@ namespace UnityEngine
         public static string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         /// <summary>Log lines are echoed to the console while true.</summary>
         public static bool EchoLog = true;
-        /// <summary>Called by Application.Quit.</summary>
-        public static event Action QuitRequested;
 
         public static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == s_MainThread; } }
         /// <summary>The thread that runs frames; set when the host starts.</summary>
@@ -318,10 +316,6 @@ namespace UnityEngine
                 if (!c.m_Done && !mb.m_Destroyed && c.Ready(endOfFrame)) c.Step();
         }
 
-        public static void RunFrames(int count, float deltaTime = 1f / 30f)
-        {
-            for (int i = 0; i < count; i++) Frame(deltaTime);
-        }
         /// <summary>Runs frames until the condition holds (true) or maxFrames ran (false); sleeps a little between frames so that network and threads can answer.</summary>
         public static bool RunUntil(Func<bool> condition, int maxFrames = 3000, float deltaTime = 1f / 30f)
         {
@@ -362,22 +356,14 @@ namespace UnityEngine
             SetMainThread();
         }
 
-        internal static void RequestQuit() { QuitRequested?.Invoke(); }
     }
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float m_Until;
-        public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < m_Until; } }
     }
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -385,18 +371,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 
     public partial class MonoBehaviour
@@ -480,13 +454,9 @@ namespace UnityEngine
         static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
     }
 
@@ -494,20 +464,12 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static float dpi { get { return 320f; } }
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static ScreenOrientation orientation { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-    public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, ChineseSimplified = 40, Unknown = 42 }
 
     public static partial class Application
     {
@@ -518,25 +480,14 @@ namespace UnityEngine
         /// <summary>This player is an Android one.</summary>
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string identifier { get; set; } = "com.weldadex.app";
-        public static string productName { get; set; } = "Weldadex";
-        public static string version { get; set; } = "1.0";
-        public static string unityVersion { get { return "2018.4.0f1"; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.ChineseSimplified; } }
 
         static string Dir(string path) { Directory.CreateDirectory(path); return path.Replace('\\', '/'); }
         /// <summary>As on Android: .../Android/data/&lt;identifier&gt;/files under the host's data folder.</summary>
         public static string persistentDataPath { get { return Dir(Path.Combine(EngineHost.DataRoot, "Android", "data", identifier, "files")); } }
-        public static string temporaryCachePath { get { return Dir(Path.Combine(EngineHost.DataRoot, "Android", "data", identifier, "cache")); } }
-        public static string dataPath { get { return Dir(Path.Combine(EngineHost.DataRoot, "app", identifier)); } }
         public static string streamingAssetsPath { get { return Dir(Path.Combine(EngineHost.DataRoot, "app", identifier, "assets")); } }
-
-        public static void Quit() { EngineHost.RequestQuit(); }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 
         internal static void RaiseLog(string condition, string stack, LogType type)
         {
@@ -550,7 +501,6 @@ namespace UnityEngine
     public static partial class Debug
     {
         static readonly object s_Lock = new object();
-        public static bool isDebugBuild { get { return true; } }
 
         static void Write(LogType type, object message)
         {
@@ -560,20 +510,8 @@ namespace UnityEngine
             Application.RaiseLog(text, string.Empty, type);
         }
         public static void Log(object message) { Write(LogType.Log, message); }
-        public static void Log(object message, Object context) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
     }
 }

@@ -11,9 +11,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
 
@@ -39,21 +36,6 @@ namespace UnityEngine.Events
         {
             if (call == null) return;
             m_Runtime.RemoveAll(c => ReferenceEquals(c.target, call.Target) && c.method == call.Method);
-        }
-
-        /// <summary>Removes the runtime listeners (not the persistent ones), as Unity does.</summary>
-        public void RemoveAllListeners() { m_Runtime.Clear(); }
-
-        public int GetPersistentEventCount() { return m_Persistent.Count; }
-        public Object GetPersistentTarget(int index) { return index >= 0 && index < m_Persistent.Count ? m_Persistent[index].target as Object : null; }
-        public string GetPersistentMethodName(int index) { return index >= 0 && index < m_Persistent.Count ? m_Persistent[index].method.Name : string.Empty; }
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { if (index >= 0 && index < m_Persistent.Count) m_Persistent[index].state = state; }
-
-        /// <summary>Stand-in host API: a persistent (Inspector-wired) listener. Its target is re-pointed to the
-        /// clone when the object that holds the event is instantiated.</summary>
-        public void AddPersistentListener(Delegate call)
-        {
-            if (call != null) m_Persistent.Add(new Call { target = call.Target, method = call.Method, action = call });
         }
 
         /// <summary>The calls to make now: persistent then runtime, skipping switched-off calls and destroyed targets.</summary>
@@ -104,34 +86,7 @@ namespace UnityEngine.Events
     {
         public UnityEvent() { }
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0); }
     }
 
-    [Serializable]
-    public partial class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1); }
-    }
-
-    [Serializable]
-    public partial class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2); }
-    }
-
-    [Serializable]
-    public partial class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public UnityEvent() { }
-        public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3); }
-    }
 }

@@ -28,18 +28,12 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>(), s_NextDown = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>(), s_NextAxes = new Dictionary<string, float>();
 
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
         public static int touchCount { get { return s_Touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_Touches[index]; }
         public static Vector3 mousePosition { get { return s_Mouse; } }
         public static bool GetMouseButton(int button) { return button == 0 && s_MouseHeld; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_MouseDown; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && s_MouseUp; }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
-        public static bool anyKeyDown { get { return s_Down.Count > 0 || s_MouseDown; } }
         public static float GetAxis(string axisName)
         {
             float v;
@@ -53,8 +47,6 @@ namespace UnityEngine
         public static void SetMouse(Vector3 position, bool held) { s_NextMouse = position; s_NextMouseHeld = held; s_HostMouse = true; }
         /// <summary>A key pressed in the next frame.</summary>
         public static void PressKey(KeyCode key) { s_NextDown.Add(key); }
-        /// <summary>An axis value ("Mouse X", "Mouse Y") for the next frame.</summary>
-        public static void SetAxis(string axisName, float value) { s_NextAxes[axisName] = value; }
 
         internal static void BeginFrame()
         {

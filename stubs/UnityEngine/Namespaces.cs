@@ -10,9 +10,5 @@ namespace UnityEngine.SpatialTracking
     /// <summary>Drives a transform from a tracked device; there is no device here, so it holds its settings only.</summary>
     public class TrackedPoseDriver : MonoBehaviour
     {
-        public enum DeviceType { GenericXRDevice = 0, GenericXRController = 1, GenericXRRemote = 2 }
-        public enum TrackingType { RotationAndPosition = 0, RotationOnly = 1, PositionOnly = 2 }
-        public DeviceType deviceType { get; set; }
-        public TrackingType trackingType { get; set; }
     }
 }

@@ -10,13 +10,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-    [Flags]
-    public enum RigidbodyConstraints
-    {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-    }
 
     /// <summary>A bit mask of layers; the layer names are a fixed table (the names the scripts and scenes use).</summary>
     [Serializable]
@@ -34,7 +27,6 @@ namespace UnityEngine
             return n;
         }
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
@@ -43,17 +35,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < 32; i++) if (s_Names[i] != null && s_Names[i] == layerName) return i;
             return -1;
-        }
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException("layerNames");
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l != -1) mask |= 1 << l;
-            }
-            return mask;
         }
         public override string ToString() { return m_Mask.ToString(); }
     }
@@ -68,9 +49,7 @@ namespace UnityEngine
 
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-        public float distance { get { return m_Distance; } set { m_Distance = value; } }
         public Collider collider { get { return m_Collider; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
         /// <summary>The hit Rigidbody's transform, or else the collider's (as in Unity).</summary>
         public Transform transform
         {
@@ -81,10 +60,6 @@ namespace UnityEngine
                 return rb != null ? rb.transform : m_Collider.transform;
             }
         }
-        /// <summary>The index of the hit triangle in the mesh's triangles (a MeshCollider), else -1.</summary>
-        public int triangleIndex { get { return m_TriangleIndex; } }
-        public Vector3 barycentricCoordinate { get { return m_Barycentric; } set { m_Barycentric = value; } }
-        public Vector2 textureCoord { get { return m_UV; } }
     }
 
     public partial class Collider : Component
@@ -94,7 +69,6 @@ namespace UnityEngine
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
         public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
-        public float contactOffset { get; set; } = 0.01f;
         /// <summary>The nearest Rigidbody on this object or a parent.</summary>
         public Rigidbody attachedRigidbody
         {
@@ -108,25 +82,9 @@ namespace UnityEngine
                 return null;
             }
         }
-        /// <summary>The world-space box around the collider.</summary>
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            if (!m_Enabled || !gameObject.activeInHierarchy) return false;
-            return Intersect(ray, maxDistance, Physics.queriesHitBackfaces, ref hitInfo);
-        }
 
         internal virtual bool Intersect(Ray ray, float maxDistance, bool backfaces, ref RaycastHit hit) { return false; }
 
-        internal static Bounds WorldBounds(Transform t, Vector3 min, Vector3 max)
-        {
-            Bounds b = new Bounds(t.TransformPoint(min), Vector3.zero);
-            for (int i = 1; i < 8; i++)
-                b.Encapsulate(t.TransformPoint(new Vector3((i & 1) != 0 ? max.x : min.x, (i & 2) != 0 ? max.y : min.y, (i & 4) != 0 ? max.z : min.z)));
-            return b;
-        }
         internal static Vector3 WorldNormal(Transform t, Vector3 localNormal)
         {
             return t.worldToLocalMatrix.transpose.MultiplyVector(localNormal).normalized;
@@ -140,14 +98,6 @@ namespace UnityEngine
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-        public override Bounds bounds
-        {
-            get
-            {
-                Vector3 e = new Vector3(Mathf.Abs(m_Size.x), Mathf.Abs(m_Size.y), Mathf.Abs(m_Size.z)) * 0.5f;
-                return WorldBounds(transform, m_Center - e, m_Center + e);
-            }
-        }
 
         internal override bool Intersect(Ray ray, float maxDistance, bool backfaces, ref RaycastHit hit)
         {
@@ -189,19 +139,8 @@ namespace UnityEngine
     public partial class MeshCollider : Collider
     {
         [SerializeField] Mesh m_Mesh;
-        [SerializeField] bool m_Convex;
 
         public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-        public bool convex { get { return m_Convex; } set { m_Convex = value; } }
-        public override Bounds bounds
-        {
-            get
-            {
-                if (m_Mesh == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds lb = m_Mesh.bounds;
-                return WorldBounds(transform, lb.min, lb.max);
-            }
-        }
 
         internal override bool Intersect(Ray ray, float maxDistance, bool backfaces, ref RaycastHit hit)
         {
@@ -271,42 +210,15 @@ namespace UnityEngine
     {
         [SerializeField] bool m_IsKinematic;
         [SerializeField] bool m_UseGravity = true;
-        [SerializeField] float m_Mass = 1f;
-        [SerializeField] float m_Drag;
-        [SerializeField] float m_AngularDrag = 0.05f;
-        [SerializeField] RigidbodyConstraints m_Constraints;
-        [SerializeField] bool m_DetectCollisions = true;
 
         public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
         public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
-        public float mass { get { return m_Mass; } set { m_Mass = value; } }
-        public float drag { get { return m_Drag; } set { m_Drag = value; } }
-        public float angularDrag { get { return m_AngularDrag; } set { m_AngularDrag = value; } }
-        public RigidbodyConstraints constraints { get { return m_Constraints; } set { m_Constraints = value; } }
-        public bool freezeRotation
-        {
-            get { return (m_Constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-            set { m_Constraints = value ? m_Constraints | RigidbodyConstraints.FreezeRotation : m_Constraints & ~RigidbodyConstraints.FreezeRotation; }
-        }
-        public bool detectCollisions { get { return m_DetectCollisions; } set { m_DetectCollisions = value; } }
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { }
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public bool IsSleeping() { return true; }
-        public void Sleep() { velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
     }
 
     public static partial class Physics
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         public static bool queriesHitTriggers { get; set; } = true;
         public static bool queriesHitBackfaces { get; set; }
@@ -327,7 +239,6 @@ namespace UnityEngine
             if (ignore) { s_IgnoreCollision[layer1] |= 1 << layer2; s_IgnoreCollision[layer2] |= 1 << layer1; }
             else { s_IgnoreCollision[layer1] &= ~(1 << layer2); s_IgnoreCollision[layer2] &= ~(1 << layer1); }
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return (s_IgnoreCollision[layer1] & (1 << layer2)) != 0; }
 
         static List<RaycastHit> Cast(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction q, bool all)
         {
@@ -360,28 +271,6 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             return Cast(ray, maxDistance, layerMask, queryTriggerInteraction, false).Count > 0;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Raycast(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
-        }
-        /// <summary>Every hit along the ray, nearest first.</summary>
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return Cast(ray, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
-        }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask, queryTriggerInteraction);
-        }
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
-        {
-            Vector3 d = end - start;
-            return Raycast(new Ray(start, d), out hitInfo, d.magnitude, layerMask);
         }
     }
 }

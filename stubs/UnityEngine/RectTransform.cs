@@ -10,7 +10,6 @@ namespace UnityEngine
     public partial class RectTransform : Transform
     {
         public enum Axis { Horizontal = 0, Vertical = 1 }
-        public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 
         [SerializeField] internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -49,13 +48,6 @@ namespace UnityEngine
                 localPosition = new Vector3(p.x, p.y, localPosition.z);
             }
         }
-        public Vector3 anchoredPosition3D
-        {
-            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-            set { anchoredPosition = new Vector2(value.x, value.y); Vector3 lp = localPosition; localPosition = new Vector3(lp.x, lp.y, value.z); }
-        }
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { ChangeLayout(() => m_AnchorMin = value, true); } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { ChangeLayout(() => m_AnchorMax = value, true); } }
         public Vector2 pivot { get { return m_Pivot; } set { ChangeLayout(() => m_Pivot = value, true); } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { ChangeLayout(() => m_SizeDelta = value, false); } }
 
@@ -91,22 +83,6 @@ namespace UnityEngine
             sizeDelta = sd;
         }
 
-        /// <summary>Anchors to one edge of the parent, inset from it and of the given size along that axis.</summary>
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchor = end ? 1f : 0f;
-            Vector2 amin = m_AnchorMin, amax = m_AnchorMax;
-            amin[axis] = anchor; amax[axis] = anchor;
-            ChangeLayout(() => { m_AnchorMin = amin; m_AnchorMax = amax; }, false);
-            Vector2 sd = m_SizeDelta; sd[axis] = size;
-            sizeDelta = sd;
-            Vector2 a = anchoredPosition;
-            a[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            anchoredPosition = a;
-        }
-
         /// <summary>Corners in this transform's space: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
@@ -124,8 +100,6 @@ namespace UnityEngine
             GetLocalCorners(fourCornersArray);
             for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
         }
-
-        public void ForceUpdateRectTransforms() { }
 
         // ---- keeping children's anchored positions across a change of rect ----
         internal void ChangeLayout(System.Action change, bool includeSelf)
@@ -223,21 +197,11 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) { return RectangleContainsScreenPoint(rect, screenPoint, null); }
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             Vector2 local;
             return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
         }
 
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-        {
-            if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
-            Vector3 s = cam.WorldToScreenPoint(worldPoint);
-            return new Vector2(s.x, s.y);
-        }
-
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) { return rectTransform.rect; }
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) { return point; }
     }
 }

@@ -24,9 +24,6 @@ namespace UnityEngine
         internal Vector2[] UVNoCopy { get { return m_UV; } }
         internal List<int[]> SubMeshesNoCopy { get { return m_SubMeshes; } }
 
-        public bool isReadable { get { return true; } }
-        public int vertexCount { get { return m_Vertices.Length; } }
-
         /// <summary>Setting a different number of vertices drops the channels (normals, uv...) that no longer match.</summary>
         public Vector3[] vertices
         {
@@ -46,15 +43,8 @@ namespace UnityEngine
             }
         }
         public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = Channel(value, "normals"); } }
-        public Vector4[] tangents { get { return (Vector4[])m_Tangents.Clone(); } set { m_Tangents = Channel(value, "tangents"); } }
         public Vector2[] uv { get { return (Vector2[])m_UV.Clone(); } set { m_UV = Channel(value, "uv"); } }
         public Vector2[] uv2 { get { return (Vector2[])m_UV2.Clone(); } set { m_UV2 = Channel(value, "uv2"); } }
-        public Color[] colors { get { return (Color[])m_Colors.Clone(); } set { m_Colors = Channel(value, "colors"); } }
-        public Color32[] colors32
-        {
-            get { Color32[] c = new Color32[m_Colors.Length]; for (int i = 0; i < c.Length; i++) c[i] = m_Colors[i]; return c; }
-            set { Color[] c = new Color[value == null ? 0 : value.Length]; for (int i = 0; i < c.Length; i++) c[i] = value[i]; colors = c; }
-        }
 
         T[] Channel<T>(T[] value, string what)
         {
@@ -66,16 +56,6 @@ namespace UnityEngine
             }
             return (T[])value.Clone();
         }
-
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) uv = uvs.ToArray();
-            else if (channel == 1) uv2 = uvs.ToArray();
-        }
-        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(m_Vertices); }
 
         public int subMeshCount
         {
@@ -121,15 +101,12 @@ namespace UnityEngine
             m_SubMeshes[submesh] = (int[])triangles.Clone();
             if (calculateBounds) RecalculateBounds();
         }
-        public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh, true); }
         public int[] GetTriangles(int submesh)
         {
             if (submesh < 0 || submesh >= m_SubMeshes.Count) { Debug.LogError("Failed getting triangles. Submesh index is out of bounds."); return new int[0]; }
             return (int[])m_SubMeshes[submesh].Clone();
         }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 
-        public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
         public void RecalculateBounds()
         {
             if (m_Vertices.Length == 0) { m_Bounds = new Bounds(Vector3.zero, Vector3.zero); return; }
@@ -150,19 +127,6 @@ namespace UnityEngine
                 }
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             m_Normals = n;
-        }
-        public void RecalculateTangents() { }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void Optimize() { }
-
-        public void Clear() { Clear(true); }
-        public void Clear(bool keepVertexLayout)
-        {
-            m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Tangents = new Vector4[0];
-            m_UV = new Vector2[0]; m_UV2 = new Vector2[0]; m_Colors = new Color[0];
-            m_SubMeshes = new List<int[]> { new int[0] };
-            m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
         }
 
         internal Mesh Copy()
@@ -204,7 +168,6 @@ namespace UnityEngine
         }
     }
 
-
     public partial class Renderer : Component
     {
         [SerializeField] bool m_Enabled = true;
@@ -212,12 +175,6 @@ namespace UnityEngine
         [NonSerialized] bool[] m_Owned = new bool[0];
 
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        /// <summary>Drawn on some camera: here, when enabled on an active object (there is no renderer to cull).</summary>
-        public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
-        public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
 
         public Material sharedMaterial
         {
@@ -240,15 +197,6 @@ namespace UnityEngine
             }
             set { SetSlot0(value, false); }
         }
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++) if (m_Materials[i] != null) Own(i);
-                return (Material[])m_Materials.Clone();
-            }
-            set { sharedMaterials = value; }
-        }
 
         void SetSlot0(Material m, bool owned)
         {
@@ -267,17 +215,6 @@ namespace UnityEngine
             m_Owned[i] = true;
         }
 
-        /// <summary>The world-space box around what is drawn.</summary>
-        public virtual Bounds bounds
-        {
-            get
-            {
-                MeshFilter mf = GetComponent<MeshFilter>();
-                if (mf == null || mf.sharedMesh == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds lb = mf.sharedMesh.bounds;
-                return Collider.WorldBounds(transform, lb.min, lb.max);
-            }
-        }
     }
 
     public partial class MeshRenderer : Renderer { }
@@ -287,8 +224,7 @@ namespace UnityEngine
         [SerializeField] List<Vector3> m_Positions = new List<Vector3> { Vector3.zero, new Vector3(0f, 0f, 1f) };
         [SerializeField] bool m_UseWorldSpace = true;
         [SerializeField] bool m_Loop;
-        [SerializeField] float m_StartWidth = 1f, m_EndWidth = 1f, m_WidthMultiplier = 1f;
-        [SerializeField] Color m_StartColor = Color.white, m_EndColor = Color.white;
+        [SerializeField] float m_WidthMultiplier = 1f;
 
         public int positionCount
         {
@@ -299,13 +235,6 @@ namespace UnityEngine
                 while (m_Positions.Count < value) m_Positions.Add(Vector3.zero);
                 if (m_Positions.Count > value) m_Positions.RemoveRange(value, m_Positions.Count - value);
             }
-        }
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
-        public void SetVertexCount(int count) { positionCount = count; }
-        public void SetPosition(int index, Vector3 position)
-        {
-            if (index < 0 || index >= m_Positions.Count) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
-            m_Positions[index] = position;
         }
         public Vector3 GetPosition(int index)
         {
@@ -319,35 +248,10 @@ namespace UnityEngine
             int n = Math.Min(positions.Length, m_Positions.Count);
             for (int i = 0; i < n; i++) m_Positions[i] = positions[i];
         }
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Count);
-            for (int i = 0; i < n; i++) positions[i] = m_Positions[i];
-            return n;
-        }
         public bool useWorldSpace { get { return m_UseWorldSpace; } set { m_UseWorldSpace = value; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-        public float startWidth { get { return m_StartWidth; } set { m_StartWidth = value; } }
-        public float endWidth { get { return m_EndWidth; } set { m_EndWidth = value; } }
         public float widthMultiplier { get { return m_WidthMultiplier; } set { m_WidthMultiplier = value; } }
-        public void SetWidth(float start, float end) { m_StartWidth = start; m_EndWidth = end; }
-        public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-        public Color endColor { get { return m_EndColor; } set { m_EndColor = value; } }
-        public void SetColors(Color start, Color end) { m_StartColor = start; m_EndColor = end; }
-        public int numCapVertices { get; set; }
-        public int numCornerVertices { get; set; }
 
-        public override Bounds bounds
-        {
-            get
-            {
-                if (m_Positions.Count == 0) return new Bounds(transform.position, Vector3.zero);
-                Bounds b = new Bounds(Pos(0), Vector3.zero);
-                for (int i = 1; i < m_Positions.Count; i++) b.Encapsulate(Pos(i));
-                return b;
-            }
-        }
-        Vector3 Pos(int i) { return m_UseWorldSpace ? m_Positions[i] : transform.TransformPoint(m_Positions[i]); }
     }
 
     /// <summary>Named shader properties, kept by name; no shader runs.</summary>
@@ -380,11 +284,6 @@ namespace UnityEngine
             CopyPropertiesFromMaterial(source);
         }
 
-        public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-        public int renderQueue { get { return m_RenderQueue < 0 ? (m_Shader != null ? m_Shader.renderQueue : 2000) : m_RenderQueue; } set { m_RenderQueue = value; } }
-        public int passCount { get { return 1; } }
-        public string[] shaderKeywords { get { return m_Keywords.ToArray(); } set { m_Keywords = new List<string>(value ?? new string[0]); } }
-
         public void CopyPropertiesFromMaterial(Material mat)
         {
             m_Shader = mat.m_Shader;
@@ -403,77 +302,35 @@ namespace UnityEngine
             m_Props.Add(np);
             return np;
         }
-        static string N(int id) { return Shader.IDToName(id); }
-
-        public bool HasProperty(string name) { return Find(name, false) != null || name == "_Color" || name == "_MainTex"; }
-        public bool HasProperty(int nameID) { return HasProperty(N(nameID)); }
 
         public void SetColor(string name, Color value) { Prop p = Find(name, true); p.kind = 0; p.color = value; }
-        public void SetColor(int nameID, Color value) { SetColor(N(nameID), value); }
         public Color GetColor(string name)
         {
             Prop p = Find(name, false);
             if (p != null) return p.kind == 2 ? new Color(p.vector.x, p.vector.y, p.vector.z, p.vector.w) : p.color;
             return name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f);
         }
-        public Color GetColor(int nameID) { return GetColor(N(nameID)); }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-        public void SetFloat(string name, float value) { Prop p = Find(name, true); p.kind = 1; p.value = value; }
-        public void SetFloat(int nameID, float value) { SetFloat(N(nameID), value); }
-        public float GetFloat(string name) { Prop p = Find(name, false); return p == null ? 0f : p.value; }
-        public float GetFloat(int nameID) { return GetFloat(N(nameID)); }
-        public void SetInt(string name, int value) { SetFloat(name, value); }
-        public void SetInt(int nameID, int value) { SetFloat(nameID, value); }
-        public int GetInt(string name) { return (int)GetFloat(name); }
-        public int GetInt(int nameID) { return (int)GetFloat(nameID); }
-
-        public void SetVector(string name, Vector4 value) { Prop p = Find(name, true); p.kind = 2; p.vector = value; p.color = new Color(value.x, value.y, value.z, value.w); }
-        public void SetVector(int nameID, Vector4 value) { SetVector(N(nameID), value); }
-        public Vector4 GetVector(string name)
-        {
-            Prop p = Find(name, false);
-            if (p == null) return Vector4.zero;
-            return p.kind == 0 ? new Vector4(p.color.r, p.color.g, p.color.b, p.color.a) : p.vector;
-        }
-        public Vector4 GetVector(int nameID) { return GetVector(N(nameID)); }
-
         public void SetTexture(string name, Texture value) { Prop p = Find(name, true); p.kind = 3; p.texture = value; }
-        public void SetTexture(int nameID, Texture value) { SetTexture(N(nameID), value); }
         public Texture GetTexture(string name) { Prop p = Find(name, false); return p == null ? null : p.texture; }
-        public Texture GetTexture(int nameID) { return GetTexture(N(nameID)); }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetTextureScale(string name, Vector2 value) { Find(name, true).scale = value; }
-        public void SetTextureScale(int nameID, Vector2 value) { SetTextureScale(N(nameID), value); }
         public Vector2 GetTextureScale(string name) { Prop p = Find(name, false); return p == null ? Vector2.one : p.scale; }
-        public Vector2 GetTextureScale(int nameID) { return GetTextureScale(N(nameID)); }
         public void SetTextureOffset(string name, Vector2 value) { Find(name, true).offset = value; }
-        public void SetTextureOffset(int nameID, Vector2 value) { SetTextureOffset(N(nameID), value); }
         public Vector2 GetTextureOffset(string name) { Prop p = Find(name, false); return p == null ? Vector2.zero : p.offset; }
-        public Vector2 GetTextureOffset(int nameID) { return GetTextureOffset(N(nameID)); }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
-        public void EnableKeyword(string keyword) { if (!m_Keywords.Contains(keyword)) m_Keywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_Keywords.Contains(keyword); }
-        public bool SetPass(int pass) { return true; }
     }
 
     /// <summary>A shader by name; global properties are kept (nothing draws with them).</summary>
     public sealed partial class Shader : Object
     {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
-        static readonly List<string> s_Names = new List<string>();
         static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
 
         Shader() { }
 
-        public int renderQueue { get { return 2000; } }
-        public bool isSupported { get { return true; } }
-        public int maximumLOD { get; set; } = -1;
         public static int globalMaximumLOD { get; set; } = -1;
 
         /// <summary>The shader of that name (one object per name).</summary>
@@ -487,44 +344,19 @@ namespace UnityEngine
                 return s;
             }
         }
-        public static int PropertyToID(string name)
-        {
-            lock (s_Ids)
-            {
-                int id;
-                if (!s_Ids.TryGetValue(name, out id)) { id = s_Names.Count; s_Names.Add(name); s_Ids[name] = id; }
-                return id;
-            }
-        }
-        internal static string IDToName(int id) { lock (s_Ids) return id >= 0 && id < s_Names.Count ? s_Names[id] : "#" + id; }
 
         internal static void ResetState() { s_Globals.Clear(); globalMaximumLOD = -1; }
 
         public static void SetGlobalColor(string name, Color value) { s_Globals[name] = value; }
-        public static void SetGlobalColor(int nameID, Color value) { s_Globals[IDToName(nameID)] = value; }
         public static void SetGlobalFloat(string name, float value) { s_Globals[name] = value; }
-        public static void SetGlobalFloat(int nameID, float value) { s_Globals[IDToName(nameID)] = value; }
-        public static void SetGlobalInt(string name, int value) { s_Globals[name] = (float)value; }
-        public static void SetGlobalVector(string name, Vector4 value) { s_Globals[name] = value; }
-        public static void SetGlobalTexture(string name, Texture value) { s_Globals[name] = value; }
-        public static void SetGlobalMatrix(string name, Matrix4x4 value) { s_Globals[name] = value; }
-        public static Color GetGlobalColor(string name) { object o; return s_Globals.TryGetValue(name, out o) && o is Color c ? c : new Color(0f, 0f, 0f, 0f); }
-        public static float GetGlobalFloat(string name) { object o; return s_Globals.TryGetValue(name, out o) && o is float f ? f : 0f; }
-        public static int GetGlobalInt(string name) { return (int)GetGlobalFloat(name); }
-        public static Vector4 GetGlobalVector(string name) { object o; return s_Globals.TryGetValue(name, out o) && o is Vector4 v ? v : Vector4.zero; }
-        public static Texture GetGlobalTexture(string name) { object o; return s_Globals.TryGetValue(name, out o) ? o as Texture : null; }
-        public static void EnableKeyword(string keyword) { }
-        public static void DisableKeyword(string keyword) { }
-        public static void WarmupAllShaders() { }
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, DefaultHDR = 9, ARGBFloat = 11, RFloat = 14, R8 = 16 }
+    public enum RenderTextureFormat { Default = 7 }
     public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 
     /// <summary>A render target: nothing is ever drawn into it, so reading it back gives a blank picture.</summary>
     public partial class RenderTexture : Texture
     {
-        bool m_Created;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
@@ -540,26 +372,13 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
 
-        public bool Create() { m_Created = true; return true; }
-        public void Release() { m_Created = false; }
-        public bool IsCreated() { return m_Created; }
-        public void DiscardContents() { }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
-        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
     }
 
     /// <summary>Low-level drawing: does nothing (no renderer).</summary>
     public static partial class GL
     {
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
-        public static void Flush() { }
     }
 
     /// <summary>A particle system's particles, as set by the scripts; nothing is emitted or simulated.</summary>
@@ -567,36 +386,7 @@ namespace UnityEngine
     {
         public partial struct Particle
         {
-            public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
-            public float startSize { get; set; }
-            public Color32 startColor { get; set; }
-            public float remainingLifetime { get; set; }
-            public float startLifetime { get; set; }
         }
 
-        Particle[] m_Particles = new Particle[0];
-        bool m_Playing;
-
-        public int particleCount { get { return m_Particles.Length; } }
-        public bool isPlaying { get { return m_Playing; } }
-        public bool isStopped { get { return !m_Playing; } }
-        public void Play() { m_Playing = true; }
-        public void Stop() { m_Playing = false; }
-        public void Pause() { m_Playing = false; }
-        public void Clear() { m_Particles = new Particle[0]; }
-        public void SetParticles(Particle[] particles, int size)
-        {
-            size = Math.Max(0, Math.Min(size, particles == null ? 0 : particles.Length));
-            m_Particles = new Particle[size];
-            if (size > 0) Array.Copy(particles, m_Particles, size);
-        }
-        public void SetParticles(Particle[] particles) { SetParticles(particles, particles == null ? 0 : particles.Length); }
-        public int GetParticles(Particle[] particles)
-        {
-            int n = Math.Min(particles.Length, m_Particles.Length);
-            Array.Copy(m_Particles, particles, n);
-            return n;
-        }
     }
 }

@@ -63,8 +63,6 @@ namespace UnityEngine
         readonly string m_Text;
         public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) { m_Text = text; }
-        public string text { get { return m_Text; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(m_Text); } }
         public override string ToString() { return m_Text; }
     }
 
@@ -72,7 +70,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Finish()
@@ -96,16 +93,6 @@ namespace UnityEngine
                     WriteObject(w, obj);
                 return Encoding.UTF8.GetString(ms.ToArray());
             }
-        }
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type))
-                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            object o = Activator.CreateInstance(type, true);
-            FromJsonOverwrite(json, o);
-            return o;
         }
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
@@ -199,10 +186,7 @@ namespace UnityEngine.SceneManagement
         internal int m_Index;
         public int buildIndex { get { return m_Index; } }
         public string name { get { KeyValuePair<string, Action> s; return EngineHost.s_Scenes.TryGetValue(m_Index, out s) ? s.Key : string.Empty; } }
-        public bool isLoaded { get { return m_Index >= 0; } }
-        public bool IsValid() { return m_Index >= 0; }
         public GameObject[] GetRootGameObjects() { return EngineHost.Roots().ToArray(); }
-        public int rootCount { get { return EngineHost.Roots().Count; } }
     }
 
     /// <summary>Loads a scene at the end of the frame: every object not marked DontDestroyOnLoad goes, and the host's builder for that build index makes the new one.</summary>
@@ -210,21 +194,11 @@ namespace UnityEngine.SceneManagement
     {
         static int s_Active = -1;
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings { get { return EngineHost.s_Scenes.Count; } }
 
         public static Scene GetActiveScene() { return new Scene { m_Index = s_Active }; }
 
-        static int IndexOf(string name)
-        {
-            foreach (KeyValuePair<int, KeyValuePair<string, Action>> kv in EngineHost.s_Scenes)
-                if (kv.Value.Key == name) return kv.Key;
-            throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings");
-        }
-
-        public static void LoadScene(string sceneName) { LoadScene(IndexOf(sceneName)); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { EngineHost.AtEndOfFrame(() => Load(sceneBuildIndex, mode)); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(IndexOf(sceneName)); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {

@@ -30,18 +30,6 @@ namespace UnityEngine
             return b;
         }
 
-        public static AssetBundle[] GetAllLoadedAssetBundles()
-        {
-            lock (s_Loaded) return s_Loaded.ToArray();
-        }
-
-        public bool isStreamedSceneAssetBundle { get { return false; } }
-        public string[] GetAllAssetNames() { return new string[0]; }
-        public bool Contains(string name) { return false; }
-        public Object LoadAsset(string name) { return null; }
-        public Object LoadAsset(string name, Type type) { return null; }
-        public T LoadAsset<T>(string name) where T : Object { return null; }
-
         /// <summary>Forgets the bundle (it compares equal to null afterwards).</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -73,12 +61,6 @@ namespace UnityEngine
                 return s_Id;
             }
         }
-        public static string deviceModel { get { return "Stand-in Phone"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return "Android OS 9 / API-28 (stand-in)"; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string graphicsDeviceName { get { return "None (no renderer)"; } }
     }
 
     public partial class GUIStyle
@@ -92,7 +74,6 @@ namespace UnityEngine
             fontSize = other.fontSize;
             wordWrap = other.wordWrap;
         }
-        public static GUIStyle none { get { return new GUIStyle(); } }
     }
 
     public sealed partial class GUILayoutOption
@@ -103,24 +84,12 @@ namespace UnityEngine
     /// <summary>Unity's immediate-mode GUI: draws nothing (no renderer); buttons are never pressed.</summary>
     public partial class GUI
     {
-        public static Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
         public static Color contentColor { get; set; } = new Color(1f, 1f, 1f, 1f);
-        public static Color backgroundColor { get; set; } = new Color(1f, 1f, 1f, 1f);
-        public static int depth { get; set; }
-        public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Box(Rect position, string text) { }
-        public static bool Button(Rect position, string text) { return false; }
     }
 
     public partial class GUILayout
     {
         public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
     }
 }

@@ -199,7 +199,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get { return m_Url; } }
         /// <summary>True once the fetch has ended, well or not (set by the worker).</summary>
         public bool isDone { get { return m_IsDone; } }
         public float progress { get { return m_Progress; } }
@@ -207,7 +206,6 @@ namespace UnityEngine
         /// <summary>Null on success; what went wrong otherwise (an HTTP status of 400 or more counts).</summary>
         public string error { get { lock (m_Lock) return m_Error; } }
         public byte[] bytes { get { lock (m_Lock) return m_Bytes; } }
-        public int bytesDownloaded { get { return bytes.Length; } }
         public string text
         {
             get
@@ -218,7 +216,6 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(b, skip, b.Length - skip);
             }
         }
-        public Dictionary<string, string> responseHeaders { get { lock (m_Lock) return new Dictionary<string, string>(m_Headers); } }
 
         /// <summary>A new texture from the downloaded picture (a small red one when the data is no picture).</summary>
         public Texture2D texture
@@ -230,17 +227,8 @@ namespace UnityEngine
                 return t;
             }
         }
-        public Texture2D textureNonReadable { get { return texture; } }
-        public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
 
-        /// <summary>An AudioClip from the downloaded WAV data (see AudioClip.FromWav).</summary>
-        public AudioClip GetAudioClip() { return GetAudioClip(true, false); }
-        public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
         public AudioClip GetAudioClip(bool threeD, bool stream) { return AudioClip.FromFileData(System.IO.Path.GetFileNameWithoutExtension(m_Url ?? string.Empty), bytes); }
-        public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType) { return GetAudioClip(threeD, stream); }
-
-        /// <summary>An AssetBundle made from the downloaded data (AssetBundle.LoadFromMemory).</summary>
-        public AssetBundle assetBundle { get { return AssetBundle.LoadFromMemory(bytes); } }
 
         /// <summary>Stops a fetch still running (it ends with an error). Safe to call again and from any thread.</summary>
         public void Dispose()
@@ -253,8 +241,6 @@ namespace UnityEngine
             }
         }
 
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? string.Empty); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s ?? string.Empty); }
     }
 
     /// <summary>Unity's WWWForm: urlencoded fields, or multipart/form-data once binary data is added.</summary>
@@ -275,7 +261,6 @@ namespace UnityEngine
             m_FileNames.Add(null);
             m_Types.Add("text/plain; charset=\"" + e.WebName + "\"");
         }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
         /// <summary>A file part: fileName defaults to "file.dat", mimeType to application/octet-stream.</summary>
         public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
@@ -342,7 +327,6 @@ namespace UnityEngine.Networking
     public partial class UnityWebRequest : IDisposable
     {
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
 
         readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
@@ -362,8 +346,6 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public long responseCode { get; private set; }
-        public float downloadProgress { get { return isDone ? 1f : m_Progress; } }
-        public ulong downloadedBytes { get { return downloadHandler == null || downloadHandler.data == null ? 0UL : (ulong)downloadHandler.data.Length; } }
 
         public UnityWebRequest() { method = kHttpVerbGET; }
         public UnityWebRequest(string url) : this() { this.url = url; }
@@ -375,10 +357,6 @@ namespace UnityEngine.Networking
             this.downloadHandler = downloadHandler;
             this.uploadData = uploadData;
         }
-
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
-
-        public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
 
         /// <summary>Starts the transfer; yield the returned operation (or poll isDone on the main thread).</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -436,15 +414,6 @@ namespace UnityEngine.Networking
     {
         byte[] m_Data;
         public byte[] data { get { return m_Data; } }
-        public string text
-        {
-            get
-            {
-                if (m_Data == null) return null;
-                int skip = m_Data.Length >= 3 && m_Data[0] == 0xEF && m_Data[1] == 0xBB && m_Data[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(m_Data, skip, m_Data.Length - skip);
-            }
-        }
         public bool isDone { get; private set; }
         internal virtual void Receive(byte[] bytes)
         {
@@ -452,11 +421,6 @@ namespace UnityEngine.Networking
             isDone = true;
         }
         public virtual void Dispose() { }
-    }
-
-    public partial class DownloadHandlerBuffer : DownloadHandler
-    {
-        public static string GetContent(UnityWebRequest www) { return www.downloadHandler == null ? null : www.downloadHandler.text; }
     }
 
     /// <summary>Keeps the downloaded picture as a Texture2D.</summary>
