@@ -30,9 +30,6 @@ namespace WeldadexExample
             T c = go.GetComponent<T>();
             return c != null ? c : go.AddComponent<T>();
         }
-        public static GameObject Off(this GameObject go) { go.SetActive(false); return go; }
-        public static GameObject Layer(this GameObject go, string layerName) { go.layer = L(layerName); return go; }
-        public static GameObject Tag(this GameObject go, string tag) { go.tag = tag; return go; }
 
         /// <summary>A layer of the engine's fixed table.</summary>
         public static int L(string layerName)
