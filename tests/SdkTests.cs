@@ -10,7 +10,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -56,15 +55,6 @@ public class SdkTests : JobTest
         Assert.True(EngineHost.RunUntil(condition, 4000), what);
     }
 
-    static int FreePort()
-    {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int p = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return p;
-    }
-
     static byte[] Zip(params (string name, object data)[] entries)
     {
         MemoryStream m = new MemoryStream();
@@ -80,7 +70,7 @@ public class SdkTests : JobTest
     {
         readonly HttpListener listener = new HttpListener();
         public readonly List<string> Requests = new List<string>();
-        public readonly string Url = "http://127.0.0.1:" + FreePort() + "/";
+        public readonly string Url = "http://127.0.0.1:" + WeldadexServer.Backend.FreePort() + "/";
 
         public LocalServer(Func<int, byte[]> answer)
         {
@@ -162,7 +152,7 @@ public class SdkTests : JobTest
         Assert.Equal(404, r.err);
         Assert.Equal("nosuch", r.cmd);
 
-        string closed = "http://127.0.0.1:" + FreePort() + "/";
+        string closed = "http://127.0.0.1:" + WeldadexServer.Backend.FreePort() + "/";
         r = c.Send(closed, Msg.Create("hickorycommon", "productlist"));
         Assert.Equal(-999, r.err);
         Assert.Equal("hickorycommon", r.cmd);

@@ -61,7 +61,8 @@ namespace WeldadexServer
             return null;
         }
 
-        static int FreePort()
+        /// <summary>A loopback port nothing listens on (at the time of asking).</summary>
+        public static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
