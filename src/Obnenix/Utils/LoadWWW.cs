@@ -89,44 +89,17 @@ namespace Obnenix.Utils
 	/// As LoadFileWWW, but the (decrypted) bytes become an AssetBundle: the callback gets "" and the bundle (null
 	/// when the data makes none), or the error and null.
 	/// </summary>
-	public class LoadBundleWWW : MonoBehaviour
+	public static class LoadBundleWWW
 	{
 		public static void Create(string _url, bool _encrypted, string _key, Action<string, AssetBundle> _onDone)
 		{
-			GameObject go = new GameObject("LoadBundleWWW");
-			DontDestroyOnLoad(go);
-			LoadBundleWWW one = go.AddComponent<LoadBundleWWW>();
-			one.StartCoroutine(one.Load(_url, _encrypted, _key, _onDone));
-		}
-
-		IEnumerator Load(string _url, bool _encrypted, string _key, Action<string, AssetBundle> _onDone)
-		{
-			WWW www = new WWW(_url);
-			yield return www;
-			string error = www.error;
-			AssetBundle bundle = null;
-			if (string.IsNullOrEmpty(error))
-			{
-				error = string.Empty;
-				byte[] data = www.bytes;
-				if (_encrypted && data != null)
-				{
-					data = ObnenixFile.DecryptDES(data, _key);
-				}
-				bundle = AssetBundle.LoadFromMemory(data);
-			}
-			www.Dispose();
-			try
+			LoadFileWWW.Create(_url, _encrypted, _key, (string error, byte[] data) =>
 			{
 				if (_onDone != null)
 				{
-					_onDone(error, bundle);
+					_onDone(error, error == string.Empty ? AssetBundle.LoadFromMemory(data) : null);
 				}
-			}
-			finally
-			{
-				Destroy(gameObject);
-			}
+			});
 		}
 	}
 
