@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SpatialTracking;
@@ -78,6 +79,13 @@ public class ARButtonPanel : MonoBehaviour {
         {      
             PanelManager.Instance.productPanel.gameObject.SetActive(true);
         }
+        else if (!ProductPanelData.Instance.isInitFinish)
+        {
+            // As in the room view, the panel opens once the catalogue's data is in; taps while it
+            // waits start nothing more.
+            if (productPanelShow == null)
+                productPanelShow = StartCoroutine(IEProductPanelShow());
+        }
         else
         {
 
@@ -89,6 +97,13 @@ public class ARButtonPanel : MonoBehaviour {
             PanelManager.Instance.productPanel.GetComponent<RectTransform>().offsetMax = Vector3.zero;
             PanelManager.Instance.productPanel.GetComponent<RectTransform>().offsetMin = Vector3.zero;
         }
+    }
+    Coroutine productPanelShow;
+    IEnumerator IEProductPanelShow()
+    {
+        while (!ProductPanelData.Instance.isInitFinish)
+            yield return null;
+        OnAddProduct();
     }
     //退出AR
     void OnTakePicture() {

@@ -395,7 +395,15 @@ public partial class ProductsController : MonoBehaviour
         // Stops touch handling while the replace panel is open; execute is not turned back on
         // here.
         execute = false;
+        StartCoroutine(IEProductPanelShow());
+        panal_ProductsController.SetActive(false);
+    }
 
+    IEnumerator IEProductPanelShow()
+    {
+        // As in the room view's menu, the panel opens once the catalogue's data is in.
+        while (!ProductPanelData.Instance.isInitFinish)
+            yield return null;
         if (PanelManager.Instance.productPanel != null)
         {
             PanelManager.Instance.productPanel.gameObject.SetActive(true);
@@ -410,7 +418,6 @@ public partial class ProductsController : MonoBehaviour
             PanelManager.Instance.productPanel.GetComponent<RectTransform>().offsetMax = Vector3.zero;
             PanelManager.Instance.productPanel.GetComponent<RectTransform>().offsetMin = Vector3.zero;
         }
-        panal_ProductsController.SetActive(false);
     }
 
 
