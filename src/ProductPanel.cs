@@ -74,7 +74,6 @@ public class ProductPanel : MonoBehaviour
 
         Button_Close.onClick.AddListener(Close);
         Panel_ShaiXuan_Second_BG.onClick.AddListener(CloseToggles);
-        initChildItem = InitChildItem(null, null);
         ProductPanelData.Instance.OnClearData = OnClearData;
         ProductPanelData.Instance.OnAllInitData = OnAllInitData;
     }
@@ -119,7 +118,7 @@ public class ProductPanel : MonoBehaviour
             ProductPanelData.Instance.InitData(ProductPanelData.Instance.hashtable_products);
         }
 
-        StartCoroutine(InitChildItem(ProductPanelData.Instance.data, () =>
+        StartCoroutine(initChildItem = InitChildItem(ProductPanelData.Instance.data, () =>
         {
             initOver = true;
         }));
@@ -128,7 +127,7 @@ public class ProductPanel : MonoBehaviour
 
     public void OnInitChildItem(Action Finish)
     {
-        StartCoroutine(InitChildItem(ProductPanelData.Instance.data, () =>
+        StartCoroutine(initChildItem = InitChildItem(ProductPanelData.Instance.data, () =>
         {
             SetLoadPanelStatus(false);
             if (Finish != null)
@@ -629,6 +628,8 @@ public class ProductPanel : MonoBehaviour
             {
                 category_tem = string.Empty;
                 OnClearData();
+                //新的筛选从第一页开始
+                ProductPanelData.Instance.page = 0;
                 getProductlist(null);
             }
             ProductPanelData.Instance.SetTypeValue(CategoryType.Category, category_tem);

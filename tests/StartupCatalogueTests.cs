@@ -237,6 +237,9 @@ public class StartupCatalogueTests : JobTest
         Do("click Btn_FunctionList");
         Do("click 全部");
         WaitForList(7, "Linden, all categories");
+        // like the other filters, 全部 asks for the first page, not the page after the category's
+        string sent = Output.ToString().Split('\n').Last(l => l.Contains("Send Para") && l.Contains("\"productlist\""));
+        Assert.Contains("\"page\":0", sent);
         Do("click Btn_ProductCustomList");
         Do("click In stock");
         WaitForList(4, "Linden in stock");
