@@ -144,8 +144,6 @@ public class ProductItem : MonoBehaviour
         {
             yield return null;
         }
-        // Clearing keeps a repeated tap from adding the same files twice.
-        productItemData.OBJFILES.Clear();
         DownTip.gameObject.SetActive(true);
 
         long web_time_a = ObnenixUtils.ConvertDateTimeInt(System.DateTime.Now);
@@ -156,6 +154,8 @@ public class ProductItem : MonoBehaviour
                 DebugGUIManager.Instance.jiekou = ObnenixUtils.ConvertDateTimeInt(System.DateTime.Now) - web_time_a;
                 DataManager.Instance.ItemFinish = true; 
                 Hashtable models = (Hashtable)DataManager.Instance.hashtable_sku["obj_files"];
+                // Cleared as each reply is read, so a repeated tap does not add the same files twice.
+                productItemData.OBJFILES.Clear();
                 // With no obj_files, Size is left unchanged and the init callback never runs.
                 if (models == null) return;
                 foreach (object obj_key in models.Keys)
@@ -192,6 +192,7 @@ public class ProductItem : MonoBehaviour
                         DebugGUIManager.Instance.jiekou = ObnenixUtils.ConvertDateTimeInt(System.DateTime.Now) - web_time_a;
             DataManager.Instance.ItemFinish = true;
             Hashtable platforms = (Hashtable)DataManager.Instance.hashtable_spu["platforms"];
+            productItemData.OBJFILES.Clear();
             foreach (object obj_key in platforms.Keys)
             {
                 if (platforms[obj_key].GetType() == typeof(Hashtable))

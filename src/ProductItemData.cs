@@ -67,10 +67,6 @@ public partial class ProductItemData
     //===============函数==========================
     public void Init(bool isNeedDownFile, System.Action OnFinish)
     {
-        // The list is emptied when Init starts, not when the callbacks run. Running a callback
-        // twice adds its files again.
-        OBJFILES.Clear();
-
         if (type == "sku")
         {
             // The file list and size are read from DataManager.Instance.hashtable_sku only when
@@ -78,6 +74,9 @@ public partial class ProductItemData
             Action_getWebSkuInfo = delegate ()
              {
                  var hash = DataManager.Instance.hashtable_sku.GetHashtable("obj_files");
+                 // The list is emptied as the reply is read, so a callback run twice does not add
+                 // its files again.
+                 OBJFILES.Clear();
                  if (hash == null) return;
                  foreach (var tempID in hash.Keys)
                  {
@@ -120,6 +119,7 @@ public partial class ProductItemData
             {
 
                 var platforms = DataManager.Instance.hashtable_spu.GetHashtable("platforms");
+                OBJFILES.Clear();
                 foreach (var key in platforms.Keys)
                 {
                     if (platforms[key].GetType() == typeof(Hashtable))
