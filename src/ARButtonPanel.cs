@@ -146,11 +146,14 @@ public class ARButtonPanel : MonoBehaviour {
     }
     void OnSelectProductItem(object obj)
     {
+        // Touches work again once the panel is closed, as in the room view.
+        ProductsController.Instance.execute = true;
         // A null item means the product panel closed with nothing picked, so the state falls back
-        // to what was showing before.
+        // to what was showing before, and a replace waiting for its product is given up.
         ProductItem arg = (ProductItem)obj;
         if (arg==null)
         {
+            testAr.OnSelectProduct(arg);
             if (ProductsController.Instance.CurrentProduct!=null)
             {
                 SetState(ARStatue.ProductPlaced);

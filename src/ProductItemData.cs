@@ -74,6 +74,8 @@ public partial class ProductItemData
             Action_getWebSkuInfo = delegate ()
              {
                  var hash = DataManager.Instance.hashtable_sku.GetHashtable("obj_files");
+                 name = JsonUtils.GetString(DataManager.Instance.hashtable_sku, "name");
+                 brand_id = JsonUtils.GetString(DataManager.Instance.hashtable_sku, "brand_id");
                  // The list is emptied as the reply is read, so a callback run twice does not add
                  // its files again.
                  OBJFILES.Clear();
@@ -119,6 +121,8 @@ public partial class ProductItemData
             {
 
                 var platforms = DataManager.Instance.hashtable_spu.GetHashtable("platforms");
+                name = JsonUtils.GetString(DataManager.Instance.hashtable_spu, "name");
+                brand_id = JsonUtils.GetString(DataManager.Instance.hashtable_spu, "brand_id");
                 OBJFILES.Clear();
                 foreach (var key in platforms.Keys)
                 {

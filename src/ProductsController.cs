@@ -283,6 +283,7 @@ public partial class ProductsController : MonoBehaviour
     public void Button_CopyAR()
     {
         GameObject go = Instantiate(CurrentProduct.gameObject);
+        go.GetComponent<ProductsInfo>().productItemData.uid = Obnenix.Utils.ObnenixUtils.ConvertDateTimeInt(System.DateTime.Now);
         // The copy is dropped 0.5 units from the original in a random horizontal direction.
         Vector2 circlepoint = GetCirclePoint(0.5f);
         Vector3 launchPosition = CurrentProduct.transform.position + new Vector3(circlepoint.x, 0, circlepoint.y);

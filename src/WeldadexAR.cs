@@ -143,6 +143,13 @@ public class WeldadexAR : MonoBehaviour
 				OnPlace();
 			}
         }
+        else if (isReplace)
+        {
+            // 替换 given up: the old product stays as it was
+            ProductsController.Instance.products.Add(tempDeleteGameobject.transform);
+            tempDeleteGameobject = null;
+            isReplace = false;
+        }
     }
 
     public void OnPlace()

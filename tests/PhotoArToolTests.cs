@@ -181,6 +181,7 @@ public class PhotoArToolTests : JobTest
         Transform copy = pc.CurrentProduct;
         Assert.Equal(new[] { p, copy }, pc.products.ToArray());
         Assert.Equal(0.5f, Vector3.Distance(p.position, copy.position), 3);
+        Assert.NotEqual(p.GetComponent<ProductsInfo>().productItemData.uid, copy.GetComponent<ProductsInfo>().productItemData.uid);
         Do("click Button_Delete");
         Assert.True(copy == null);
         Assert.Equal(new[] { p }, pc.products.ToArray());
@@ -205,6 +206,10 @@ public class PhotoArToolTests : JobTest
         Assert.Equal("My AR room", (string)d["name"]);
         Assert.Single(d["list"].AsObject());
         Assert.Equal("p101", (string)d["list"]["0"]["id"]);
+        // the host's product saved with its name and brand from its sku reply
+        JsonNode saved = d["camerset"]["options"]["1"][DataManager.Instance.ProductItemData_AR.uid.ToString()];
+        Assert.Equal("Oslo armchair", (string)saved["name"]);
+        Assert.Equal("b01", (string)saved["brand_id"]);
     }
 
     [Fact]
@@ -249,6 +254,27 @@ public class PhotoArToolTests : JobTest
         Assert.Single(pc.products);
         Assert.Equal("p101", pc.CurrentProduct.GetComponent<ProductsInfo>().productItemData.id);
         Near(at, pc.CurrentProduct.position);
+
+        // after the replace, touches work: the new product is selected and dragged
+        Transform r = pc.CurrentProduct;
+        Do("click Button_Cancel");
+        Vector3 s = Camera.main.WorldToScreenPoint(r.position + new Vector3(0.25f, 0.3f, 0));
+        Do(F("touch {0} {1}", s.x, s.y));
+        Assert.Same(r, pc.CurrentProduct);
+        Do(F("drag {0} {1} {2} {3} 20", s.x, s.y, s.x + 200, s.y));
+        Assert.True(r.position.x > at.x + 0.1f, "not dragged: " + r.position);
+        // a replace given up keeps the product, and the next product is placed, not swapped in
+        Do("click Button_Replace");
+        Until(() => Player.Find("Bergen armchair") != null, "no tiles");
+        Do("click Button_Close");
+        Assert.Equal(new[] { r }, pc.products.ToArray());
+        Do("click Button_Cancel");
+        Do("click Button_AddProduct");
+        Until(() => Player.Find("Bergen armchair") != null, "no tiles");
+        Do("frames 1");
+        Do("click Bergen armchair");
+        Until(() => ab.State == ARStatue.CanPlace, "p102 not chosen");
+        Assert.Equal(new[] { r }, pc.products.ToArray());
 
         Do("click Button_Return");
         Do("click Button_Return");
