@@ -261,7 +261,6 @@ namespace UnityEngine
         public static void Frame(float deltaTime = 1f / 30f)
         {
             Time.deltaTime = deltaTime;
-            Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
             Time.unscaledTime += deltaTime;
             Time.frameCount++;
@@ -453,7 +452,6 @@ namespace UnityEngine
     {
         static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
