@@ -13,15 +13,11 @@ namespace Obnenix.Utils
 	public class TTMonoBehaviour : MonoBehaviour
 	{
 		/// <summary>
-		/// A started routine: yield coroutine to wait for its end. Value is the last value of type T it yielded,
-		/// exception what it threw (it ends there).
+		/// A started routine: yield coroutine to wait for its end (a throw ends it, logged).
 		/// </summary>
 		public class Coroutine<T>
 		{
 			public UnityEngine.Coroutine coroutine;
-			public T Value;
-			public Exception exception;
-			public bool isDone;
 		}
 
 		private readonly Dictionary<string, LinkedList<object>> keyQueues = new Dictionary<string, LinkedList<object>>();
@@ -29,11 +25,11 @@ namespace Obnenix.Utils
 		public Coroutine<T> StartCoroutine<T>(IEnumerator _routine, string _key, float _timeout)
 		{
 			Coroutine<T> c = new Coroutine<T>();
-			c.coroutine = StartCoroutine(RunLocked<T>(c, _routine, _key, _timeout));
+			c.coroutine = StartCoroutine(RunLocked(_routine, _key, _timeout));
 			return c;
 		}
 
-		private IEnumerator RunLocked<T>(Coroutine<T> _c, IEnumerator _routine, string _key, float _timeout)
+		private IEnumerator RunLocked(IEnumerator _routine, string _key, float _timeout)
 		{
 			object ticket = new object();
 			LinkedList<object> queue = null;
@@ -70,13 +66,8 @@ namespace Obnenix.Utils
 				}
 				catch (Exception e)
 				{
-					_c.exception = e;
 					Debug.LogException(e);
 					break;
-				}
-				if (current is T)
-				{
-					_c.Value = (T)current;
 				}
 				yield return current;
 			}
@@ -89,7 +80,6 @@ namespace Obnenix.Utils
 					keyQueues.Remove(_key);
 				}
 			}
-			_c.isDone = true;
 		}
 	}
 
