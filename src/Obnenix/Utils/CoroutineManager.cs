@@ -1,27 +1,13 @@
-using UnityEngine;
-
 namespace Obnenix.Utils
 {
 	/// <summary>
-	/// A MonoBehaviour kept across scene loads that runs coroutines for code that has none of its own.
-	/// Made on first use of Instance (on the main thread).
+	/// Runs coroutines for code that has none of its own: the SDK's coroutine host, InternalCoroutineManager.
 	/// </summary>
-	public class CoroutineManager : MonoBehaviour
+	public static class CoroutineManager
 	{
-		private static CoroutineManager s_instance = null;
-
-		public static CoroutineManager Instance
+		public static InternalCoroutineManager Instance
 		{
-			get
-			{
-				if (s_instance == null)
-				{
-					GameObject go = new GameObject("CoroutineManager");
-					DontDestroyOnLoad(go);
-					s_instance = go.AddComponent<CoroutineManager>();
-				}
-				return s_instance;
-			}
+			get { return InternalCoroutineManager.Instance; }
 		}
 	}
 
