@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -139,7 +138,7 @@ namespace Obnenix.Utils
 		{
 			if (_value == null)
 			{
-				if (_type.IsValueType && Nullable.GetUnderlyingType(_type) == null)
+				if (_type.IsValueType)
 				{
 					throw new InvalidCastException("null for " + _type);
 				}
@@ -149,11 +148,6 @@ namespace Obnenix.Utils
 			{
 				return _value;
 			}
-			Type under = Nullable.GetUnderlyingType(_type);
-			if (under != null)
-			{
-				return ConvertTo(_value, under);
-			}
 			if (_type == typeof(string))
 			{
 				if (_value is bool)
@@ -162,25 +156,7 @@ namespace Obnenix.Utils
 				}
 				return Convert.ToString(_value, CultureInfo.InvariantCulture);
 			}
-			if (_type.IsEnum)
-			{
-				if (_value is string)
-				{
-					return Enum.Parse(_type, (string)_value, true);
-				}
-				return Enum.ToObject(_type, Convert.ToInt64(_value, CultureInfo.InvariantCulture));
-			}
-			if (_type == typeof(bool))
-			{
-				if (_value is string)
-				{
-					string s = ((string)_value).Trim();
-					if (s == "1") return true;
-					if (s == "0" || s == string.Empty) return false;
-				}
-				return Convert.ToBoolean(_value, CultureInfo.InvariantCulture);
-			}
-			if (_type.IsPrimitive || _type == typeof(decimal))
+			if (_type.IsPrimitive)
 			{
 				return Convert.ChangeType(_value, _type, CultureInfo.InvariantCulture);
 			}
@@ -198,46 +174,6 @@ namespace Obnenix.Utils
 					return t;
 				}
 				throw new InvalidCastException("no table");
-			}
-			if (_type.IsArray)
-			{
-				ArrayList src = AsList(_value);
-				Type et = _type.GetElementType();
-				Array a = Array.CreateInstance(et, src.Count);
-				for (int i = 0; i < src.Count; i++)
-				{
-					a.SetValue(ConvertTo(src[i], et), i);
-				}
-				return a;
-			}
-			if (_type.IsGenericType)
-			{
-				Type def = _type.GetGenericTypeDefinition();
-				Type[] args = _type.GetGenericArguments();
-				if (def == typeof(List<>) || def == typeof(IList<>) || def == typeof(ICollection<>) || def == typeof(IEnumerable<>))
-				{
-					ArrayList src = AsList(_value);
-					IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(args[0]));
-					foreach (object item in src)
-					{
-						list.Add(ConvertTo(item, args[0]));
-					}
-					return list;
-				}
-				if (def == typeof(Dictionary<,>) || def == typeof(IDictionary<,>))
-				{
-					Hashtable src = _value as Hashtable;
-					if (src == null)
-					{
-						throw new InvalidCastException("no table");
-					}
-					IDictionary dict = (IDictionary)Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(args[0], args[1]));
-					foreach (DictionaryEntry de in src)
-					{
-						dict[ConvertTo(de.Key, args[0])] = ConvertTo(de.Value, args[1]);
-					}
-					return dict;
-				}
 			}
 			Hashtable fields = _value as Hashtable;
 			if (fields == null || _type.IsAbstract || _type.IsInterface)
@@ -263,33 +199,6 @@ namespace Obnenix.Utils
 			return obj;
 		}
 
-		static ArrayList AsList(object _value)
-		{
-			ArrayList list = _value as ArrayList;
-			if (list != null)
-			{
-				return list;
-			}
-			Hashtable table = _value as Hashtable;
-			if (table != null)
-			{
-				// a table keyed "0", "1", ... stands for an array
-				List<int> keys = new List<int>();
-				foreach (object k in table.Keys)
-				{
-					keys.Add(int.Parse(Convert.ToString(k, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture));
-				}
-				keys.Sort();
-				ArrayList result = new ArrayList();
-				foreach (int k in keys)
-				{
-					result.Add(table[k.ToString(CultureInfo.InvariantCulture)]);
-				}
-				return result;
-			}
-			throw new InvalidCastException("no array");
-		}
-
 		//
 		// encode
 		//
@@ -310,19 +219,9 @@ namespace Obnenix.Utils
 				WriteString(_sb, str);
 				return;
 			}
-			if (_value is char)
-			{
-				WriteString(_sb, _value.ToString());
-				return;
-			}
 			if (_value is bool)
 			{
 				_sb.Append((bool)_value ? "true" : "false");
-				return;
-			}
-			if (_value is Enum)
-			{
-				_sb.Append(Convert.ToInt64(_value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture));
 				return;
 			}
 			if (_value is float || _value is double)
@@ -342,44 +241,30 @@ namespace Obnenix.Utils
 				}
 				return;
 			}
-			if (_value.GetType().IsPrimitive || _value is decimal)
+			if (_value.GetType().IsPrimitive)
 			{
 				_sb.Append(Convert.ToString(_value, CultureInfo.InvariantCulture));
 				return;
 			}
-			if (_value is DateTime)
-			{
-				WriteString(_sb, ((DateTime)_value).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
-				return;
-			}
-			IDictionary dict = _value as IDictionary;
-			if (dict != null)
-			{
-				_sb.Append('{');
-				bool first = true;
-				foreach (DictionaryEntry de in dict)
-				{
-					if (!first) _sb.Append(',');
-					first = false;
-					WriteString(_sb, Convert.ToString(de.Key, CultureInfo.InvariantCulture));
-					_sb.Append(':');
-					WriteValue(_sb, de.Value, _depth + 1);
-				}
-				_sb.Append('}');
-				return;
-			}
+			// a dictionary as an object of its keys, any other list as an array
 			IEnumerable list = _value as IEnumerable;
 			if (list != null)
 			{
-				_sb.Append('[');
+				IDictionary dict = _value as IDictionary;
+				_sb.Append(dict != null ? '{' : '[');
 				bool first = true;
-				foreach (object item in list)
+				foreach (object item in dict != null ? dict.Keys : list)
 				{
 					if (!first) _sb.Append(',');
 					first = false;
-					WriteValue(_sb, item, _depth + 1);
+					if (dict != null)
+					{
+						WriteString(_sb, Convert.ToString(item, CultureInfo.InvariantCulture));
+						_sb.Append(':');
+					}
+					WriteValue(_sb, dict != null ? dict[item] : item, _depth + 1);
 				}
-				_sb.Append(']');
+				_sb.Append(dict != null ? '}' : ']');
 				return;
 			}
 			// any other object: its public fields, in the order they are declared
