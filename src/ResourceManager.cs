@@ -207,8 +207,6 @@ public class ResourceManager
                 GameObject go = new GameObject("ResourceManager");
                 Object.DontDestroyOnLoad(go);
                 host = go.AddComponent<MStartCoroutine>();
-                // Downloads of an earlier host went with it.
-                loading.Clear();
             }
             return host;
         }

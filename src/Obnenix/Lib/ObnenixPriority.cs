@@ -6,11 +6,7 @@ namespace Obnenix.Lib
 	/// </summary>
 	public enum OBNENIX_PRIORITY
 	{
-		OBNENIX_PRIORITY_VERBOSE = 2,
 		OBNENIX_PRIORITY_DEBUG = 3,
-		OBNENIX_PRIORITY_INFO = 4,
-		OBNENIX_PRIORITY_WARN = 5,
-		OBNENIX_PRIORITY_ERROR = 6,
 	}
 
 } // namespace

@@ -71,15 +71,10 @@ namespace Obnenix.Utils
 			}
 			object result = null;
 			Exception error = null;
-			int taken = 0;
 			using (ManualResetEventSlim done = new ManualResetEventSlim(false))
 			{
-				Action call = delegate
+				PostEvent(delegate
 				{
-					if (Interlocked.Exchange(ref taken, 1) != 0)
-					{
-						return;
-					}
 					try
 					{
 						result = _func();
@@ -92,16 +87,8 @@ namespace Obnenix.Utils
 					{
 						done.Set();
 					}
-				};
-				PostEvent(call);
-				while (!done.Wait(100))
-				{
-					// the poster went away while we waited: nothing will run the call, so run it here
-					if (! HasPoster())
-					{
-						call();
-					}
-				}
+				});
+				done.Wait();
 			}
 			if (error != null)
 			{
