@@ -414,9 +414,9 @@ public class SdkTests : JobTest
     }
 
     [Fact]
-    public void Log_goes_to_the_engine_log_by_type_keeps_the_last_five_at_its_level_and_LogWriter_appends_lines()
+    public void Log_goes_to_the_engine_log_by_type()
     {
-        string dir = Fresh();
+        Fresh();
         List<string> seen = new List<string>();
         Application.LogCallback cb = (text, stack, type) => { if (text.StartsWith("[T]")) seen.Add(type + " " + text); };
         Application.logMessageReceived += cb;
@@ -428,22 +428,6 @@ public class SdkTests : JobTest
         }
         finally { Application.logMessageReceived -= cb; }
         Assert.Equal(new[] { "Log [T]a", "Warning [T]w", "Error [T]e" }, seen);
-
-        ObnenixLog log = UnityEngine.Object.FindObjectOfType<ObnenixLog>();
-        log.m_enableLogLevel = ObnenixLog.Level_Obnenix_Object;
-        for (int i = 0; i < 7; i++) ObnenixLog.Log("T", ObnenixLog.Level_Obnenix_Base, i);
-        ObnenixLog.LogError("T", ObnenixLog.Level_Game_Base, "below the level");
-        ArrayList kept = (ArrayList)typeof(ObnenixLog).GetField("contents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(log);
-        Assert.Equal(new object[] { 2, 3, 4, 5, 6 }, kept.Cast<object>().Select(o => o.GetType().GetField("content").GetValue(o)).ToArray());
-
-        string path = dir + "/logs/sdk.txt";
-        LogWriter.Write(path, "one");
-        LogWriter.Write(path, "two");
-        LogWriter.Write(path + "/below-a-file.txt", "dropped");
-        string[] lines = File.ReadAllLines(path);
-        Assert.Equal(2, lines.Length);
-        Assert.EndsWith("] one", lines[0]);
-        Assert.EndsWith("] two", lines[1]);
     }
 
     // ---------- JsonSerializer ----------

@@ -4,8 +4,7 @@ using System.IO;
 namespace Obnenix.Utils
 {
 	/// <summary>
-	/// Appends time-stamped lines to a log file (created with its folder when missing). Callable from any thread;
-	/// it never throws: a line that cannot be written is dropped.
+	/// Appends time-stamped lines to a log file (created with its folder when missing). Callable from any thread.
 	/// </summary>
 	public static class LogWriter
 	{
@@ -17,21 +16,15 @@ namespace Obnenix.Utils
 			{
 				return;
 			}
-			try
+			string line = "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "] " + _text + Environment.NewLine;
+			lock (lockObj)
 			{
-				string line = "[" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture) + "] " + _text + Environment.NewLine;
-				lock (lockObj)
+				string folder = Path.GetDirectoryName(_path);
+				if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
 				{
-					string folder = Path.GetDirectoryName(_path);
-					if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
-					{
-						Directory.CreateDirectory(folder);
-					}
-					File.AppendAllText(_path, line);
+					Directory.CreateDirectory(folder);
 				}
-			}
-			catch (Exception)
-			{
+				File.AppendAllText(_path, line);
 			}
 		}
 	}
