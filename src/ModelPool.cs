@@ -114,25 +114,7 @@ public class ModelPool : MonoBehaviour
                 productItemData.model_angle.z * -1,
                 productItemData.model_angle.y * -1)));
         _gameObject.name = productItemData.id.ToString();
-        if (productItemData.productsType == 1)
-        {
-            _gameObject.GetComponent<BoxCollider>().size = new Vector3(
-                productItemData.Size.x / 1000.0f,
-                productItemData.Size.z / 1000.0f,
-                productItemData.Size.y / 1000.0f);
-            // Type 1 colliders extend backward from the pivot by half the depth: 600 mm depth
-            // gives a centre of -0.3.
-            _gameObject.GetComponent<BoxCollider>().center = new Vector3(0, 0, productItemData.Size.y / -2000.0f);
-        }
-        else if (productItemData.productsType == 0)
-        {
-            _gameObject.GetComponent<BoxCollider>().size = new Vector3(
-                productItemData.Size.x / 1000.0f,
-                productItemData.Size.z / 1000.0f,
-                productItemData.Size.y / 1000.0f);
-            // Type 0 colliders rest on the pivot: 800 mm height gives a centre at 0.4 up.
-            _gameObject.GetComponent<BoxCollider>().center = new Vector3(0, productItemData.Size.z / 2000.0f, 0);
-        }
+        SetColliderSize(_gameObject, productItemData);
 
         ProductsController.Instance.products.Add(_gameObject.transform);
         if (productItemData.sourceIndex == 1)
@@ -164,6 +146,32 @@ public class ModelPool : MonoBehaviour
         if (productItemData.sourceIndex == 1)
         {
             ProductsController.Instance.CurrentProduct = _gameObject.transform;
+        }
+    }
+
+    /// <summary>
+    /// Sizes the product's BoxCollider from productItemData.Size (mm, Y and Z swapped).
+    /// </summary>
+    public static void SetColliderSize(GameObject _gameObject, ProductItemData productItemData)
+    {
+        if (productItemData.productsType == 1)
+        {
+            _gameObject.GetComponent<BoxCollider>().size = new Vector3(
+                productItemData.Size.x / 1000.0f,
+                productItemData.Size.z / 1000.0f,
+                productItemData.Size.y / 1000.0f);
+            // Type 1 colliders extend backward from the pivot by half the depth: 600 mm depth
+            // gives a centre of -0.3.
+            _gameObject.GetComponent<BoxCollider>().center = new Vector3(0, 0, productItemData.Size.y / -2000.0f);
+        }
+        else if (productItemData.productsType == 0)
+        {
+            _gameObject.GetComponent<BoxCollider>().size = new Vector3(
+                productItemData.Size.x / 1000.0f,
+                productItemData.Size.z / 1000.0f,
+                productItemData.Size.y / 1000.0f);
+            // Type 0 colliders rest on the pivot: 800 mm height gives a centre at 0.4 up.
+            _gameObject.GetComponent<BoxCollider>().center = new Vector3(0, productItemData.Size.z / 2000.0f, 0);
         }
     }
 

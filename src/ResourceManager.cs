@@ -213,10 +213,10 @@ public class ResourceManager
     }
 
     /// <summary>
-    /// 创建物品: builds the product from its cached model files and pictures, laid out as ModelPool
-    /// and CreateModel lay out a product in the room view: one child per OBJFILE holding the mesh
-    /// at its place. The root has a Rigidbody and a BoxCollider of the product's size and sits on
-    /// the layer ProductsController selects objects on.
+    /// 创建物品: the product as ModelPool lays it out in the room view: on the layer
+    /// ProductsController selects objects on, a Rigidbody, ModelPool's collider, and one child per
+    /// OBJFILE whose model CreateModel loads (pictures downloaded here are in ModelPool's cache for
+    /// it) and that shows once loaded.
     /// </summary>
     public GameObject CreateProductModel(ProductItemData productItemData)
     {
@@ -236,62 +236,25 @@ public class ResourceManager
         Rigidbody rigidbody = product.AddComponent<Rigidbody>();
         rigidbody.useGravity = false;
         rigidbody.isKinematic = true;
-        // Sizes are in mm with y/z swapped. Wall products (type 1) extend back from the pivot,
-        // the others stand on it.
-        BoxCollider boxCollider = product.AddComponent<BoxCollider>();
-        boxCollider.size = new Vector3(productItemData.Size.x / 1000.0f, productItemData.Size.z / 1000.0f, productItemData.Size.y / 1000.0f);
-        if (productItemData.productsType == 1)
-        {
-            boxCollider.center = new Vector3(0, 0, productItemData.Size.y / -2000.0f);
-        }
-        else
-        {
-            boxCollider.center = new Vector3(0, productItemData.Size.z / 2000.0f, 0);
-        }
+        product.AddComponent<BoxCollider>();
+        ModelPool.SetColliderSize(product, productItemData);
 
         foreach (OBJFILE item in productItemData.OBJFILES)
         {
+            Texture2D tex;
+            if (item.ValidData.picfile != null && MTextures.TryGetValue(item.ValidData.picfile, out tex))
+            {
+                ModelPool.Instance.cache_pic[item.ValidData.picfile] = tex;
+            }
             GameObject unit = new GameObject(item.ValidData.objfile);
             unit.transform.SetParent(product.transform, false);
-            if (string.IsNullOrEmpty(item.ValidData.objfile) || !File.Exists(GetLocalFile(item.ValidData.objfile)))
+            unit.AddComponent<CreateModel>().LoadModel(item, (pic) =>
             {
-                continue;
-            }
-            GameObject go = new GameObject();
-            go.transform.localPosition = new Vector3(item.ValidData.position.x / 1000, item.ValidData.position.z / 1000, item.ValidData.position.y / 1000);
-            go.transform.localRotation = Quaternion.Euler(new Vector3(item.ValidData.rotation.x, item.ValidData.rotation.z * -1, item.ValidData.rotation.y * -1));
-            go.AddComponent<OBJLoader>().LoadOBJ(File.ReadAllText(GetLocalFile(item.ValidData.objfile)));
-            go.transform.SetParent(unit.transform, false);
-
-            Material mat = null;
-            if (!string.IsNullOrEmpty(item.ValidData.material))
-            {
-                mat = Resources.Load<Material>("Models/" + item.ValidData.material.Replace("HZ_", string.Empty));
-            }
-            if (mat == null)
-            {
-                mat = Resources.Load<Material>("Models/" + "default");
-            }
-            Texture2D tex = null;
-            if (!string.IsNullOrEmpty(item.ValidData.picfile))
-            {
-                MTextures.TryGetValue(item.ValidData.picfile, out tex);
-            }
-            foreach (MeshRenderer mr in go.GetComponentsInChildren<MeshRenderer>())
-            {
-                mr.material = mat != null ? mat : new Material(Shader.Find("Standard"));
-                mr.material.SetTextureScale("_MainTex", item.ValidData.tiling);
-                if (tex != null)
+                foreach (MeshRenderer mr in unit.GetComponentsInChildren<MeshRenderer>(true))
                 {
-                    mr.material.SetTexture("_MainTex", tex);
+                    mr.enabled = true;
                 }
-                if (item.ValidData.color != Color.white)
-                {
-                    Color color = item.ValidData.color;
-                    color.a = 0.1f;
-                    mr.material.SetColor("_Color", color);
-                }
-            }
+            });
         }
         return product;
     }

@@ -26,6 +26,8 @@ public class PhotoArToolTests : JobTest
     static bool Shown(string name) { return Player.Find(name).GetComponent<Image>().enabled; }
     /// <summary>p102's two models and its picture are here.</summary>
     static bool HaveP102(ResourceManager rm) { return File.Exists(rm.localPath + "p102_1.obj") && File.Exists(rm.localPath + "p102_2.obj") && rm.MTextures.ContainsKey("tex_fabric.png"); }
+    /// <summary>Waits until the placed product shows its models (CreateModel loads them).</summary>
+    void ModelsShown(Transform p, int models) { Until(() => Array.FindAll(p.GetComponentsInChildren<MeshRenderer>(), r => r.enabled).Length == models, "models not shown"); }
 
     /// <summary>A design as the backend keeps it, asked directly.</summary>
     static JsonNode Stored(string id)
@@ -173,6 +175,7 @@ public class PhotoArToolTests : JobTest
         Assert.Equal(new[] { p }, pc.products.ToArray());
         Assert.Same(DataManager.Instance.ProductItemData_AR, p.GetComponent<ProductsInfo>().productItemData);
         Near(tip, p.position);
+        ModelsShown(p, 1);
         Assert.True(p.GetComponentInChildren<MeshFilter>().sharedMesh.vertices.Length >= 8);
         Near(new Vector3(0.8f, 0.9f, 0.85f), p.GetComponent<BoxCollider>().size);
         Assert.True(ab.State == ARStatue.ProductPlaced && !ar.ScanTip.activeSelf);
@@ -235,6 +238,7 @@ public class PhotoArToolTests : JobTest
         Do(F("touch {0} {1}", t.x, t.y));
         Transform p = pc.CurrentProduct;
         Assert.Equal("p102", p.GetComponent<ProductsInfo>().productItemData.id);
+        ModelsShown(p, 2);
         Assert.Equal(2, p.GetComponentsInChildren<MeshFilter>().Length);
         Assert.Same(rm.MTextures["tex_fabric.png"], p.GetComponentInChildren<MeshRenderer>().material.mainTexture);
 
@@ -271,6 +275,7 @@ public class PhotoArToolTests : JobTest
         ProductItemData data = ProductsController.Instance.CurrentProduct.GetComponent<ProductsInfo>().productItemData;
         Assert.Equal("p102", data.id);
         Assert.Equal("fabric", data.order["finish"]);
+        ModelsShown(ProductsController.Instance.CurrentProduct, 2);
         Assert.Equal(2, ProductsController.Instance.CurrentProduct.GetComponentsInChildren<MeshFilter>().Length);
     }
 
