@@ -20,11 +20,9 @@ namespace WeldadexExample
         {
             Asset("Prefabs/ProductPanel/ProductPanel", ProductPanelPrefab);
             // The tile, named after ProductItemInfo.productItemType (ProductPanel.InitChildItem).
-            Asset("Prefabs/ProductPanel/" + ProductItemType.ProductItem, () => Tile(ProductItemType.ProductItem, false));
-            Asset("Prefabs/ProductPanel/" + ProductItemType.Normal, () => Tile(ProductItemType.Normal, false));
-            Asset("Prefabs/ProductPanel/" + ProductItemType.DownTip, () => Tile(ProductItemType.DownTip, true));
-            Asset("Prefabs/Common/Message", Message);
-            Asset("Prefabs/Common/MessageInput", MessageInputPrefab);
+            Asset("Prefabs/ProductPanel/" + ProductItemType.ProductItem, Tile);
+            Asset("Prefabs/Common/Message", () => Ask(typeof(global::Message)));
+            Asset("Prefabs/Common/MessageInput", () => Ask(typeof(MessageInput)));
             Asset("Prefabs/Common/MessageNoTitle", MessageNoTitlePrefab);
             Asset("Prefabs/Common/DelayedMessage", DelayedMessagePrefab);
             Asset("Prefabs/Panel_Warning", Warning);
@@ -112,11 +110,10 @@ namespace WeldadexExample
         }
 
         /// <summary>A catalogue tile (ProductItem): picture, placeholder, name, download progress, AR badge.</summary>
-        static UnityEngine.Object Tile(ProductItemType type, bool showLoadTip)
+        static UnityEngine.Object Tile()
         {
-            GameObject root = Ui(type.ToString(), null, 0, 0, 300, 380, typeof(Image), typeof(Button), typeof(ProductItem));
+            GameObject root = Ui(ProductItemType.ProductItem.ToString(), null, 0, 0, 300, 380, typeof(Image), typeof(Button), typeof(ProductItem));
             ProductItem item = root.GetComponent<ProductItem>();
-            item.ShowLoadTip = showLoadTip;
             item.image = Img("Image", root, 0, 40, 280, 280);
             item.zhanwei = Img("Zhanwei", root, 0, 40, 280, 280).gameObject;
             item.tname = Label("Text_Name", root, string.Empty, 0, -150, 300, 60);
@@ -139,22 +136,17 @@ namespace WeldadexExample
             return root;
         }
 
-        static UnityEngine.Object Message()
+        /// <summary>Message and MessageInput: a title, the text (MessageInput: an input field), cancel and ok.</summary>
+        static UnityEngine.Object Ask(Type script)
         {
-            GameObject root = Dialog("Message", typeof(global::Message), out GameObject box);
+            GameObject root = Dialog(script.Name, script, out GameObject box);
             Label("Text_Title", box, string.Empty, 0, 190, 800);
-            Label("Text_Contont", box, string.Empty, 0, 40, 800, 160);
-            Btn("Button_Cancle", box, "取消", -200, -180);
-            Btn("Button_Ok", box, "确定", 200, -180);
-            return root;
-        }
-
-        static UnityEngine.Object MessageInputPrefab()
-        {
-            GameObject root = Dialog("MessageInput", typeof(MessageInput), out GameObject box);
-            Label("Text_Title", box, string.Empty, 0, 190, 800);
-            GameObject field = Ui("InputField", box, 0, 40, 700, 90, typeof(Image), typeof(InputField));
-            field.GetComponent<InputField>().textComponent = Label("Text", field, string.Empty, 0, 0, 680, 90);
+            if (script == typeof(MessageInput))
+            {
+                GameObject field = Ui("InputField", box, 0, 40, 700, 90, typeof(Image), typeof(InputField));
+                field.GetComponent<InputField>().textComponent = Label("Text", field, string.Empty, 0, 0, 680, 90);
+            }
+            else Label("Text_Contont", box, string.Empty, 0, 40, 800, 160);
             Btn("Button_Cancle", box, "取消", -200, -180);
             Btn("Button_Ok", box, "确定", 200, -180);
             return root;
