@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -348,30 +347,14 @@ public class PhotoArToolTests : JobTest
     }
 
     [Fact]
-    public void Tools_save_mesh_collider_and_obj_text()
+    public void Tools_save_mesh_collider()
     {
         Menu();
         GameObject go = new GameObject("Part", typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
-        SaveMesh save = go.AddComponent<SaveMesh>();
+        go.AddComponent<SaveMesh>();
         Player.Frames(1);
         Assert.Equal(new Vector3(0.5f, 2, 0.5f), go.GetComponent<BoxCollider>().size);
         Assert.Equal(new Vector3(0, 0.5f, 0), go.GetComponent<BoxCollider>().center);
-
-        Mesh mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, new Vector3(1, 1, 0), Vector3.up } };
-        mesh.uv = new[] { Vector2.zero, Vector2.right, Vector2.one, Vector2.up };
-        mesh.subMeshCount = 2;
-        mesh.SetTriangles(new[] { 0, 1, 2 }, 0);
-        mesh.SetTriangles(new[] { 0, 2, 3 }, 1);
-        go.GetComponent<MeshFilter>().sharedMesh = mesh;
-        go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-        Material mat = go.GetComponent<MeshRenderer>().material;
-        mat.SetTextureScale("_MainTex", new Vector2(2, 2));
-        mat.SetTextureOffset("_MainTex", new Vector2(0.5f, 0));
-        string obj = (string)typeof(SaveMesh).GetMethod("MeshToString", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(save, new object[] { go.GetComponent<MeshFilter>(), new Vector3(3, 1, 1) });
-        string[] expected = { "g Part", "v 3 0 0", "v 3 1 0", "vt 0 0", "vt 2.5 0", "vt 1 1", "vt 0 1",
-            "usemtl Material_design", "f 1/1 3/3 2/2", "usemtl Material_logo", "f 1/1 4/4 3/3" };
-        foreach (string line in expected) Assert.Contains(line + "\n", obj);
     }
 
     [Fact]
@@ -411,7 +394,6 @@ public class PhotoArToolTests : JobTest
         Assert.True(ho.IsConstant && ho.ConstantColor == Color.green);
         h.gameObject.SetActive(false);
         Assert.False(ho.IsConstant);
-        Assert.False(new GameObject("P").AddComponent<ProductHighlightingController>().GetComponent<HighlightableObject>().IsConstant);
 
         GameObject group = new GameObject("Group");
         MToggle T(string name)

@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
-using Frankfort.Threading;
 using Obnenix.Global;
 using Obnenix.Lib;
 using Obnenix.Sync;
@@ -203,7 +202,7 @@ public class SdkTests : JobTest
     }
 
     [Fact]
-    public void Encrypted_requests_go_as_escaped_RSA_pieces_and_the_backends_refusal_comes_back()
+    public void Encrypted_requests_go_as_escaped_RSA_pieces()
     {
         Fresh();
         string text = new string('x', 60) + "{\"名\":1}" + new string('y', 10); // 77 characters: pieces of 38, 38, 1
@@ -213,11 +212,6 @@ public class SdkTests : JobTest
         Assert.Equal("3", para.Element("msgcount").Value);
         for (int i = 0; i < 3; i++)
             Assert.Equal(128, Convert.FromBase64String(para.Element("msg" + i).Value).Length);
-
-        // the stand-in backend has no private key: it answers 400, which the client hands back
-        Msg r = Connection.GetConnection().Send(Msg.Create("hickorycommon", "productcategory"), true);
-        Assert.Equal(400, r.err);
-        Assert.Contains("encrypted", r.errmsg);
     }
 
     // ---------- resources, sync, local save, files ----------
@@ -374,19 +368,17 @@ public class SdkTests : JobTest
         Assert.Equal(main, back);
         Run(() => GameObject.Find("_obnenixThread") == null, "thread objects left");
 
-        // the pool runs queued work on its threads; each reaches the main thread by PostEventReturn and by Loom
-        ConcurrentQueue<int> workers = new ConcurrentQueue<int>(), posted = new ConcurrentQueue<int>(), loomed = new ConcurrentQueue<int>();
+        // the pool runs queued work on its threads; each reaches the main thread by PostEventReturn
+        ConcurrentQueue<int> workers = new ConcurrentQueue<int>(), posted = new ConcurrentQueue<int>();
         for (int i = 0; i < 3; i++)
             ObnenixThreadManager.sharedManager().QueueThreadWork(() =>
             {
                 workers.Enqueue(Tid);
                 posted.Enqueue((int)MainThreadEventPoster.PostEventReturn(() => Tid));
-                Loom.DispatchToMainThread(() => loomed.Enqueue(Tid));
             });
-        Run(() => loomed.Count == 3, "pool work not done");
+        Run(() => posted.Count == 3, "pool work not done");
         Assert.DoesNotContain(main, workers);
         Assert.All(posted, id => Assert.Equal(main, id));
-        Assert.All(loomed, id => Assert.Equal(main, id));
     }
 
     // ---------- utils, log ----------

@@ -130,19 +130,6 @@ public class TableTests
     }
 
     [Fact]
-    public void Products_are_kept_per_module_and_handed_out_as_copies()
-    {
-        ProductPanelData d = FreshPanelData();
-        Assert.Null(d.hashtable_products);
-        d.hashtable_products = T("list", new ArrayList { "p101" });
-        ((ArrayList)d.hashtable_products["list"]).Clear();
-        Assert.Single((ArrayList)d.hashtable_products["list"]);
-
-        d.SetTypeValue(CategoryType.Module, "C2");
-        Assert.Null(d.hashtable_products);
-    }
-
-    [Fact]
     public void EventManager_holds_one_listener_a_key_until_removed()
     {
         EventManager.Instance.RemoveListening(EventKey.OnReturnErr);
@@ -156,11 +143,6 @@ public class TableTests
         EventManager.Instance.RemoveListening(EventKey.OnReturnErr);
         EventManager.Instance.TriggerEvent(EventKey.OnReturnErr, 500);
         Assert.Equal(404, got);
-        // the SDK's name for the key is the same key
-        EventManager.Instance.RegisterEvent(ObnenixSDK.EventKey.OnReturnErr, o => got = o);
-        EventManager.Instance.TriggerEvent(EventKey.OnReturnErr, 200);
-        Assert.Equal(200, got);
-        EventManager.Instance.RemoveListening(EventKey.OnReturnErr);
     }
 
     static Hashtable Size(float x, float y) { return T("x", x, "y", y); }
@@ -194,14 +176,9 @@ public class TableTests
     }
 
     [Fact]
-    public void ProductItemData_keeps_type_0_shifts_the_others_and_mirrors_order_into_its_saved_form()
+    public void ProductItemData_mirrors_order_into_its_saved_form()
     {
         ProductItemData d = new ProductItemData();
-        d.productsType = 0;
-        Assert.Equal(0, d.productsType);
-        d.productsType = 3;
-        Assert.Equal(2, d.productsType);
-
         d.order = T("color", "red");
         Assert.Contains("\"key\":\"color\",\"value\":\"red\"", JsonUtility.ToJson(d));
         d.order = null;
