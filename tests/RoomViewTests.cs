@@ -28,7 +28,7 @@ public class RoomViewTests : JobTest
     }
 
     /// <summary>The room built and every product's model shown (ModelPool empties the design's list as it loads).</summary>
-    static bool Loaded()
+    internal static bool Loaded()
     {
         if (SceneManager.GetActiveScene().buildIndex != 2 || PC == null || GameObject.Find("Down") == null
             || CameraSettingData.Instace.LoginProductData.Count > 0 || ModelPool.Instance.TheBlueBox.Count > 0) return false;

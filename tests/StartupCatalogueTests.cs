@@ -30,7 +30,7 @@ public class StartupCatalogueTests : JobTest
     // ---------- job 1: start-up and loading ----------
 
     [Fact]
-    public void StartUpReadsHostDataAndConfigLoadsTheCatalogueAndActivatesTheRoomViewAtTheFullPercent()
+    public void StartUpReadsHostDataAndConfigLoadsTheCatalogueAndOpensTheSavedDesignAtTheFullPercent()
     {
         Boot();
         bool heldAtNinety = false;
@@ -43,6 +43,8 @@ public class StartupCatalogueTests : JobTest
             if (lp != null) shown = lp.GetComponent<UnityEngine.UI.Text>().text;
             return Scene == 2;
         }, "no room view", 60);
+        // the design's products, read from its camera setting as the room view woke (ModelPool empties that list)
+        List<ProductItemData> design = new List<ProductItemData>(CameraSettingData.Instace.LoginProductData);
         Assert.True(heldAtNinety, "the room view was not held at 0.9 while the percent climbed");
         Assert.Equal("100%", shown);
         Assert.Null(DataManager.Instance.async);
@@ -69,6 +71,19 @@ public class StartupCatalogueTests : JobTest
         Assert.Equal("Armchairs", pd.Map_Category_Name["sofa_single"]);
         Assert.Equal("living_sofa", pd.Map_Category_ParentCategory["sofa_single"]);
         Assert.Equal("Pendants", pd.Map_Category_Name["pendant"]);
+
+        // the saved design: camera, menu, and each product with its models read from OBJ text
+        Until(RoomViewTests.Loaded, "products not loaded", 60);
+        Assert.True(Vector3.Distance(SceneDataController.Instance.cameraData.position, Camera.main.transform.position) < 1e-3f);
+        Assert.NotNull(Player.Find("Panel_Menu"));
+        Assert.NotEmpty(design);
+        Assert.Equal(design.Select(d => d.id).OrderBy(id => id), ProductsController.Instance.products.Select(p => p.name).OrderBy(id => id));
+        foreach (Transform p in ProductsController.Instance.products)
+        {
+            MeshFilter[] meshes = p.GetComponentsInChildren<MeshFilter>();
+            Assert.Equal(p.GetComponent<ProductsInfo>().productItemData.OBJFILES.Count, meshes.Length);
+            Assert.All(meshes, mf => Assert.True(mf.sharedMesh.vertices.Length >= 8, p.name + " has an empty model"));
+        }
     }
 
     [Fact]
