@@ -1,4 +1,4 @@
-// Jobs 3 (photo marking), 9 (AR view), 10 (AR product start), 13 (tool scripts) through the start (example/).
+// Marking a room on a photo, the AR view, the AR product start and the small tool scripts, through the start (example/).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,7 +47,7 @@ public class PhotoArToolTests : JobTest
         Do("frames 2");
     }
 
-    // ---------- 3. mark a room on a photo ----------
+    // ---------- mark a room on a photo ----------
     [Fact]
     public void Photo_box_fitted_by_faces_and_handles_measured_uploaded_opened_as_room_view()
     {
@@ -141,7 +141,7 @@ public class PhotoArToolTests : JobTest
         Assert.True(Player.Activity.IsFinished);
     }
 
-    // ---------- 9. AR view, 10. AR product start ----------
+    // ---------- AR view, AR product start ----------
     /// <summary>The AR start (sku p101): the device finds the floor, the crosshair is on it.</summary>
     ARButtonPanel ArOnFloor(Action<Settings> edit = null, Action atOpen = null)
     {
@@ -291,7 +291,7 @@ public class PhotoArToolTests : JobTest
         Assert.Equal(string.Empty, Player.Activity.LastDesignScheme);
     }
 
-    // ---------- 13. the small tool scripts, on objects of their own in the main menu scene ----------
+    // ---------- the small tool scripts, on objects of their own in the main menu scene ----------
     void Menu()
     {
         Boot("settings-menu.json");

@@ -88,7 +88,7 @@ public class RoomViewTests : JobTest
         Pick(name);
     }
 
-    // ---------- 5. adding products ----------
+    // ---------- adding products ----------
 
     [Fact]
     public void Added_floor_product_shows_a_blue_box_at_the_floor_point_then_its_model_selected()
@@ -172,7 +172,7 @@ public class RoomViewTests : JobTest
         Near(angles, lund.eulerAngles);
     }
 
-    // ---------- 6. select, move, turn, lift ----------
+    // ---------- select, move, turn, lift ----------
 
     [Fact]
     public void Touch_selects_then_one_finger_moves_on_the_floor_and_two_turn_and_lift()
@@ -262,7 +262,7 @@ public class RoomViewTests : JobTest
         Assert.True(Active("Panel_Menu") && !Active("Panel_Product") && !Active("Handle_Move"));
     }
 
-    // ---------- 7. product actions ----------
+    // ---------- product actions ----------
 
     [Fact]
     public void Product_actions_introduce_copy_delete_and_cancel()
@@ -301,7 +301,7 @@ public class RoomViewTests : JobTest
         Assert.True(sofa != null && Active("Panel_Menu") && !Active("Panel_Product"));
     }
 
-    // ---------- 8. the menu ----------
+    // ---------- the menu ----------
 
     [Fact]
     public void Clear_all_asks_first_then_empties_the_room()

@@ -1,4 +1,4 @@
-// Job 12: the SDK (src/Obnenix) used on its own, by code, on a fresh player (engine reset, own data folder)
+// The SDK (src/Obnenix) used on its own, by code, on a fresh player (engine reset, own data folder)
 // against the backend stand-in: commands, CK, encryption, resources, sync packs, local save, files and zip,
 // threads, utils, log, and the JsonSerializer rules the app's replies rest on.
 using System;

@@ -1,5 +1,5 @@
-// Jobs 1 (start-up and loading), 2 (a design with an AR layout), 4 (the catalogue panel) and 11 (the main
-// menu), driven through the start (example/) against the backend stand-in.
+// Start-up and loading into the saved design, a design with an AR layout, the catalogue panel and the main
+// menu, driven through the start (example/) against the backend stand-in.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,7 +27,7 @@ public class StartupCatalogueTests : JobTest
         return most;
     }
 
-    // ---------- job 1: start-up and loading ----------
+    // ---------- start-up and loading, then the saved design ----------
 
     [Fact]
     public void StartUpReadsHostDataAndConfigLoadsTheCatalogueAndOpensTheSavedDesignAtTheFullPercent()
@@ -139,7 +139,7 @@ public class StartupCatalogueTests : JobTest
         }
     }
 
-    // ---------- job 2: a saved design with an AR layout (camera-set type 2) ----------
+    // ---------- a saved design with an AR layout (camera-set type 2) ----------
 
     [Fact]
     public void AnArLayoutDesignTakesItsRoomAndBackgroundFromTheArLayout()
@@ -166,7 +166,7 @@ public class StartupCatalogueTests : JobTest
         Assert.Null(Player.Find("Panel_FourButtons"));
     }
 
-    // ---------- job 4: the catalogue panel ----------
+    // ---------- the catalogue panel ----------
 
     static List<ProductItem> Tiles()
     {
@@ -285,7 +285,7 @@ public class StartupCatalogueTests : JobTest
         Assert.Equal("家具", Player.Find("Btn_Type/Text").GetComponent<UnityEngine.UI.Text>().text);
     }
 
-    // ---------- job 11: the main menu (scene 4) ----------
+    // ---------- the main menu (scene 4) ----------
 
     [Fact]
     public void MainMenuShowsTheCatalogueAndAddModelOpensTheDesignThroughTheLoadingScene()
