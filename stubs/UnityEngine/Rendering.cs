@@ -318,7 +318,6 @@ namespace UnityEngine
 
         public void SetTextureScale(string name, Vector2 value) { Find(name, true).scale = value; }
         public Vector2 GetTextureScale(string name) { Prop p = Find(name, false); return p == null ? Vector2.one : p.scale; }
-        public void SetTextureOffset(string name, Vector2 value) { Find(name, true).offset = value; }
         public Vector2 GetTextureOffset(string name) { Prop p = Find(name, false); return p == null ? Vector2.zero : p.offset; }
 
     }
