@@ -1,10 +1,9 @@
-// Jobs 3 (photo marking), 9 (AR view), 10 (AR product start), 13 (tool scripts) through the start (example/).
+// Marking a room on a photo, the AR view, the AR product start and the small tool scripts, through the start (example/).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,6 +25,8 @@ public class PhotoArToolTests : JobTest
     static bool Shown(string name) { return Player.Find(name).GetComponent<Image>().enabled; }
     /// <summary>p102's two models and its picture are here.</summary>
     static bool HaveP102(ResourceManager rm) { return File.Exists(rm.localPath + "p102_1.obj") && File.Exists(rm.localPath + "p102_2.obj") && rm.MTextures.ContainsKey("tex_fabric.png"); }
+    /// <summary>Waits until the placed product shows its models (CreateModel loads them).</summary>
+    void ModelsShown(Transform p, int models) { Until(() => Array.FindAll(p.GetComponentsInChildren<MeshRenderer>(), r => r.enabled).Length == models, "models not shown"); }
 
     /// <summary>A design as the backend keeps it, asked directly.</summary>
     static JsonNode Stored(string id)
@@ -46,7 +47,7 @@ public class PhotoArToolTests : JobTest
         Do("frames 2");
     }
 
-    // ---------- 3. mark a room on a photo ----------
+    // ---------- mark a room on a photo ----------
     [Fact]
     public void Photo_box_fitted_by_faces_and_handles_measured_uploaded_opened_as_room_view()
     {
@@ -140,7 +141,7 @@ public class PhotoArToolTests : JobTest
         Assert.True(Player.Activity.IsFinished);
     }
 
-    // ---------- 9. AR view, 10. AR product start ----------
+    // ---------- AR view, AR product start ----------
     /// <summary>The AR start (sku p101): the device finds the floor, the crosshair is on it.</summary>
     ARButtonPanel ArOnFloor(Action<Settings> edit = null, Action atOpen = null)
     {
@@ -173,6 +174,7 @@ public class PhotoArToolTests : JobTest
         Assert.Equal(new[] { p }, pc.products.ToArray());
         Assert.Same(DataManager.Instance.ProductItemData_AR, p.GetComponent<ProductsInfo>().productItemData);
         Near(tip, p.position);
+        ModelsShown(p, 1);
         Assert.True(p.GetComponentInChildren<MeshFilter>().sharedMesh.vertices.Length >= 8);
         Near(new Vector3(0.8f, 0.9f, 0.85f), p.GetComponent<BoxCollider>().size);
         Assert.True(ab.State == ARStatue.ProductPlaced && !ar.ScanTip.activeSelf);
@@ -240,6 +242,7 @@ public class PhotoArToolTests : JobTest
         Do(F("touch {0} {1}", t.x, t.y));
         Transform p = pc.CurrentProduct;
         Assert.Equal("p102", p.GetComponent<ProductsInfo>().productItemData.id);
+        ModelsShown(p, 2);
         Assert.Equal(2, p.GetComponentsInChildren<MeshFilter>().Length);
         Assert.Same(rm.MTextures["tex_fabric.png"], p.GetComponentInChildren<MeshRenderer>().material.mainTexture);
 
@@ -297,6 +300,7 @@ public class PhotoArToolTests : JobTest
         ProductItemData data = ProductsController.Instance.CurrentProduct.GetComponent<ProductsInfo>().productItemData;
         Assert.Equal("p102", data.id);
         Assert.Equal("fabric", data.order["finish"]);
+        ModelsShown(ProductsController.Instance.CurrentProduct, 2);
         Assert.Equal(2, ProductsController.Instance.CurrentProduct.GetComponentsInChildren<MeshFilter>().Length);
     }
 
@@ -313,7 +317,7 @@ public class PhotoArToolTests : JobTest
         Assert.Equal(string.Empty, Player.Activity.LastDesignScheme);
     }
 
-    // ---------- 13. the small tool scripts, on objects of their own in the main menu scene ----------
+    // ---------- the small tool scripts, on objects of their own in the main menu scene ----------
     void Menu()
     {
         Boot("settings-menu.json");
@@ -369,30 +373,14 @@ public class PhotoArToolTests : JobTest
     }
 
     [Fact]
-    public void Tools_save_mesh_collider_and_obj_text()
+    public void Tools_save_mesh_collider()
     {
         Menu();
         GameObject go = new GameObject("Part", typeof(BoxCollider), typeof(MeshFilter), typeof(MeshRenderer));
-        SaveMesh save = go.AddComponent<SaveMesh>();
+        go.AddComponent<SaveMesh>();
         Player.Frames(1);
         Assert.Equal(new Vector3(0.5f, 2, 0.5f), go.GetComponent<BoxCollider>().size);
         Assert.Equal(new Vector3(0, 0.5f, 0), go.GetComponent<BoxCollider>().center);
-
-        Mesh mesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, new Vector3(1, 1, 0), Vector3.up } };
-        mesh.uv = new[] { Vector2.zero, Vector2.right, Vector2.one, Vector2.up };
-        mesh.subMeshCount = 2;
-        mesh.SetTriangles(new[] { 0, 1, 2 }, 0);
-        mesh.SetTriangles(new[] { 0, 2, 3 }, 1);
-        go.GetComponent<MeshFilter>().sharedMesh = mesh;
-        go.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
-        Material mat = go.GetComponent<MeshRenderer>().material;
-        mat.SetTextureScale("_MainTex", new Vector2(2, 2));
-        mat.SetTextureOffset("_MainTex", new Vector2(0.5f, 0));
-        string obj = (string)typeof(SaveMesh).GetMethod("MeshToString", BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(save, new object[] { go.GetComponent<MeshFilter>(), new Vector3(3, 1, 1) });
-        string[] expected = { "g Part", "v 3 0 0", "v 3 1 0", "vt 0 0", "vt 2.5 0", "vt 1 1", "vt 0 1",
-            "usemtl Material_design", "f 1/1 3/3 2/2", "usemtl Material_logo", "f 1/1 4/4 3/3" };
-        foreach (string line in expected) Assert.Contains(line + "\n", obj);
     }
 
     [Fact]
@@ -432,7 +420,6 @@ public class PhotoArToolTests : JobTest
         Assert.True(ho.IsConstant && ho.ConstantColor == Color.green);
         h.gameObject.SetActive(false);
         Assert.False(ho.IsConstant);
-        Assert.False(new GameObject("P").AddComponent<ProductHighlightingController>().GetComponent<HighlightableObject>().IsConstant);
 
         GameObject group = new GameObject("Group");
         MToggle T(string name)

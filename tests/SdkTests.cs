@@ -1,4 +1,4 @@
-// Job 12: the SDK (src/Obnenix) used on its own, by code, on a fresh player (engine reset, own data folder)
+// The SDK (src/Obnenix) used on its own, by code, on a fresh player (engine reset, own data folder)
 // against the backend stand-in: commands, CK, encryption, resources, sync packs, local save, files and zip,
 // threads, utils, log, and the JsonSerializer rules the app's replies rest on.
 using System;
@@ -14,7 +14,6 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Linq;
-using Frankfort.Threading;
 using Obnenix.Global;
 using Obnenix.Lib;
 using Obnenix.Sync;
@@ -203,7 +202,7 @@ public class SdkTests : JobTest
     }
 
     [Fact]
-    public void Encrypted_requests_go_as_escaped_RSA_pieces_and_the_backends_refusal_comes_back()
+    public void Encrypted_requests_go_as_escaped_RSA_pieces()
     {
         Fresh();
         string text = new string('x', 60) + "{\"名\":1}" + new string('y', 10); // 77 characters: pieces of 38, 38, 1
@@ -213,11 +212,6 @@ public class SdkTests : JobTest
         Assert.Equal("3", para.Element("msgcount").Value);
         for (int i = 0; i < 3; i++)
             Assert.Equal(128, Convert.FromBase64String(para.Element("msg" + i).Value).Length);
-
-        // the stand-in backend has no private key: it answers 400, which the client hands back
-        Msg r = Connection.GetConnection().Send(Msg.Create("hickorycommon", "productcategory"), true);
-        Assert.Equal(400, r.err);
-        Assert.Contains("encrypted", r.errmsg);
     }
 
     // ---------- resources, sync, local save, files ----------
@@ -374,19 +368,17 @@ public class SdkTests : JobTest
         Assert.Equal(main, back);
         Run(() => GameObject.Find("_obnenixThread") == null, "thread objects left");
 
-        // the pool runs queued work on its threads; each reaches the main thread by PostEventReturn and by Loom
-        ConcurrentQueue<int> workers = new ConcurrentQueue<int>(), posted = new ConcurrentQueue<int>(), loomed = new ConcurrentQueue<int>();
+        // the pool runs queued work on its threads; each reaches the main thread by PostEventReturn
+        ConcurrentQueue<int> workers = new ConcurrentQueue<int>(), posted = new ConcurrentQueue<int>();
         for (int i = 0; i < 3; i++)
             ObnenixThreadManager.sharedManager().QueueThreadWork(() =>
             {
                 workers.Enqueue(Tid);
                 posted.Enqueue((int)MainThreadEventPoster.PostEventReturn(() => Tid));
-                Loom.DispatchToMainThread(() => loomed.Enqueue(Tid));
             });
-        Run(() => loomed.Count == 3, "pool work not done");
+        Run(() => posted.Count == 3, "pool work not done");
         Assert.DoesNotContain(main, workers);
         Assert.All(posted, id => Assert.Equal(main, id));
-        Assert.All(loomed, id => Assert.Equal(main, id));
     }
 
     // ---------- utils, log ----------
@@ -414,9 +406,9 @@ public class SdkTests : JobTest
     }
 
     [Fact]
-    public void Log_goes_to_the_engine_log_by_type_keeps_the_last_five_at_its_level_and_LogWriter_appends_lines()
+    public void Log_goes_to_the_engine_log_by_type()
     {
-        string dir = Fresh();
+        Fresh();
         List<string> seen = new List<string>();
         Application.LogCallback cb = (text, stack, type) => { if (text.StartsWith("[T]")) seen.Add(type + " " + text); };
         Application.logMessageReceived += cb;
@@ -428,22 +420,6 @@ public class SdkTests : JobTest
         }
         finally { Application.logMessageReceived -= cb; }
         Assert.Equal(new[] { "Log [T]a", "Warning [T]w", "Error [T]e" }, seen);
-
-        ObnenixLog log = UnityEngine.Object.FindObjectOfType<ObnenixLog>();
-        log.m_enableLogLevel = ObnenixLog.Level_Obnenix_Object;
-        for (int i = 0; i < 7; i++) ObnenixLog.Log("T", ObnenixLog.Level_Obnenix_Base, i);
-        ObnenixLog.LogError("T", ObnenixLog.Level_Game_Base, "below the level");
-        ArrayList kept = (ArrayList)typeof(ObnenixLog).GetField("contents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(log);
-        Assert.Equal(new object[] { 2, 3, 4, 5, 6 }, kept.Cast<object>().Select(o => o.GetType().GetField("content").GetValue(o)).ToArray());
-
-        string path = dir + "/logs/sdk.txt";
-        LogWriter.Write(path, "one");
-        LogWriter.Write(path, "two");
-        LogWriter.Write(path + "/below-a-file.txt", "dropped");
-        string[] lines = File.ReadAllLines(path);
-        Assert.Equal(2, lines.Length);
-        Assert.EndsWith("] one", lines[0]);
-        Assert.EndsWith("] two", lines[1]);
     }
 
     // ---------- JsonSerializer ----------

@@ -1,5 +1,5 @@
-// Jobs 1 (start-up and loading), 2 (a design with an AR layout), 4 (the catalogue panel) and 11 (the main
-// menu), driven through the start (example/) against the backend stand-in.
+// Start-up and loading into the saved design, a design with an AR layout, the catalogue panel and the main
+// menu, driven through the start (example/) against the backend stand-in.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -27,10 +27,10 @@ public class StartupCatalogueTests : JobTest
         return most;
     }
 
-    // ---------- job 1: start-up and loading ----------
+    // ---------- start-up and loading, then the saved design ----------
 
     [Fact]
-    public void StartUpReadsHostDataAndConfigLoadsTheCatalogueAndActivatesTheRoomViewAtTheFullPercent()
+    public void StartUpReadsHostDataAndConfigLoadsTheCatalogueAndOpensTheSavedDesignAtTheFullPercent()
     {
         Boot();
         bool heldAtNinety = false;
@@ -43,6 +43,8 @@ public class StartupCatalogueTests : JobTest
             if (lp != null) shown = lp.GetComponent<UnityEngine.UI.Text>().text;
             return Scene == 2;
         }, "no room view", 60);
+        // the design's products, read from its camera setting as the room view woke (ModelPool empties that list)
+        List<ProductItemData> design = new List<ProductItemData>(CameraSettingData.Instace.LoginProductData);
         Assert.True(heldAtNinety, "the room view was not held at 0.9 while the percent climbed");
         Assert.Equal("100%", shown);
         Assert.Null(DataManager.Instance.async);
@@ -69,6 +71,19 @@ public class StartupCatalogueTests : JobTest
         Assert.Equal("Armchairs", pd.Map_Category_Name["sofa_single"]);
         Assert.Equal("living_sofa", pd.Map_Category_ParentCategory["sofa_single"]);
         Assert.Equal("Pendants", pd.Map_Category_Name["pendant"]);
+
+        // the saved design: camera, menu, and each product with its models read from OBJ text
+        Until(RoomViewTests.Loaded, "products not loaded", 60);
+        Assert.True(Vector3.Distance(SceneDataController.Instance.cameraData.position, Camera.main.transform.position) < 1e-3f);
+        Assert.NotNull(Player.Find("Panel_Menu"));
+        Assert.NotEmpty(design);
+        Assert.Equal(design.Select(d => d.id).OrderBy(id => id), ProductsController.Instance.products.Select(p => p.name).OrderBy(id => id));
+        foreach (Transform p in ProductsController.Instance.products)
+        {
+            MeshFilter[] meshes = p.GetComponentsInChildren<MeshFilter>();
+            Assert.Equal(p.GetComponent<ProductsInfo>().productItemData.OBJFILES.Count, meshes.Length);
+            Assert.All(meshes, mf => Assert.True(mf.sharedMesh.vertices.Length >= 8, p.name + " has an empty model"));
+        }
     }
 
     [Fact]
@@ -124,7 +139,7 @@ public class StartupCatalogueTests : JobTest
         }
     }
 
-    // ---------- job 2: a saved design with an AR layout (camera-set type 2) ----------
+    // ---------- a saved design with an AR layout (camera-set type 2) ----------
 
     [Fact]
     public void AnArLayoutDesignTakesItsRoomAndBackgroundFromTheArLayout()
@@ -151,7 +166,7 @@ public class StartupCatalogueTests : JobTest
         Assert.Null(Player.Find("Panel_FourButtons"));
     }
 
-    // ---------- job 4: the catalogue panel ----------
+    // ---------- the catalogue panel ----------
 
     static List<ProductItem> Tiles()
     {
@@ -273,7 +288,7 @@ public class StartupCatalogueTests : JobTest
         Assert.Equal("家具", Player.Find("Btn_Type/Text").GetComponent<UnityEngine.UI.Text>().text);
     }
 
-    // ---------- job 11: the main menu (scene 4) ----------
+    // ---------- the main menu (scene 4) ----------
 
     [Fact]
     public void MainMenuShowsTheCatalogueAndAddModelOpensTheDesignThroughTheLoadingScene()
