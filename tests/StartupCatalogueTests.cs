@@ -103,6 +103,17 @@ public class StartupCatalogueTests : JobTest
     }
 
     [Fact]
+    public void WithoutABackendTheWarningShowsAndItsReturnHandsBackToTheHost()
+    {
+        Boot();
+        Obnenix.Url.Connection.GetConnection().serveraddress = "http://127.0.0.1:" + WeldadexServer.Backend.FreePort() + "/";
+        Until(() => Player.Find("Panel_Warning") != null, "no warning for a failed request");
+        Do("click Panel_Warning/Panel/Button_Return");
+        Assert.True(Player.Activity.IsFinished);
+        Assert.Equal(string.Empty, Player.Activity.LastDesignScheme);
+    }
+
+    [Fact]
     public void TheDownloadRecordReadAtStartMarksThoseProductsTilesForAR()
     {
         Boot(edit: s =>

@@ -259,8 +259,7 @@ namespace Obnenix.Url
 		}
 
 		/// <summary>
-		/// On failure the caller's callback is not invoked; only m_receiveCallBack sees the -999
-		/// message.
+		/// On failure the caller's callback and m_receiveCallBack get a -999 message.
 		/// </summary>
 		void ResponseHandle(Request req)
 		{
@@ -271,8 +270,6 @@ namespace Obnenix.Url
 				Debug.Log ("[" + Utils.ObnenixUtils.ConvertDateTimeInt (DateTime.Now) + "]current return :" + result);
 
 				rtmsg = Msg.CreateFromJsonString (result);
-				Action<Msg> cb = req.userInfo as Action<Msg>;
-				cb (rtmsg);
 			} else {
 				Msg sendingMsg = req.userInfo0 as Msg;
 				Debug.Log (req.exception);
@@ -282,6 +279,8 @@ namespace Obnenix.Url
 				rtmsg.err = -999;
 				rtmsg.errmsg = req.exception.Message;
 			}
+			Action<Msg> cb = req.userInfo as Action<Msg>;
+			cb (rtmsg);
 			if(m_receiveCallBack != null)
 			{
 					m_receiveCallBack(rtmsg);
