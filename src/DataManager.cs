@@ -82,6 +82,7 @@ public class DataManager : MonoBehaviour
         }
         SceneIndex = int.Parse(json["SceneIndex"].ToString());
         uid = json["uid"].ToString();
+        user_id = uid;
 
         if (json.ContainsKey("type"))
         {

@@ -50,7 +50,7 @@ public class StartupCatalogueTests : JobTest
 
         // host data: what GetInterfaceData handed over, and the design it names loaded
         DataManager dm = DataManager.Instance;
-        Assert.Equal(new[] { "2", "user-1", "edit", "page-t1" }, new[] { dm.SceneIndex.ToString(), dm.uid, dm.type, dm.slide_page_id });
+        Assert.Equal(new[] { "2", "user-1", "user-1", "edit", "page-t1" }, new[] { dm.SceneIndex.ToString(), dm.uid, dm.user_id, dm.type, dm.slide_page_id });
         Assert.Equal(Settings.Resolve("photo.png"), dm.textureBytes);
         Assert.Equal("cam-t1", SceneDataController.Instance._id);
         Assert.Null(Player.Find("Panel_Warning"));
