@@ -41,6 +41,15 @@ public partial class ProductItemData
     {
         get
         {
+            // A copy (Instantiate) has only the serialized Dorder: the table is read back from it.
+            if (Horder == null && Dorder.Count > 0)
+            {
+                Horder = new Hashtable();
+                foreach (MDictionary item in Dorder)
+                {
+                    Horder[item.key] = item.value;
+                }
+            }
             return Horder;
         }
         set

@@ -301,6 +301,26 @@ public class RoomViewTests : JobTest
         Assert.True(sofa != null && Active("Panel_Menu") && !Active("Panel_Product"));
     }
 
+    [Fact]
+    public void A_copied_spu_product_is_saved_with_its_bom_order()
+    {
+        Open("page-t1", "clone");
+        string folder = Settings.DataFolder;
+        Do("touch " + Sofa);
+        Do("click Button_Copy");
+        Do("touch " + Empty);
+        Do("click Button_SaveAndQuit");
+        Do("click Button_Ok");
+        Until(() => Player.Finished, "not finished");
+        string id = DataManager.Instance.slide_page_id;
+
+        Player.Quit();
+        Open(id, "edit", folder);
+        Transform[] sofas = PC.products.FindAll(p => Data(p).id == "p103").ToArray();
+        Assert.Equal(2, sofas.Length);
+        Assert.All(sofas, p => Assert.Equal("fabric", Data(p).order["finish"]));
+    }
+
     // ---------- 8. the menu ----------
 
     [Fact]
