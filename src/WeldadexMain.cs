@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -26,7 +27,26 @@ public class WeldadexMain : MonoBehaviour {
 
     void OnBoxTest()
     {
-        ProductPanel.Show(UIRoot.Instance.Center, ProductItemType.Normal);
+        if (PanelManager.Instance.productPanel != null)
+        {
+            PanelManager.Instance.productPanel.gameObject.SetActive(true);
+        }
+        else if (productPanelShow == null)
+        {
+            // The catalogue's data loads on the first tap, not in Start: DataManager keeps one
+            // interface, which AddModel's design request reads back.
+            DataManager.Instance.LoadChoseList();
+            productPanelShow = StartCoroutine(IEProductPanelShow());
+        }
+    }
+
+    Coroutine productPanelShow;
+    IEnumerator IEProductPanelShow()
+    {
+        // As in the room view's menu, the panel opens once the catalogue's data is in.
+        while (!ProductPanelData.Instance.isInitFinish)
+            yield return null;
+        PanelManager.Instance.productPanel = ProductPanel.Show(UIRoot.Instance.Center, ProductItemType.Normal);
     }
 
     void OnWeldadexAR()

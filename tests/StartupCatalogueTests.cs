@@ -290,9 +290,18 @@ public class StartupCatalogueTests : JobTest
         Until(() => Player.Find("AddModel") != null, "no main menu");
         Do("frames 2");
         Do("click BoxTest");
-        GameObject panel = Player.Find("ProductPanel");
-        Assert.NotNull(panel);
-        Assert.Same(UIRoot.Instance.Center, panel.transform.parent);
+        // the furniture catalogue, loaded on the tap, with its filters and paging
+        WaitForList(21, "no catalogue");
+        Assert.Same(UIRoot.Instance.Center, Player.Find("ProductPanel").transform.parent);
+        Do("click Btn_FunctionList");
+        Do("click Living room");
+        Do("click Sofas");
+        WaitForList(5, "sofas");
+        Do("click Btn_FunctionList");
+        Do("click 全部");
+        WaitForList(21, "all categories");
+        Do("scroll ScrollRect_Product");
+        WaitForList(24, "the second page");
         Do("click Button_Close");
         Assert.Null(Player.Find("ProductPanel"));
 
