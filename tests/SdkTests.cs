@@ -290,7 +290,7 @@ public class SdkTests : JobTest
         ObnenixLocalSave save = ObnenixLocalSave.Instance();
         save.setString("user", "tom; a:b");
         save.setInt("n", 42);
-        save.setFloat("f", 2.5f);
+        save.setFloat("f", 3f);
         save.setBool("b", true);
 
         // DESFileClass has no cipher: ObnenixFile's fallbacks keep the data (Base64 of the plain text)
@@ -302,7 +302,7 @@ public class SdkTests : JobTest
         Assert.NotSame(save, next);
         Assert.Equal("tom; a:b", next.getString("user"));
         Assert.Equal(42, next.getInt("n"));
-        Assert.Equal(2.5f, next.getFloat("f"));
+        Assert.Equal(3f, next.getFloat("f"));
         Assert.True(next.getBool("b"));
     }
 
@@ -316,17 +316,25 @@ public class SdkTests : JobTest
         ObnenixStringData d = new ObnenixStringData();
         d.setValue("s", "a:b;c,{d}");
         d.setValue("i", -3);
-        d.setValue("f", 0.25f);
+        d.setValue("f", 3f);
+        d.setArray("fa", new[] { 0.25f, 1E-05f });
         d.setArray("ia", new[] { 1, 2, 3 });
         d.setArray("sa", new[] { "p", "q" });
         d.setValue("dx", x);
         d.setValue("dy", y);
         d.setArray("da", new[] { y, x });
 
-        ObnenixStringData back = new ObnenixStringData(d.toDataString());
+        // written and read in a culture with a decimal comma
+        CultureInfo was = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
+        ObnenixStringData back;
+        try { back = new ObnenixStringData(d.toDataString()); }
+        finally { CultureInfo.CurrentCulture = was; }
         Assert.Equal("a:b;c,{d}", back.getStringValue("s"));
         Assert.Equal(-3, back.getIntValue("i"));
-        Assert.Equal(0.25f, back.getFloatValue("f"));
+        Assert.Equal(3f, back.getFloatValue("f"));
+        Assert.Equal(new[] { 0.25f, 1E-05f }, back.getFloatArray("fa"));
         Assert.Equal(new[] { 1, 2, 3 }, back.getIntArray("ia"));
         Assert.Equal(new[] { "p", "q" }, back.getStringArray("sa"));
         Assert.Equal(1, back.getDataValue("dx").getIntValue("x"));

@@ -379,6 +379,13 @@ namespace Obnenix.Utils
 				
 				value_str.Append( stringValue_Right_SplitChar );
 			}			
+			else if( _obj is float )
+			{
+				// Round-trip digits in the invariant culture, with a "." so the reader takes it as a float
+				string f = ((float)_obj).ToString( "R", System.Globalization.CultureInfo.InvariantCulture );
+				int e = f.IndexOf( 'E' );
+				value_str.Append( f.Contains( "." ) ? f : f.Insert( e < 0 ? f.Length : e, ".0" ) );
+			}
 			else
 			{
 				value_str.Append( _obj );
@@ -593,7 +600,7 @@ namespace Obnenix.Utils
 			}					
 			else if (nvalue.ToString().Contains("."))
 			{
-				this.setValue(nkey.ToString(), System.Convert.ToSingle(nvalue.ToString()));
+				this.setValue(nkey.ToString(), System.Convert.ToSingle(nvalue.ToString(), System.Globalization.CultureInfo.InvariantCulture));
 			}
 			else
 			{
@@ -631,7 +638,7 @@ namespace Obnenix.Utils
 				}
 				else if( nvalue.ToString().Contains(".") )
 				{
-					narrList.Add( System.Convert.ToSingle( nvalue.ToString() ) );
+					narrList.Add( System.Convert.ToSingle( nvalue.ToString(), System.Globalization.CultureInfo.InvariantCulture ) );
 				}
 				else
 				{
