@@ -147,7 +147,7 @@ namespace WeldadexExample
         }
 
         // ---------- the hand on the UI ----------
-        /// <summary>A button's onClick; a toggle flips; otherwise the object's click handlers.</summary>
+        /// <summary>The object's click handlers (a Button's, a Toggle's), as the EventSystem calls them.</summary>
         static void Click(GameObject go)
         {
             // a label is clicked through the button (or toggle) it sits on
@@ -162,10 +162,6 @@ namespace WeldadexExample
                         if (up.GetChild(i).gameObject.activeInHierarchy && Clickable(up.GetChild(i))) target = up.GetChild(i).gameObject;
             }
             if (target != null) go = target;
-            Button b = go.GetComponent<Button>();
-            if (b != null) { b.onClick.Invoke(); return; }
-            Toggle t = go.GetComponent<Toggle>();
-            if (t != null) { t.isOn = !t.isOn; return; }
             if (!Pointer(go, false, false, true)) throw new CommandException(go.name + " has nothing to click");
         }
 

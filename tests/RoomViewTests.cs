@@ -62,7 +62,7 @@ public class RoomViewTests : JobTest
     }
 
     /// <summary>A button's click as the hand's click does it, with no frame run after it.</summary>
-    static void Press(GameObject button) { button.GetComponentInParent<Button>().onClick.Invoke(); }
+    static void Press(GameObject button) { button.GetComponentInParent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); }
 
     /// <summary>The hand picks a catalogue tile: a click (its model list comes), a second click closes the panel
     /// (invoked as the click does, with no frame run after it).</summary>
