@@ -139,8 +139,20 @@ namespace WeldadexExample
             h.move.controllerType = ControllerType.Move;
 
             GameObject rot = Go("Handle_Rotate", null);
-            GameObject grip = Go("Grip", rot, new Vector3(0, 0.02f, -0.6f), typeof(BoxCollider));
-            grip.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.05f, 0.2f);
+            // at the root's origin (ModelController turns about its own screen point), taken by a flat ring
+            // around the product, 0.5 to 0.7 from its centre, seen from above and below
+            GameObject grip = Go("Grip", rot, typeof(MeshCollider));
+            Vector3[] v = new Vector3[64];
+            int[] t = new int[384];
+            for (int i = 0; i < 32; i++)
+            {
+                Vector3 d = new Vector3(Mathf.Sin((i + 0.5f) * Mathf.PI / 16), 0, Mathf.Cos((i + 0.5f) * Mathf.PI / 16));
+                v[2 * i] = d * 0.5f + new Vector3(0, 0.02f, 0);
+                v[2 * i + 1] = d * 0.7f + new Vector3(0, 0.02f, 0);
+                int j = (i + 1) % 32 * 2;
+                new[] { 2 * i, 2 * i + 1, j + 1, 2 * i, j + 1, j, 2 * i, j + 1, 2 * i + 1, 2 * i, j, j + 1 }.CopyTo(t, 12 * i);
+            }
+            grip.GetComponent<MeshCollider>().sharedMesh = new Mesh { name = "Ring", vertices = v, triangles = t };
             grip.layer = layer;
             h.rot = grip.AddComponent<ModelController>();
             h.rot.controllerType = ControllerType.Rotate;

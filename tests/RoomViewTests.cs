@@ -205,10 +205,12 @@ public class RoomViewTests : JobTest
         Assert.InRange(sofa.position.y, 2.5f, 2.7f);   // 2.5 above the floor, and one step
         Assert.Equal((int)(sofa.position.y * 100) + "CM", Text("Text_High"));
 
+        // the ring, taken behind the product, turns it by the angle the hand sweeps round the product's point
         Transform grip = GameObject.Find("Handle_Rotate").transform.GetChild(0);
-        float yaw = sofa.eulerAngles.y;
-        Do("drag " + At(grip, 15) + " " + At(grip, 15, 100) + " 10");
-        Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, sofa.eulerAngles.y)) > 20f, "not turned: " + sofa.eulerAngles);
+        Vector2 p = (Vector2)Camera.main.WorldToScreenPoint(grip.TransformPoint(new Vector3(0, 0.02f, -0.6f))) - Player.ScreenPoint(grip.gameObject);
+        float yaw = sofa.eulerAngles.y, swept = (System.MathF.Atan2(p.y, p.x + 100) - System.MathF.Atan2(p.y, p.x)) * Mathf.Rad2Deg;
+        Do("drag " + At(grip, p.x, p.y) + " " + At(grip, p.x + 100, p.y) + " 10");
+        Assert.InRange(Mathf.DeltaAngle(yaw, sofa.eulerAngles.y), -swept - 0.5f, -swept + 0.5f);
         Assert.True(Mathf.Abs(Mathf.DeltaAngle(0f, sofa.eulerAngles.x)) < 0.01f && Mathf.Abs(Mathf.DeltaAngle(0f, sofa.eulerAngles.z)) < 0.01f);
     }
 
