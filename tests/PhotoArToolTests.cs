@@ -258,10 +258,10 @@ public class PhotoArToolTests : JobTest
         Assert.Equal("p101", pc.CurrentProduct.GetComponent<ProductsInfo>().productItemData.id);
         Near(at, pc.CurrentProduct.position);
 
-        // after the replace, touches work: the new product is selected and dragged
+        // after the replace, touches work: the new product is selected and dragged (from a point clear of its handles)
         Transform r = pc.CurrentProduct;
         Do("click Button_Cancel");
-        Vector3 s = Camera.main.WorldToScreenPoint(r.position + new Vector3(0.25f, 0.3f, 0));
+        Vector3 s = Camera.main.WorldToScreenPoint(r.position + new Vector3(0.3f, 0, 0));
         Do(F("touch {0} {1}", s.x, s.y));
         Assert.Same(r, pc.CurrentProduct);
         Do(F("drag {0} {1} {2} {3} 20", s.x, s.y, s.x + 200, s.y));

@@ -62,7 +62,7 @@ public class RoomViewTests : JobTest
     }
 
     /// <summary>A button's click as the hand's click does it, with no frame run after it.</summary>
-    static void Press(GameObject button) { button.GetComponentInParent<Button>().onClick.Invoke(); }
+    static void Press(GameObject button) { button.GetComponentInParent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); }
 
     /// <summary>The hand picks a catalogue tile: a click (its model list comes), a second click closes the panel
     /// (invoked as the click does, with no frame run after it).</summary>
@@ -205,10 +205,12 @@ public class RoomViewTests : JobTest
         Assert.InRange(sofa.position.y, 2.5f, 2.7f);   // 2.5 above the floor, and one step
         Assert.Equal((int)(sofa.position.y * 100) + "CM", Text("Text_High"));
 
+        // the ring, taken behind the product, turns it by the angle the hand sweeps round the product's point
         Transform grip = GameObject.Find("Handle_Rotate").transform.GetChild(0);
-        float yaw = sofa.eulerAngles.y;
-        Do("drag " + At(grip, 15) + " " + At(grip, 15, 100) + " 10");
-        Assert.True(Mathf.Abs(Mathf.DeltaAngle(yaw, sofa.eulerAngles.y)) > 20f, "not turned: " + sofa.eulerAngles);
+        Vector2 p = (Vector2)Camera.main.WorldToScreenPoint(grip.TransformPoint(new Vector3(0, 0.02f, -0.6f))) - Player.ScreenPoint(grip.gameObject);
+        float yaw = sofa.eulerAngles.y, swept = (System.MathF.Atan2(p.y, p.x + 100) - System.MathF.Atan2(p.y, p.x)) * Mathf.Rad2Deg;
+        Do("drag " + At(grip, p.x, p.y) + " " + At(grip, p.x + 100, p.y) + " 10");
+        Assert.InRange(Mathf.DeltaAngle(yaw, sofa.eulerAngles.y), -swept - 0.5f, -swept + 0.5f);
         Assert.True(Mathf.Abs(Mathf.DeltaAngle(0f, sofa.eulerAngles.x)) < 0.01f && Mathf.Abs(Mathf.DeltaAngle(0f, sofa.eulerAngles.z)) < 0.01f);
     }
 
@@ -299,6 +301,26 @@ public class RoomViewTests : JobTest
         Do("click Button_Cancel");
         Assert.Null(PC.CurrentProduct);
         Assert.True(sofa != null && Active("Panel_Menu") && !Active("Panel_Product"));
+    }
+
+    [Fact]
+    public void A_copied_spu_product_is_saved_with_its_bom_order()
+    {
+        Open("page-t1", "clone");
+        string folder = Settings.DataFolder;
+        Do("touch " + Sofa);
+        Do("click Button_Copy");
+        Do("touch " + Empty);
+        Do("click Button_SaveAndQuit");
+        Do("click Button_Ok");
+        Until(() => Player.Finished, "not finished");
+        string id = DataManager.Instance.slide_page_id;
+
+        Player.Quit();
+        Open(id, "edit", folder);
+        Transform[] sofas = PC.products.FindAll(p => Data(p).id == "p103").ToArray();
+        Assert.Equal(2, sofas.Length);
+        Assert.All(sofas, p => Assert.Equal("fabric", Data(p).order["finish"]));
     }
 
     // ---------- the menu ----------

@@ -52,7 +52,7 @@ public class StartupCatalogueTests : JobTest
 
         // host data: what GetInterfaceData handed over, and the design it names loaded
         DataManager dm = DataManager.Instance;
-        Assert.Equal(new[] { "2", "user-1", "edit", "page-t1" }, new[] { dm.SceneIndex.ToString(), dm.uid, dm.type, dm.slide_page_id });
+        Assert.Equal(new[] { "2", "user-1", "user-1", "edit", "page-t1" }, new[] { dm.SceneIndex.ToString(), dm.uid, dm.user_id, dm.type, dm.slide_page_id });
         Assert.Equal(Settings.Resolve("photo.png"), dm.textureBytes);
         Assert.Equal("cam-t1", SceneDataController.Instance._id);
         Assert.Null(Player.Find("Panel_Warning"));
@@ -112,6 +112,17 @@ public class StartupCatalogueTests : JobTest
         Assert.Equal(0, Scene);
         Assert.Null(DataManager.Instance.async);
 
+        Do("click Panel_Warning/Panel/Button_Return");
+        Assert.True(Player.Activity.IsFinished);
+        Assert.Equal(string.Empty, Player.Activity.LastDesignScheme);
+    }
+
+    [Fact]
+    public void WithoutABackendTheWarningShowsAndItsReturnHandsBackToTheHost()
+    {
+        Boot();
+        Obnenix.Url.Connection.GetConnection().serveraddress = "http://127.0.0.1:" + WeldadexServer.Backend.FreePort() + "/";
+        Until(() => Player.Find("Panel_Warning") != null, "no warning for a failed request");
         Do("click Panel_Warning/Panel/Button_Return");
         Assert.True(Player.Activity.IsFinished);
         Assert.Equal(string.Empty, Player.Activity.LastDesignScheme);
@@ -297,9 +308,18 @@ public class StartupCatalogueTests : JobTest
         Until(() => Player.Find("AddModel") != null, "no main menu");
         Do("frames 2");
         Do("click BoxTest");
-        GameObject panel = Player.Find("ProductPanel");
-        Assert.NotNull(panel);
-        Assert.Same(UIRoot.Instance.Center, panel.transform.parent);
+        // the furniture catalogue, loaded on the tap, with its filters and paging
+        WaitForList(21, "no catalogue");
+        Assert.Same(UIRoot.Instance.Center, Player.Find("ProductPanel").transform.parent);
+        Do("click Btn_FunctionList");
+        Do("click Living room");
+        Do("click Sofas");
+        WaitForList(5, "sofas");
+        Do("click Btn_FunctionList");
+        Do("click 全部");
+        WaitForList(21, "all categories");
+        Do("scroll ScrollRect_Product");
+        WaitForList(24, "the second page");
         Do("click Button_Close");
         Assert.Null(Player.Find("ProductPanel"));
 
