@@ -286,18 +286,34 @@ public class SdkTests : JobTest
         save.setInt("n", 42);
         save.setFloat("f", 3f);
         save.setBool("b", true);
+        save.setInt("gone", 1);
+        save.deleteKey("gone");
 
         // DESFileClass has no cipher: ObnenixFile's fallbacks keep the data (Base64 of the plain text)
         string plain = Encoding.UTF8.GetString(Convert.FromBase64String(File.ReadAllText(dir + "/PLS.bin")));
         Assert.Contains("user:[tom; a:b];", plain);
 
-        typeof(ObnenixLocalSave).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        ObnenixLocalSave next = ObnenixLocalSave.Instance();
+        Func<ObnenixLocalSave> restart = () =>
+        {
+            typeof(ObnenixLocalSave).GetField("s_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            return ObnenixLocalSave.Instance();
+        };
+        ObnenixLocalSave next = restart();
         Assert.NotSame(save, next);
         Assert.Equal("tom; a:b", next.getString("user"));
         Assert.Equal(42, next.getInt("n"));
         Assert.Equal(3f, next.getFloat("f"));
         Assert.True(next.getBool("b"));
+        Assert.False(next.hasKey("gone"));
+        next.deleteAll();
+        Assert.False(restart().hasKey("user"));
+
+        // a save file that doesn't parse: an empty save that takes values
+        File.WriteAllText(dir + "/PLS.bin", Convert.ToBase64String(Encoding.UTF8.GetBytes("n:x;")));
+        ObnenixLocalSave broken = restart();
+        Assert.False(broken.hasKey("n"));
+        broken.setInt("n", 1);
+        Assert.Equal(1, broken.getInt("n"));
     }
 
     [Fact]
@@ -338,6 +354,7 @@ public class SdkTests : JobTest
         Assert.Equal("b", da[0].getStringValue("y"));
         Assert.Equal(1, da[1].getIntValue("x"));
         Assert.False(da[1].hasKeyValue("y"));
+
     }
 
     [Fact]

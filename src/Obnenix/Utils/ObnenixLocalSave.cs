@@ -65,6 +65,7 @@ namespace Obnenix.Utils
 				catch( System.Exception ex ) 
 				{
 					Debug.Log(  "load file  error:"+ex );
+					saveData = new ObnenixStringData();
 				}
 			}
 		}
@@ -131,11 +132,13 @@ namespace Obnenix.Utils
 		public void deleteKey( string _key )
 		{
 			saveData.removeKeyValue( _key );
+			this.Save();
 		}
 		
 		public void deleteAll()
 		{
 			saveData.removeAll();
+			this.Save();
 		}
 				
 		//
