@@ -329,7 +329,7 @@ public class SdkTests : JobTest
         d.setValue("f", 3f);
         d.setArray("fa", new[] { 0.25f, 1E-05f });
         d.setArray("ia", new[] { 1, 2, 3 });
-        d.setArray("sa", new[] { "p", "q" });
+        d.setArray("sa", new[] { "p", "", "q" });
         d.setValue("dx", x);
         d.setValue("dy", y);
         d.setArray("da", new[] { y, x });
@@ -346,7 +346,7 @@ public class SdkTests : JobTest
         Assert.Equal(3f, back.getFloatValue("f"));
         Assert.Equal(new[] { 0.25f, 1E-05f }, back.getFloatArray("fa"));
         Assert.Equal(new[] { 1, 2, 3 }, back.getIntArray("ia"));
-        Assert.Equal(new[] { "p", "q" }, back.getStringArray("sa"));
+        Assert.Equal(new[] { "p", "", "q" }, back.getStringArray("sa"));
         Assert.Equal(1, back.getDataValue("dx").getIntValue("x"));
         Assert.Equal("b", back.getDataValue("dy").getStringValue("y"));
         Assert.False(back.getDataValue("dy").hasKeyValue("x"));
@@ -355,6 +355,11 @@ public class SdkTests : JobTest
         Assert.Equal(1, da[1].getIntValue("x"));
         Assert.False(da[1].hasKeyValue("y"));
 
+        // a nested data changed after the parent was written is in the parent's next string
+        x.setValue("x", 2);
+        back = new ObnenixStringData(d.toDataString());
+        Assert.Equal(2, back.getDataValue("dx").getIntValue("x"));
+        Assert.Equal(2, back.getDataArray("da")[1].getIntValue("x"));
     }
 
     [Fact]

@@ -319,7 +319,12 @@ namespace Obnenix.Utils
 		//
 		public virtual string toDataString()
 		{
-			if( ! isChanged )
+			// a nested data or array changes through its own reference, without this one's flag
+			bool hasNested = false;
+			foreach( object v in values.Values )
+				hasNested |= v is ObnenixStringData || v is ArrayList;
+
+			if( ! isChanged && ! hasNested )
 				return formatString;
 			else
 				isChanged = false;
@@ -625,6 +630,7 @@ namespace Obnenix.Utils
 			{
 				narrList.Add( nstrValue.ToString() );
 				nstrValue = new StringBuilder( string.Empty );
+				nvalue = new StringBuilder( string.Empty );
 			}
 			else
 			{
