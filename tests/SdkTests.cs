@@ -174,6 +174,30 @@ public class SdkTests : JobTest
     }
 
     [Fact]
+    public void Form_bodies_are_form_encoded_so_plus_ampersand_equals_and_percent_arrive_as_sent()
+    {
+        Fresh();
+        Connection c = Connection.GetConnection();
+        Msg m = Msg.Create("hickorycommon", "getSection");
+        m.val["id"] = "a+b&c=d%26 e";
+        bool back = false;
+        using (LocalServer s = new LocalServer(n => Encoding.UTF8.GetBytes("{\"err\":200}")))
+        {
+            c.Send(s.Url, m);
+            c.SendAsync(s.Url, m, r => back = true);
+            Run(() => back, "no async reply");
+            c.Send(s.Url, m, true);
+            Func<int, string> input = i => System.Web.HttpUtility.ParseQueryString(s.Requests[i].Substring(2))["input"];
+            Assert.Equal(m.ToJsonString(), input(0));
+            Assert.Equal(m.ToJsonString(), input(1));
+            Assert.NotNull(XElement.Parse(input(2)).Element("msgcount")); // Encrypt's escaped output is sent as it is
+        }
+        Param p = new Param();
+        p.AddPara("q", "x&y=z 1");
+        Assert.Equal("x&y=z 1", System.Web.HttpUtility.ParseQueryString(p.GetPostData())["q"]);
+    }
+
+    [Fact]
     public void CK_sends_need_a_login_carry_userid_and_ck_and_are_sent_again_after_a_999()
     {
         Fresh();
@@ -197,7 +221,7 @@ public class SdkTests : JobTest
             r = c.SendCK(s.Url, Msg.Create("hickorycommon", "getSection"));
             Assert.Equal(200, r.err);
             Assert.Equal(2, s.Requests.Count);
-            Assert.All(s.Requests, q => Assert.Contains("\"userid\":\"u7\",\"ck\":\"ck7\"", q));
+            Assert.All(s.Requests, q => Assert.Contains("\"userid\":\"u7\",\"ck\":\"ck7\"", WebUtility.UrlDecode(q)));
         }
     }
 

@@ -155,11 +155,14 @@ namespace WeldadexServer
             }
             else
             {
-                string text = Encoding.UTF8.GetString(body);
-                int i = text.IndexOf("input=", StringComparison.Ordinal);
-                if (i >= 0) input = text.Substring(i + 6); // the SDK does not url-encode: everything after input= is the JSON
+                // a urlencoded form: fields split at '&', names and values url-decoded (an encrypted input comes
+                // out as its <para> XML)
+                foreach (string field in Encoding.UTF8.GetString(body).Split('&'))
+                {
+                    int i = field.IndexOf('=');
+                    if (i >= 0 && WebUtility.UrlDecode(field.Substring(0, i)) == "input") input = WebUtility.UrlDecode(field.Substring(i + 1));
+                }
             }
-            if (input != null && input.StartsWith("%")) input = WebUtility.UrlDecode(input);
             if (string.IsNullOrWhiteSpace(input)) return Store.Error(null, 400, "no form field input");
             if (input.TrimStart().StartsWith("<para>")) return Store.Error(null, 400, "encrypted input is not supported by this stand-in (it has no private key)");
             JsonObject msg;

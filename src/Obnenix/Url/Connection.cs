@@ -166,8 +166,9 @@ namespace Obnenix.Url
 					{
 						serializedString = Encrypt.encrypt(serializedString);
 					}
-					// The body is one form field named input.
-					string content = "input=" + serializedString;
+					// The body is one form field named input, form-encoded (Encrypt.encrypt's output is
+					// percent-escaped already).
+					string content = "input=" + (_encrypt ? serializedString : System.Net.WebUtility.UrlEncode(serializedString));
 					byte[] data = System.Text.Encoding.UTF8.GetBytes(content);
 
 
@@ -238,7 +239,7 @@ namespace Obnenix.Url
 				if (_encrypt) {
 					serializedString = Encrypt.encrypt (serializedString);
 				}
-				string content = "input=" + serializedString;
+				string content = "input=" + (_encrypt ? serializedString : System.Net.WebUtility.UrlEncode (serializedString));
 				byte[] data = System.Text.Encoding.UTF8.GetBytes (content);
 
 				Request request = new Request ("POST", _address);

@@ -89,9 +89,10 @@ public class Param {
 		string _ret = string.Empty;
 		foreach ( DictionaryEntry item in m_paralist )
 		{
-			_ret = _ret +  item.Key + "=" + item.Value + "&";
+			_ret = _ret +  System.Net.WebUtility.UrlEncode( item.Key + "" ) + "=" + System.Net.WebUtility.UrlEncode( item.Value + "" ) + "&";
 		}
-		// Drops the trailing &. Example: a=1 and b=2 give a=1&b=2, in enumeration order.
+		// Drops the trailing &. Example: a=1 and b=2 give a=1&b=2, in enumeration order; names and
+		// values are form-encoded (a value "x&y z" goes as x%26y+z).
 		return _ret.Substring(0, _ret.Length - 1);
 	}
 	
