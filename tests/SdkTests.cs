@@ -171,6 +171,11 @@ public class SdkTests : JobTest
         Assert.Equal(-999, seen.err);
         Assert.Equal("getSection", seen.subcmd);
         Assert.Equal(Tid, thread);
+
+        // a configuration without a server address: ReConnect fails and the address is kept
+        GlobalData.GetOne().m_config.IntranetServer = new string[0];
+        Assert.False(c.ReConnect());
+        Assert.Equal("http://127.0.0.1:" + Port + "/", c.serveraddress);
     }
 
     [Fact]

@@ -97,7 +97,7 @@ namespace Obnenix.Url
 			s_urlconnection.isConnectFailed = false;
 
 			int times = 0;
-			// ServerConnect as shown always returns 0, so this loop ends on its first check.
+			// ServerConnect fails (-1) only while the configuration has no server address.
 			while(ServerConnect() != 0)
 			{
 				times++;
@@ -112,13 +112,14 @@ namespace Obnenix.Url
 		/// <summary>
 		/// Sets the server address from the configuration.
 		/// </summary>
-		/// <returns>0 on success.</returns>
+		/// <returns>0 on success, -1 without a configured server address.</returns>
 		public static int ServerConnect()
 		{
 			string[] s_address = Global.GlobalData.GetOne().getServerAddress();
 			if(s_address == null || (s_address!=null && s_address.Length<=0))
 			{
 				Debug.Log("No Config server address!!!");
+				return -1;
 			}
 			// Only the first configured address is used.
 			s_urlconnection.serveraddress = s_address[0];
