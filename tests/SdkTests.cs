@@ -172,6 +172,15 @@ public class SdkTests : JobTest
         Assert.Equal("getSection", seen.subcmd);
         Assert.Equal(Tid, thread);
 
+        // a reply that is not a message (an error page): the caller's callback gets a -999 reply too
+        using (LocalServer s = new LocalServer(n => Encoding.UTF8.GetBytes("<html>502 Bad Gateway</html>")))
+        {
+            Msg page = null;
+            c.SendAsync(s.Url, Msg.Create("hickorycommon", "getSection"), m => page = m);
+            Run(() => page != null, "no reply for an error page");
+            Assert.Equal(-999, page.err);
+        }
+
         // a configuration without a server address: ReConnect fails and the address is kept
         GlobalData.GetOne().m_config.IntranetServer = new string[0];
         Assert.False(c.ReConnect());

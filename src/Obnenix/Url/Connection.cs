@@ -261,7 +261,8 @@ namespace Obnenix.Url
 		}
 
 		/// <summary>
-		/// On failure the caller's callback and m_receiveCallBack get a -999 message.
+		/// On failure, or a reply that is not a message, the caller's callback and m_receiveCallBack get a
+		/// -999 message.
 		/// </summary>
 		void ResponseHandle(Request req)
 		{
@@ -272,14 +273,16 @@ namespace Obnenix.Url
 				Debug.Log ("[" + Utils.ObnenixUtils.ConvertDateTimeInt (DateTime.Now) + "]current return :" + result);
 
 				rtmsg = Msg.CreateFromJsonString (result);
-			} else {
+			}
+			// A reply that is not a Msg (an error page, say) fails as a transport error does.
+			if (req.exception != null || rtmsg == null) {
 				Msg sendingMsg = req.userInfo0 as Msg;
 				Debug.Log (req.exception);
 				rtmsg = new Msg ();
 				rtmsg.cmd = sendingMsg.cmd;
 				rtmsg.subcmd = sendingMsg.subcmd;
 				rtmsg.err = -999;
-				rtmsg.errmsg = req.exception.Message;
+				rtmsg.errmsg = req.exception != null ? req.exception.Message : "the reply is not a message";
 			}
 			Action<Msg> cb = req.userInfo as Action<Msg>;
 			cb (rtmsg);
