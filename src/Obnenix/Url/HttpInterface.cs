@@ -144,6 +144,12 @@ namespace Obnenix.Url
 
 		public void SendAsyn(Action<object> _callback)
 		{
+			isDone = false;
+			if (sendMsg == null)
+			{
+				Debug.LogError("Please prepare param to send!!!");
+				return ;
+			}
 			if (_callback != null)
 			{
 				if (asynCallBacks.ContainsKey(m_cmd.subname))
@@ -152,12 +158,6 @@ namespace Obnenix.Url
 					asynCallBacks.Add(m_cmd.subname, _callback);
 			}
 
-			isDone = false;
-			if (sendMsg == null)
-			{
-				Debug.LogError("Please prepare param to send!!!");
-				return ;
-			}
 			if (! m_cmd.needCK)
 			{
 				Connection.GetConnection().SendAsync(serverAddress, sendMsg, AsynDo, m_cmd.encrypt);
