@@ -316,6 +316,21 @@ public class SdkTests : JobTest
     }
 
     [Fact]
+    public void A_sync_pack_that_cannot_be_unzipped_ends_the_sync_as_failed()
+    {
+        Fresh();
+        using (LocalServer server = new LocalServer(n => Encoding.UTF8.GetBytes("not a zip")))
+        {
+            ObnenixSyncSystem sync = ObnenixSyncSystem.createInstance();
+            bool over = false;
+            sync.Sync(new[] { new ObnenixSyncPackData { name = "bad", version = 1, files = "p1.zip," + server.Url + "p1.zip" } }, () => over = true);
+            Run(() => over, "sync not over");
+            Assert.False(sync.isSyncOK);
+            Assert.Single(server.Requests);
+        }
+    }
+
+    [Fact]
     public void Local_save_values_survive_a_new_instance_and_are_kept_as_they_are_without_a_cipher()
     {
         string dir = Fresh();

@@ -29,6 +29,7 @@ namespace Obnenix.Sync
 		public string syncMsg;
 
 		bool isDowning = false;
+		bool isFailed = false;
 		int curVer;
 		string curSyncStr = string.Empty;
 
@@ -152,7 +153,7 @@ namespace Obnenix.Sync
 			}
 				
 
-			string extBody = curWritePath.Substring(0,curWritePath.LastIndexOf('.'));
+			string extBody = curWritePath.Substring(0,curWritePath.Length - curFileExt.Length);
 			try{
 				Obnenix.Utils.ZipManager.Instance().UnZip(curWritePath,m_path+"/tmp/");
 			}
@@ -170,10 +171,12 @@ namespace Obnenix.Sync
 			isDowning = false;
 		}
 
+		// A download or unzip failed: Sync stops and returns -1.
 		private void Reload()
 		{
 			curBytesDown = 0;
 			curFileBytesToDown = 0;
+			isFailed = true;
 			isDowning = false;
 		}
 
@@ -324,6 +327,7 @@ namespace Obnenix.Sync
 				this.totalSyncCount = allSyncs.Length;
 				this.curSyncCount = 0;
 				this.isDowning = false;
+				this.isFailed = false;
 
 
 
@@ -334,6 +338,10 @@ namespace Obnenix.Sync
 					{
 						System.Threading.Thread.Sleep(50);
 						continue;
+					}
+					if(isFailed)
+					{
+						return -1;
 					}
 
 
@@ -662,6 +670,13 @@ namespace Obnenix.Sync
 			{
 				this.syncObjs[this.currentSyncIndex].removeInstance();
 				this.syncObjs[this.currentSyncIndex] = null;
+				// The sync stops at a failed pack and is over with isSyncOK false.
+				this.syncObjs = null;
+				if(this.overBack != null)
+				{
+					overBack();
+					overBack = null;
+				}
 			}
 			else
 			{
