@@ -102,6 +102,21 @@ public class StartupCatalogueTests : JobTest
     }
 
     [Fact]
+    public void AFirstStartWhoseBundledPackCannotBeWrittenLocallyIsNotMarkedWritten()
+    {
+        Boot(edit: s =>
+        {
+            string assets = Path.Combine(s.DataFolder, "app", Application.identifier, "assets", "SyncFiles");
+            Directory.CreateDirectory(assets);
+            File.WriteAllText(Path.Combine(assets, "pack.zip"), "pack");
+            // a folder where the pack is to be written: the write fails
+            Directory.CreateDirectory(Path.Combine(s.DataFolder, "Android", "data", Application.identifier, "files", "pack.zip"));
+        });
+        Until(() => GlobalData.GetOne().bFilesOver == 1, "the first start's sync did not end");
+        Assert.False(ObnenixLocalSave.Instance().hasKey("LocalFileGetState"));
+    }
+
+    [Fact]
     public void AnUnknownDesignShowsTheWarningWhoseReturnHandsBackToTheHost()
     {
         Boot(edit: s => s.Interface.slide_page_id = "no-such-page");

@@ -228,6 +228,8 @@ namespace Obnenix.Global
 			else
 			{
 				this.bFilesOver = 2;
+				// Application paths are read here, on the main thread, not in the worker below.
+				string _localDir = Application.persistentDataPath + "/";
 				
 				Func<object, object> am = delegate(object one)
 				{
@@ -240,8 +242,9 @@ namespace Obnenix.Global
 						File.Copy (filePath, _localPath);
 					} catch (System.Exception e) {
 						Debug.Log(" Exception :: " + e);
+						return -1;
 					}
-					ZipManager.Instance().UnZip(_localPath, Application.persistentDataPath + "/");
+					ZipManager.Instance().UnZip(_localPath, _localDir);
 					
 					DeleteFile(_localPath);
 					
@@ -272,6 +275,10 @@ namespace Obnenix.Global
 			if(string.IsNullOrEmpty(this.www.error))
 			{
 				this.bFilesOver = 2;
+				// The download's bytes and the application paths are read here, on the main thread; the
+				// download is disposed in SyncPartNext, on the main thread too.
+				byte[] _bytes = this.www.bytes;
+				string _localDir = Application.persistentDataPath + "/";
 				
 				Func<object, object> am = delegate(object one)
 				{
@@ -281,12 +288,12 @@ namespace Obnenix.Global
 						DeleteFile (_localPath);
 					}
 					
-					ObnenixFile.WriteFileContent(_localPath, this.www.bytes);
+					if (ObnenixFile.WriteFileContent(_localPath, _bytes) != 0)
+						return -1;
 					
-					ZipManager.Instance().UnZip(_localPath, Application.persistentDataPath + "/");
+					ZipManager.Instance().UnZip(_localPath, _localDir);
 					
 					DeleteFile(_localPath);
-					this.www.Dispose();
 					return 0;
 				};
 				
@@ -309,6 +316,9 @@ namespace Obnenix.Global
 			Resources.UnloadUnusedAssets();
 			GC.Collect();
 			
+			// -1: the pack could not be written; stop, and write the files again next start.
+			if ((-1).Equals(_obj))
+				return syncCallBack(_obj);
 			StartCoroutine(AndroidSync(currentIndex+1));
 			
 			return 0;
@@ -324,7 +334,9 @@ namespace Obnenix.Global
 			}
 			
 			this.bFilesOver = 1;
-			ObnenixLocalSave.Instance().setBool(LOCAL_FILE_WRITE_KEY, true);
+			// -1: the bundled pack could not be copied or written, so it is not marked as written.
+			if (!(-1).Equals(_obj))
+				ObnenixLocalSave.Instance().setBool(LOCAL_FILE_WRITE_KEY, true);
 			return 0;
 		}
 		
