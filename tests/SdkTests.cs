@@ -171,6 +171,44 @@ public class SdkTests : JobTest
         Assert.Equal(-999, seen.err);
         Assert.Equal("getSection", seen.subcmd);
         Assert.Equal(Tid, thread);
+
+        // a reply that is not a message (an error page): the caller's callback gets a -999 reply too
+        using (LocalServer s = new LocalServer(n => Encoding.UTF8.GetBytes("<html>502 Bad Gateway</html>")))
+        {
+            Msg page = null;
+            c.SendAsync(s.Url, Msg.Create("hickorycommon", "getSection"), m => page = m);
+            Run(() => page != null, "no reply for an error page");
+            Assert.Equal(-999, page.err);
+        }
+
+        // a configuration without a server address: ReConnect fails and the address is kept
+        GlobalData.GetOne().m_config.IntranetServer = new string[0];
+        Assert.False(c.ReConnect());
+        Assert.Equal("http://127.0.0.1:" + Port + "/", c.serveraddress);
+    }
+
+    [Fact]
+    public void Form_bodies_are_form_encoded_so_plus_ampersand_equals_and_percent_arrive_as_sent()
+    {
+        Fresh();
+        Connection c = Connection.GetConnection();
+        Msg m = Msg.Create("hickorycommon", "getSection");
+        m.val["id"] = "a+b&c=d%26 e";
+        bool back = false;
+        using (LocalServer s = new LocalServer(n => Encoding.UTF8.GetBytes("{\"err\":200}")))
+        {
+            c.Send(s.Url, m);
+            c.SendAsync(s.Url, m, r => back = true);
+            Run(() => back, "no async reply");
+            c.Send(s.Url, m, true);
+            Func<int, string> input = i => System.Web.HttpUtility.ParseQueryString(s.Requests[i].Substring(2))["input"];
+            Assert.Equal(m.ToJsonString(), input(0));
+            Assert.Equal(m.ToJsonString(), input(1));
+            Assert.NotNull(XElement.Parse(input(2)).Element("msgcount")); // Encrypt's escaped output is sent as it is
+        }
+        Param p = new Param();
+        p.AddPara("q", "x&y=z 1");
+        Assert.Equal("x&y=z 1", System.Web.HttpUtility.ParseQueryString(p.GetPostData())["q"]);
     }
 
     [Fact]
@@ -197,7 +235,7 @@ public class SdkTests : JobTest
             r = c.SendCK(s.Url, Msg.Create("hickorycommon", "getSection"));
             Assert.Equal(200, r.err);
             Assert.Equal(2, s.Requests.Count);
-            Assert.All(s.Requests, q => Assert.Contains("\"userid\":\"u7\",\"ck\":\"ck7\"", q));
+            Assert.All(s.Requests, q => Assert.Contains("\"userid\":\"u7\",\"ck\":\"ck7\"", WebUtility.UrlDecode(q)));
         }
     }
 
@@ -273,6 +311,21 @@ public class SdkTests : JobTest
             bool again = false;
             same.Sync(packs, () => again = true);
             Run(() => again, "second sync not over");
+            Assert.Single(server.Requests);
+        }
+    }
+
+    [Fact]
+    public void A_sync_pack_that_cannot_be_unzipped_ends_the_sync_as_failed()
+    {
+        Fresh();
+        using (LocalServer server = new LocalServer(n => Encoding.UTF8.GetBytes("not a zip")))
+        {
+            ObnenixSyncSystem sync = ObnenixSyncSystem.createInstance();
+            bool over = false;
+            sync.Sync(new[] { new ObnenixSyncPackData { name = "bad", version = 1, files = "p1.zip," + server.Url + "p1.zip" } }, () => over = true);
+            Run(() => over, "sync not over");
+            Assert.False(sync.isSyncOK);
             Assert.Single(server.Requests);
         }
     }

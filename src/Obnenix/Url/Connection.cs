@@ -97,7 +97,7 @@ namespace Obnenix.Url
 			s_urlconnection.isConnectFailed = false;
 
 			int times = 0;
-			// ServerConnect as shown always returns 0, so this loop ends on its first check.
+			// ServerConnect fails (-1) only while the configuration has no server address.
 			while(ServerConnect() != 0)
 			{
 				times++;
@@ -112,13 +112,14 @@ namespace Obnenix.Url
 		/// <summary>
 		/// Sets the server address from the configuration.
 		/// </summary>
-		/// <returns>0 on success.</returns>
+		/// <returns>0 on success, -1 without a configured server address.</returns>
 		public static int ServerConnect()
 		{
 			string[] s_address = Global.GlobalData.GetOne().getServerAddress();
 			if(s_address == null || (s_address!=null && s_address.Length<=0))
 			{
 				Debug.Log("No Config server address!!!");
+				return -1;
 			}
 			// Only the first configured address is used.
 			s_urlconnection.serveraddress = s_address[0];
@@ -166,8 +167,9 @@ namespace Obnenix.Url
 					{
 						serializedString = Encrypt.encrypt(serializedString);
 					}
-					// The body is one form field named input.
-					string content = "input=" + serializedString;
+					// The body is one form field named input, form-encoded (Encrypt.encrypt's output is
+					// percent-escaped already).
+					string content = "input=" + (_encrypt ? serializedString : System.Net.WebUtility.UrlEncode(serializedString));
 					byte[] data = System.Text.Encoding.UTF8.GetBytes(content);
 
 
@@ -238,7 +240,7 @@ namespace Obnenix.Url
 				if (_encrypt) {
 					serializedString = Encrypt.encrypt (serializedString);
 				}
-				string content = "input=" + serializedString;
+				string content = "input=" + (_encrypt ? serializedString : System.Net.WebUtility.UrlEncode (serializedString));
 				byte[] data = System.Text.Encoding.UTF8.GetBytes (content);
 
 				Request request = new Request ("POST", _address);
@@ -259,7 +261,8 @@ namespace Obnenix.Url
 		}
 
 		/// <summary>
-		/// On failure the caller's callback and m_receiveCallBack get a -999 message.
+		/// On failure, or a reply that is not a message, the caller's callback and m_receiveCallBack get a
+		/// -999 message.
 		/// </summary>
 		void ResponseHandle(Request req)
 		{
@@ -270,14 +273,16 @@ namespace Obnenix.Url
 				Debug.Log ("[" + Utils.ObnenixUtils.ConvertDateTimeInt (DateTime.Now) + "]current return :" + result);
 
 				rtmsg = Msg.CreateFromJsonString (result);
-			} else {
+			}
+			// A reply that is not a Msg (an error page, say) fails as a transport error does.
+			if (req.exception != null || rtmsg == null) {
 				Msg sendingMsg = req.userInfo0 as Msg;
 				Debug.Log (req.exception);
 				rtmsg = new Msg ();
 				rtmsg.cmd = sendingMsg.cmd;
 				rtmsg.subcmd = sendingMsg.subcmd;
 				rtmsg.err = -999;
-				rtmsg.errmsg = req.exception.Message;
+				rtmsg.errmsg = req.exception != null ? req.exception.Message : "the reply is not a message";
 			}
 			Action<Msg> cb = req.userInfo as Action<Msg>;
 			cb (rtmsg);
