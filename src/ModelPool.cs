@@ -26,10 +26,11 @@ public class ModelPool : MonoBehaviour
         CreateBlueBox(productItemData);
         // Inserted at activeIndex so it is the next item picked up by the loader.
         ProductItemDatas.Insert(activeIndex,productItemData);
+        // Set before the start: a load with no mesh files completes inside it and clears the flag.
         if (!Exe)
         {
-            StartCoroutine(CheckTask());
             Exe = true;
+            StartCoroutine(CheckTask());
         }
     }
 
@@ -53,13 +54,17 @@ public class ModelPool : MonoBehaviour
                 }
         });
         CreateBlueBox(productItemDatas);//放小蓝盒子
-        // Replaces the queue with the sorted list; the caller's list is then held and changed
-        // here.
+        // The sorted list becomes the queue behind the items still queued or loading (moved to its
+        // front, so activeIndex still counts those in flight); the caller's list is then held and
+        // changed here.
+        productItemDatas.InsertRange(0, ProductItemDatas);
+        ProductItemDatas.Clear();
         ProductItemDatas = productItemDatas;
+        // Set before the start: a load with no mesh files completes inside it and clears the flag.
         if (!Exe)
         {
-            StartCoroutine(CheckTask());
             Exe = true;
+            StartCoroutine(CheckTask());
         }
     }
 
@@ -94,6 +99,8 @@ public class ModelPool : MonoBehaviour
             activeIndex += 1;
             while (activeIndex >= ProductsLimit) yield return null;
         }
+        // Every queued item is started: an item added from here on needs a new loader.
+        Exe = false;
 
         while (activeIndex > 0) yield return null;
         yield return null;
