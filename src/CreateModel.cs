@@ -46,13 +46,13 @@ public class CreateModel : MonoBehaviour
         LoadModel(oBJFILE);
     }
 
-    IEnumerator LoadTex(string path_Pic, Color m_Color)
+    IEnumerator LoadTex(string path_Pic, Color m_Color, MeshRenderer mr)
     {
         // Textures are cached by path in ModelPool, so each picture is downloaded only once.
         if (ModelPool.Instance.cache_pic.ContainsKey(path_Pic))
         {
             Texture2D tex = ModelPool.Instance.cache_pic[path_Pic];
-            transform.GetChild(0).GetChild(0).gameObject.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", tex);
+            mr.material.SetTexture("_MainTex", tex);
         }
         else
         {
@@ -68,8 +68,9 @@ public class CreateModel : MonoBehaviour
                 {
                     ModelPool.Instance.cache_pic.Add(path_Pic, tex);
                 }
-                transform.GetChild(0).GetChild(0).gameObject.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", tex);
+                mr.material.SetTexture("_MainTex", tex);
             }
+            www.Dispose();
         }
         // Invoked even when the download failed, so callers are not left waiting.
         if (OnUnitFinishCallBack != null)
@@ -78,7 +79,7 @@ public class CreateModel : MonoBehaviour
         if (m_Color != Color.white)
         {
             m_Color.a = 0.1f;
-            transform.GetChild(0).GetChild(0).gameObject.GetComponent<MeshRenderer>().material.SetColor("_Color", m_Color);
+            mr.material.SetColor("_Color", m_Color);
         }
     }
 
@@ -87,7 +88,16 @@ public class CreateModel : MonoBehaviour
         string path01 = DataManager.Instance.loadingHttp + m_path + "/token/YOUR_ACCESS_TOKEN";
         WWW www = new WWW(path01);
         while (!www.isDone) { yield return null; }
+        // A failed download makes no mesh: the error text is no OBJ. The caller still gets its callback.
+        if (www.error != null)
+        {
+            www.Dispose();
+            if (OnUnitFinishCallBack != null)
+                OnUnitFinishCallBack.Invoke(path_Pic);
+            yield break;
+        }
         string objfile = www.text;
+        www.Dispose();
         GameObject go = new GameObject();
         // Incoming values are in thousandths of a unit with Y and Z swapped; e.g. position (1500,
         // 200, 3000) becomes (1.5, 3, 0.2).
@@ -105,10 +115,10 @@ public class CreateModel : MonoBehaviour
         mr.enabled = false;
         go.transform.root.GetComponent<ProductHighlightingController>().ResetHighliting();
         // The callback fires exactly once: here when there is no texture, otherwise at the end of
-        // LoadTex.
+        // LoadTex (or above when the download failed).
         if (path_Pic != string.Empty)
         {
-            j = LoadTex(path_Pic, m_Color);
+            j = LoadTex(path_Pic, m_Color, mr);
             StartCoroutine(j);
         }
         else if (OnUnitFinishCallBack != null)

@@ -146,8 +146,10 @@ public class ModelPool : MonoBehaviour
         _callback(productItemData.uid);
         for (int i = 0; i < _gameObject.transform.childCount; i++)
         {
-            // Assumes each mesh child has the nested child path set up by the model loader.
-            _gameObject.transform.GetChild(i).GetChild(0).GetChild(0).GetComponent<MeshRenderer>().enabled = true;
+            // Assumes each mesh child has the nested child path set up by the model loader; one
+            // whose download failed has none.
+            if (_gameObject.transform.GetChild(i).childCount > 0)
+                _gameObject.transform.GetChild(i).GetChild(0).GetChild(0).GetComponent<MeshRenderer>().enabled = true;
         }
 
         if (productItemData.sourceIndex == 1)

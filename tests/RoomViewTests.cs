@@ -3,6 +3,7 @@
 // their actions (introduction, replace, copy, delete, cancel) and the menu (clear all, scene adjust, save and
 // quit, return). Most run on page-t1; adding runs on the backend's camera set cam-t7, an empty room whose level
 // camera has the floor, the far wall and the ceiling under the app's placing points.
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -170,6 +171,39 @@ public class RoomViewTests : JobTest
         Transform lund = Product("p104");
         Near(at, lund.position);
         Near(angles, lund.eulerAngles);
+    }
+
+    // ---------- model loading ----------
+
+    [Fact]
+    public void Products_added_while_others_load_all_load_and_a_failed_mesh_file_makes_no_mesh()
+    {
+        Open();
+        OBJFILE table = Data(Product("p106")).OBJFILES[0], missing = new OBJFILE();
+        missing.ValidData.objfile = "missing.obj";
+        missing.ValidData.picfile = string.Empty;
+        ProductItemData Item(long uid, params OBJFILE[] files) { return new ProductItemData { uid = uid, id = "p106", sourceIndex = 2, OBJFILES = new List<OBJFILE>(files) }; }
+        ProductItemData broken = Item(5, missing, table);
+        ModelPool.Instance.AddDaata(Item(1));   // no mesh files: done at once
+        ModelPool.Instance.AddDaata(Item(2, table));
+        ModelPool.Instance.AddDaata(Item(3, table));   // the loader waits for 2 only
+        ModelPool.Instance.AddDaata(new List<ProductItemData> { Item(4, table), broken });
+        Until(Loaded, "added products not loaded");
+        Assert.Equal(9, PC.products.Count);
+        Transform p = PC.products.Find(t => Data(t) == broken);
+        Assert.Empty(p.GetChild(0).GetComponentsInChildren<MeshFilter>());
+
+        // a second load on the same unit: its picture and tint go to its own new mesh
+        CreateModel unit = p.GetChild(1).GetComponent<CreateModel>();
+        OBJFILE tinted = new OBJFILE();
+        tinted.ValidData.objfile = table.ValidData.objfile;
+        tinted.ValidData.picfile = table.ValidData.picfile;
+        tinted.ValidData.color = Color.red;
+        bool done = false;
+        unit.LoadModel(tinted, pic => done = true);
+        Until(() => done, "second load not done");
+        Assert.Equal(new Color(1, 0, 0, 0.1f), unit.transform.GetChild(1).GetChild(0).GetComponent<MeshRenderer>().material.color);
+        Assert.NotEqual(new Color(1, 0, 0, 0.1f), unit.transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().material.color);
     }
 
     // ---------- select, move, turn, lift ----------
