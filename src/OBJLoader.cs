@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Rendering;
 
 /// <summary>
 /// Attached to a scene object, it downloads one OBJ text file, parses it and adds one child mesh
@@ -18,16 +20,17 @@ public class OBJLoader : MonoBehaviour
     public static bool splitByMaterial = false;
 
     /// <summary>
-    /// cmps[0] is the line keyword. With four parts the result is x y z; otherwise the Vector2
-    /// widens to a Vector3 with z = 0.
+    /// cmps[0] is the line keyword. With four parts or more (a "v" line may go on with w or a
+    /// colour) the result is x y z; otherwise the Vector2 widens to a Vector3 with z = 0. Numbers
+    /// are read in the invariant culture, as the file writes them, whatever the phone's locale.
     /// </summary>
     private static Vector3 ParseVectorFromCMPS(string[] cmps)
     {
-        float x = float.Parse(cmps[1]);
-        float y = float.Parse(cmps[2]);
-        if (cmps.Length == 4)
+        float x = float.Parse(cmps[1], CultureInfo.InvariantCulture);
+        float y = float.Parse(cmps[2], CultureInfo.InvariantCulture);
+        if (cmps.Length >= 4)
         {
-            float z = float.Parse(cmps[3]);
+            float z = float.Parse(cmps[3], CultureInfo.InvariantCulture);
             return new Vector3(x, y, z);
         }
         return new Vector2(x, y);
@@ -173,6 +176,11 @@ public class OBJLoader : MonoBehaviour
                 {
                     meshNames.Add(old_materialname);
                 }
+                // With splitting on, the faces that follow go to the mesh named after the material.
+                if (splitByMaterial)
+                {
+                    old_meshname = old_materialname;
+                }
             }
             else if (cmps[0] == "v")
             {
@@ -230,6 +238,11 @@ public class OBJLoader : MonoBehaviour
                             ind_v = int.Parse(subcmps[1]) - 1;
                         }
                     }
+                    // A negative index counts back from the last one read so far: -1 (here -2) is
+                    // the latest.
+                    if (ind_a < -1) ind_a += positions.Count + 1;
+                    if (ind_v < -1) ind_v += texcoords.Count + 1;
+                    if (ind_i < -1) ind_i += normals.Count + 1;
                     // The key makes each distinct position/uv/normal triple a single vertex, e.g.
                     // "4|-1|2". Repeated corners reuse the earlier index.
                     string compKey = ind_a + "|" + ind_v + "|" + ind_i;
@@ -264,6 +277,15 @@ public class OBJLoader : MonoBehaviour
                             newUVs.Add(texcoords[ind_v]);
                         }
                     }
+                }
+                // Faces before the first g/o or usemtl line still get their mesh and submesh.
+                if (!meshNames.Contains(old_meshname))
+                {
+                    meshNames.Add(old_meshname);
+                }
+                if (!materialNames.Contains(old_materialname))
+                {
+                    materialNames.Add(old_materialname);
                 }
                 // This is a fan triangulation. A quad [a,b,c,d] gives (a,b,c) and (a,c,d); n
                 // corners give n-2 triangles, and fewer than 3 give none.
@@ -349,7 +371,8 @@ public class OBJLoader : MonoBehaviour
             }
 
             // The vertices are assigned before the triangles, because the triangle indices must
-            // refer to existing vertices.
+            // refer to existing vertices. 16-bit indices reach 65535 vertices only.
+            mesh.indexFormat = ModelVertices.Count > 65535 ? IndexFormat.UInt32 : IndexFormat.UInt16;
             mesh.vertices = ModelVertices.ToArray();
             mesh.normals = ModelNormals.ToArray();
             mesh.uv = ModelUV.ToArray();
@@ -362,7 +385,6 @@ public class OBJLoader : MonoBehaviour
                 mesh.RecalculateNormals();
 
             }
-            mesh.RecalculateNormals();
             // Bounds are needed for culling, since the vertices were set by hand.
             mesh.RecalculateBounds();
             MeshFilter filter = group.AddComponent<MeshFilter>();

@@ -206,6 +206,33 @@ public class RoomViewTests : JobTest
         Assert.NotEqual(new Color(1, 0, 0, 0.1f), unit.transform.GetChild(0).GetChild(0).GetComponent<MeshRenderer>().material.color);
     }
 
+    [Fact]
+    public void Obj_text_keeps_faces_without_a_material_or_with_relative_indices_in_a_comma_locale_and_splits_by_material()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            GameObject go = new GameObject("Obj");
+            go.AddComponent<OBJLoader>().LoadOBJ("v 0 0 0.5 1 0 0\nv 1 0 0.5\nv 0 1 0.5\nf -3 -2 -1\n");
+            Mesh m = go.GetComponentInChildren<MeshFilter>().sharedMesh;
+            Assert.Equal(new[] { 0, 1, 2 }, m.triangles);
+            Assert.Equal(new Vector3(0, 0, 0.5f), m.vertices[0]);
+
+            OBJLoader.splitByMaterial = true;
+            go = new GameObject("Split");
+            go.AddComponent<OBJLoader>().LoadOBJ("g box\nusemtl red\nv 0 0 0\nv 1 0 0\nv 0 1 0\nv 1 1 0\nf 1 2 3\nusemtl blue\nf 2 4 3\n");
+            MeshFilter[] parts = go.GetComponentsInChildren<MeshFilter>();
+            Assert.Equal(new[] { "red", "blue" }, System.Array.ConvertAll(parts, f => f.name));
+            Assert.All(parts, f => Assert.Equal(3, f.sharedMesh.triangles.Length));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            OBJLoader.splitByMaterial = false;
+        }
+    }
+
     // ---------- select, move, turn, lift ----------
 
     [Fact]

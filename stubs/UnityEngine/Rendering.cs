@@ -20,6 +20,9 @@ namespace UnityEngine
 
         public Mesh() { }
 
+        /// <summary>Held only: the index buffer's width (no renderer reads it).</summary>
+        public Rendering.IndexFormat indexFormat { get; set; }
+
         internal Vector3[] VerticesNoCopy { get { return m_Vertices; } }
         internal Vector2[] UVNoCopy { get { return m_UV; } }
         internal List<int[]> SubMeshesNoCopy { get { return m_SubMeshes; } }
@@ -388,4 +391,9 @@ namespace UnityEngine
         }
 
     }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum IndexFormat { UInt16 = 0, UInt32 = 1 }
 }
