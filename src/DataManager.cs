@@ -796,9 +796,10 @@ public class DataManager : MonoBehaviour
         if (type == "sku")
         {
             Hashtable files = ExtensionMethods.GetHashtable(hashtable_sku, "obj_files");
+            // A sku without model files still has its size read and ends the wait.
             if (files == null)
             {
-                return;
+                files = new Hashtable();
             }
             foreach (object s in files.Keys)
             {

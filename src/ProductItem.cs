@@ -156,8 +156,8 @@ public class ProductItem : MonoBehaviour
                 Hashtable models = (Hashtable)DataManager.Instance.hashtable_sku["obj_files"];
                 // Cleared as each reply is read, so a repeated tap does not add the same files twice.
                 productItemData.OBJFILES.Clear();
-                // With no obj_files, Size is left unchanged and the init callback never runs.
-                if (models == null) return;
+                // With no obj_files the list stays empty; the size is still read and the tap goes on.
+                if (models == null) models = new Hashtable();
                 foreach (object obj_key in models.Keys)
                 {
                     if (models[obj_key].GetType() == typeof(Hashtable))

@@ -88,7 +88,8 @@ public partial class ProductItemData
                  // The list is emptied as the reply is read, so a callback run twice does not add
                  // its files again.
                  OBJFILES.Clear();
-                 if (hash == null) return;
+                 // Without obj_files the list stays empty; the size is still read and OnFinish runs.
+                 if (hash == null) hash = new Hashtable();
                  foreach (var tempID in hash.Keys)
                  {
                      // Only entries that are themselves Hashtables become OBJFILE items. Other

@@ -299,6 +299,36 @@ public class StartupCatalogueTests : JobTest
         Assert.Equal("家具", Player.Find("Btn_Type/Text").GetComponent<UnityEngine.UI.Text>().text);
     }
 
+    [Fact]
+    public void ASkuWithoutModelFilesStillOpensInTheDesignAndIsChosenInTheCatalogue()
+    {
+        // a backend whose sku reply for the design's coffee table (p106) has no obj_files
+        string dir = Path.Combine(Path.GetTempPath(), "weldadex-data-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (string f in Directory.GetFiles(Path.Combine(Repo, "stubs", "Server", "data"), "*.json"))
+            File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+        System.Text.Json.Nodes.JsonNode skus = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "skus.json")));
+        skus["p106"].AsObject().Remove("obj_files");
+        File.WriteAllText(Path.Combine(dir, "skus.json"), skus.ToJsonString());
+        using (WeldadexServer.Backend backend = new WeldadexServer.Backend(0, dir))
+        {
+            Boot();
+            Obnenix.Url.Connection.GetConnection().serveraddress = backend.Url;
+            // every product of the design comes in, the coffee table without models
+            Until(RoomViewTests.Loaded, "products not loaded", 60);
+            Assert.Equal(4, ProductsController.Instance.products.Count);
+            OpenRoomView();
+            OpenCatalogue();
+            ProductItem table = Tiles().First(t => t.productItemData.id == "p106");
+            Do("click Round coffee table");
+            Until(() => table.OBJFILESInitFinish, "the tap on the coffee table did nothing");
+            Assert.False(table.DownTip.gameObject.activeSelf);
+            Do("click Round coffee table");
+            Assert.Null(Player.Find("ProductPanel"));
+        }
+        Directory.Delete(dir, true);
+    }
+
     // ---------- the main menu (scene 4) ----------
 
     [Fact]
