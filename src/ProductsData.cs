@@ -157,8 +157,9 @@ public partial class OBJFILE
         ValidData.position = this.position;
         ValidData.rotation = this.rotation;
         // Precedence: the multi-material's diffuse map wins, then applyPicture, then the default
-        // picture and shader. Only applyPicture supplies a color; the others keep white.
-        if (multiApplyPicture != null)
+        // picture and shader. Only applyPicture supplies a color; the others keep white. A
+        // multi-material without a diffuse map is passed over.
+        if (multiApplyPicture != null && multiApplyPicture.baseMarerial_diffuse != null)
         {
             ValidData.offset = multiApplyPicture.baseMarerial_diffuse.center;
             // Tiling is 50 divided by size. For example, size 25×100 gives tiling 2×0.5. A size of

@@ -173,6 +173,9 @@ public class TableTests
         Assert.Equal("Vray", both.ValidData.material);
         Assert.Equal(new Vector2(1f, 5f), both.ValidData.tiling);
         Assert.Equal(Color.white, both.ValidData.color);
+        // diffuse is optional: a multi-material with only a bump map leaves the apply picture in use
+        OBJFILE bump = new OBJFILE(T("obj_file", objFile, "apply_picture", apply, "multi_apply_picture", T("texture", "Vray", "bump", T("src_file", "bump.png", "size", Size(50, 50)))));
+        Assert.Equal("apply.png", bump.ValidData.picfile);
     }
 
     [Fact]
