@@ -24,8 +24,8 @@ public static class ExtensionMethods
         {
             // Only ArrayList values get a new list, so adding or removing items in the copy leaves
             // the source list alone. Other values, including nested Hashtables, stay shared
-            // between both tables.
-            if (hashtable[entryKey].GetType() == typeof(ArrayList))
+            // between both tables; a null value is copied as null.
+            if (hashtable[entryKey] != null && hashtable[entryKey].GetType() == typeof(ArrayList))
             {
                 ArrayList tempArrayList = new ArrayList((ArrayList)hashtable[entryKey]);
                 tempHashtable.Add(entryKey, tempArrayList);

@@ -26,7 +26,7 @@ public class TableTests
     {
         Hashtable inner = T("a", 1);
         ArrayList list = new ArrayList { 1, 2 };
-        Hashtable src = T("list", list, "inner", inner, "n", 5);
+        Hashtable src = T("list", list, "inner", inner, "n", 5, "none", null);
 
         Hashtable copy = src.CopyHashtable();
         ((ArrayList)copy["list"]).Add(3);
@@ -34,6 +34,7 @@ public class TableTests
         Assert.Equal(2, list.Count);
         Assert.Same(inner, copy["inner"]);
         Assert.Equal(5, copy["n"]);
+        Assert.True(copy.ContainsKey("none"));
         Assert.Null(((Hashtable)null).CopyHashtable());
         Assert.Null(src.GetHashtable("missing"));
         Assert.Null(((Hashtable)null).GetHashtable("list"));
