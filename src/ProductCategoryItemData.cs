@@ -55,9 +55,11 @@ public class ProductCategoryItemData
             foreach (string key in value.GetHashtable("items").Keys)
             {
                 ProductCategoryItemData data = new ProductCategoryItemData(value.GetHashtable("items").GetHashtable(key));
-                // Children are keyed by their order, so two siblings with the same order make
-                // Dictionary.Add throw.
-                items.Add(data.order, data);
+                // Children are keyed by their order; a sibling whose order is taken gets the next
+                // free key, so both are kept.
+                int order_key = data.order;
+                while (items.ContainsKey(order_key)) order_key++;
+                items.Add(order_key, data);
             }
         }
     }

@@ -112,7 +112,8 @@ public class TableTests
     {
         ProductPanelData d = FreshPanelData();
         Hashtable tree = T("1", T("identify", "living", "name", "Living", "order", "1",
-                               "items", T("1", T("identify", "living_sofa", "name", "Sofas", "order", "1"))));
+                               "items", T("1", T("identify", "living_sofa", "name", "Sofas", "order", "1"),
+                                          "2", T("identify", "living_table", "name", "Tables", "order", "1"))));
         d.InitCategory(tree, "C1");
         Assert.Equal("C1", d.Map_Category_ParentCategory["living"]);
         Assert.Equal("living", d.Map_Category_ParentCategory["living_sofa"]);
@@ -128,6 +129,8 @@ public class TableTests
         Assert.Equal("全部", brands[0].name);
         Assert.Equal("b01", brands[2].identify);
         Assert.Single(d.CategoryList["C1"][CategoryType.Makeup]);
+        // two siblings with the same order are both kept
+        Assert.Equal(2, d.CategoryList["C1"][CategoryType.Category][1].items.Count);
     }
 
     [Fact]
