@@ -69,8 +69,16 @@ public class ConfigButton : MonoBehaviour
             yield return null;
         }
         Debug.Log("load");
+        // A failed download hides the loader and keeps nothing, so the next tap fetches it again.
+        if (www.error != null)
+        {
+            Debug.Log(www.error);
+            littleWindowsController.GetComponent<LittleWindowsController>().LoadingShow(false, 0);
+            yield break;
+        }
         // The sprite covers the whole texture with a centred pivot.
         S = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
-        SceneDataController.Instance.dic_Background.Add(path1, S);
+        // Set, not added: the same swatch turned off and on again may have fetched it twice.
+        SceneDataController.Instance.dic_Background[path1] = S;
     }
 }

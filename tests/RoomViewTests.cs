@@ -353,6 +353,14 @@ public class RoomViewTests : JobTest
         Do("click Toggle_Wall");
         // the design's wall (1) is the swatch turned on
         Assert.True(Player.Find("墙面2").transform.parent.GetComponentInChildren<Toggle>().isOn);
+        // a failed download leaves the background and keeps nothing: the next tap fetches it again
+        string http = DataManager.Instance.loadingHttp;
+        DataManager.Instance.loadingHttp = "http://127.0.0.1:" + WeldadexServer.Backend.FreePort() + "/";
+        Do("click 墙面3");
+        Until(() => !Active("Panel_LittleWindows"), "the loader stayed");
+        Assert.Same(photo, background.sprite);
+        DataManager.Instance.loadingHttp = http;
+        Do("click 墙面2");
         Do("click 墙面3");
         Until(() => background.sprite != photo, "background not changed");
         Sprite wall3 = background.sprite;
