@@ -443,15 +443,14 @@ public class ProductPanel : MonoBehaviour
                 item.ShowLoadTip = productItemType == ProductItemType.DownTip;
 
                 // One item is added per frame so a long page does not stall the UI; Finish runs
-                // only after the last item, and never when data is null.
+                // only after the last item, or at once when data is null.
                 yield return null;
             }
 
-            if (Finish != null)
-            {
-                Finish();
-            }
-
+        }
+        if (Finish != null)
+        {
+            Finish();
         }
     }
 

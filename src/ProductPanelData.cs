@@ -325,11 +325,11 @@ public class ProductPanelData
         }
         else
         {
-            // On the last page the finish flag becomes true only when a listener for OnAllInitData
-            // is attached.
+            // On the last page the finish flag becomes true, and a listener for OnAllInitData is
+            // told.
+            CurrentTypeDataInitFinish = true;
             if (OnAllInitData != null)
             {
-                CurrentTypeDataInitFinish = true;
                 OnAllInitData();
             }
             
