@@ -76,6 +76,7 @@ public class ProductsInfo : MonoBehaviour
         //while show the spirite, cut the picture, the standard
         sprite_Product = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         image_Product.sprite = sprite_Product;
+        www.Dispose();
 
     }
     IEnumerator GetLogoImage(string path)
@@ -88,6 +89,7 @@ public class ProductsInfo : MonoBehaviour
         }
         sprite_Logo = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         image_Logo.sprite = sprite_Logo;
+        www.Dispose();
         // Sizes the logo to 99 px high, keeping its aspect ratio.
         float times = 99f / sprite_Logo.texture.height;
         image_Logo.rectTransform.sizeDelta = new Vector2(sprite_Logo.texture.width * times, sprite_Logo.texture.height * times);
