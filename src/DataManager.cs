@@ -511,6 +511,14 @@ public class DataManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("ERR:" + www.error);
+            // No photo: the warning, whose return hands back to the host, instead of marking a
+            // placeholder.
+            Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
+            if (UIRoot.Instance.LoadingImage)
+            {
+                UIRoot.Instance.LoadingImage.gameObject.SetActive(false);
+            }
+            yield break;
         }
         SceneDataController.Instance.background = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         if (SceneDataController.Instance.dic_Background.ContainsKey(path))
