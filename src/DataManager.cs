@@ -511,6 +511,14 @@ public class DataManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("ERR:" + www.error);
+            // No photo: the warning, whose return hands back to the host, instead of marking a
+            // placeholder.
+            Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
+            if (UIRoot.Instance.LoadingImage)
+            {
+                UIRoot.Instance.LoadingImage.gameObject.SetActive(false);
+            }
+            yield break;
         }
         SceneDataController.Instance.background = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         if (SceneDataController.Instance.dic_Background.ContainsKey(path))
@@ -796,9 +804,10 @@ public class DataManager : MonoBehaviour
         if (type == "sku")
         {
             Hashtable files = ExtensionMethods.GetHashtable(hashtable_sku, "obj_files");
+            // A sku without model files still has its size read and ends the wait.
             if (files == null)
             {
-                return;
+                files = new Hashtable();
             }
             foreach (object s in files.Keys)
             {

@@ -26,7 +26,7 @@ public class TableTests
     {
         Hashtable inner = T("a", 1);
         ArrayList list = new ArrayList { 1, 2 };
-        Hashtable src = T("list", list, "inner", inner, "n", 5);
+        Hashtable src = T("list", list, "inner", inner, "n", 5, "none", null);
 
         Hashtable copy = src.CopyHashtable();
         ((ArrayList)copy["list"]).Add(3);
@@ -34,6 +34,7 @@ public class TableTests
         Assert.Equal(2, list.Count);
         Assert.Same(inner, copy["inner"]);
         Assert.Equal(5, copy["n"]);
+        Assert.True(copy.ContainsKey("none"));
         Assert.Null(((Hashtable)null).CopyHashtable());
         Assert.Null(src.GetHashtable("missing"));
         Assert.Null(((Hashtable)null).GetHashtable("list"));
@@ -111,7 +112,8 @@ public class TableTests
     {
         ProductPanelData d = FreshPanelData();
         Hashtable tree = T("1", T("identify", "living", "name", "Living", "order", "1",
-                               "items", T("1", T("identify", "living_sofa", "name", "Sofas", "order", "1"))));
+                               "items", T("1", T("identify", "living_sofa", "name", "Sofas", "order", "1"),
+                                          "2", T("identify", "living_table", "name", "Tables", "order", "1"))));
         d.InitCategory(tree, "C1");
         Assert.Equal("C1", d.Map_Category_ParentCategory["living"]);
         Assert.Equal("living", d.Map_Category_ParentCategory["living_sofa"]);
@@ -127,6 +129,8 @@ public class TableTests
         Assert.Equal("全部", brands[0].name);
         Assert.Equal("b01", brands[2].identify);
         Assert.Single(d.CategoryList["C1"][CategoryType.Makeup]);
+        // two siblings with the same order are both kept
+        Assert.Equal(2, d.CategoryList["C1"][CategoryType.Category][1].items.Count);
     }
 
     [Fact]
@@ -173,6 +177,9 @@ public class TableTests
         Assert.Equal("Vray", both.ValidData.material);
         Assert.Equal(new Vector2(1f, 5f), both.ValidData.tiling);
         Assert.Equal(Color.white, both.ValidData.color);
+        // diffuse is optional: a multi-material with only a bump map leaves the apply picture in use
+        OBJFILE bump = new OBJFILE(T("obj_file", objFile, "apply_picture", apply, "multi_apply_picture", T("texture", "Vray", "bump", T("src_file", "bump.png", "size", Size(50, 50)))));
+        Assert.Equal("apply.png", bump.ValidData.picfile);
     }
 
     [Fact]
