@@ -121,9 +121,18 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         float x_1f_1 = (a + c * x_z_1) / (-1 * b);
         Vector3 two = new Vector3(1, x_1f_1, x_z_1);
 
-        // Both candidates are built but this path always returns Vector3.zero, so GetPointers then
-        // gets a zero normal.
-        return Vector3.zero;
+        // The root is picked as newnewnew does for a vertical mark above the centre: both taken with
+        // Y 1, the centre direction's angle to world up against its angle to the first one, then Z.
+        // All three planes hold the centre mark, so planes 1 and 2 cross along the line to it.
+        one = one / one.y;
+        two = two / two.y;
+        Vector3 center_n = Vector3.Cross(plane1_normal, plane2_normal).normalized;
+        bool up_closer = Mathf.Abs(Vector3.Dot(center_n, Vector3.up)) > Mathf.Abs(Vector3.Dot(center_n, one.normalized));
+        if (one.z * two.z > 0)
+        {
+            return up_closer == (one.z < two.z) ? one : two;
+        }
+        return up_closer == (one.z > 0) ? one : two;
         #endregion
     }
     /// <summary>
