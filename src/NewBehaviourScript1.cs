@@ -152,10 +152,11 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         Vector3 v3_HV_two = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_HorizontalTwo.x, vScreen_HorizontalTwo.y, depth));
 
         // Here the plane normals are normalized before solving, unlike the other class with the
-        // same method.
-        Vector3 Plane_face1 = Vector3.Cross(v3_center, v3_Vertical).normalized;
-        Vector3 Plane_face2 = Vector3.Cross(v3_center, v3_HV_one).normalized;
-        Vector3 Plane_face3 = Vector3.Cross(v3_center, v3_HV_two).normalized;
+        // same method. Each plane goes through the camera and two marks.
+        Vector3 cam = Camera.main.transform.position;
+        Vector3 Plane_face1 = Vector3.Cross(v3_center - cam, v3_Vertical - cam).normalized;
+        Vector3 Plane_face2 = Vector3.Cross(v3_center - cam, v3_HV_one - cam).normalized;
+        Vector3 Plane_face3 = Vector3.Cross(v3_center - cam, v3_HV_two - cam).normalized;
         Vector3 Plane_face4 = FindGroundNormal(Plane_face1, Plane_face2, Plane_face3);
         // Flips the normal to point upward so markers are not placed below the floor. A zero
         // vector is unchanged by this.

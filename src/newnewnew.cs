@@ -156,9 +156,10 @@ public partial class newnewnew : MonoBehaviour
                 x_z_back = (Mathf.Sqrt(d) + B) / (-2 * A);
                 x_back = (Y_1 + Z_1 * x_z_back) / (-1 * X_1);
 
-                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth));
-                // Both products are absolute cosines with the direction to the centre point. The
-                // candidate (x, 1, x_z) is not normalized, so future_dot scales with its length.
+                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth)) - Camera.main.transform.position;
+                // Both products are absolute cosines with the direction from the camera to the
+                // centre point. The candidate (x, 1, x_z) is not normalized, so future_dot scales
+                // with its length.
                 float center_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, Vector3.up));
 
                 float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, 1f, x_z)));
@@ -260,7 +261,7 @@ public partial class newnewnew : MonoBehaviour
                 x_z_back = (Mathf.Sqrt(d) + B) / (-2 * A);
                 x_back = (Y_1 - Z_1 * x_z_back) / (X_1);
 
-                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth));
+                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth)) - Camera.main.transform.position;
 
                 float center_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, Vector3.up));
 
@@ -346,15 +347,16 @@ public partial class newnewnew : MonoBehaviour
     private Vector3[] GetPointers(Vector2 vScreen_center, Vector2 vScreen_Vertical, Vector2 vScreen_HorizontalOne, Vector2 vScreen_HorizontalTwo, float depth)
     {
         // Each mark is unprojected at the same depth. The cross products of the centre with each
-        // other point then give the normals of planes through the world origin. These are not
-        // camera-relative, so the result changes with the camera position.
+        // other point, both seen from the camera, then give the normals of planes through the
+        // camera.
         Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth));
         Vector3 v3_Vertical = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_Vertical.x, vScreen_Vertical.y, depth));
         Vector3 v3_HV_one = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_HorizontalOne.x, vScreen_HorizontalOne.y, depth));
         Vector3 v3_HV_two = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_HorizontalTwo.x, vScreen_HorizontalTwo.y, depth));
-        Vector3 Plane_face1 = Vector3.Cross(v3_center, v3_Vertical);
-        Vector3 Plane_face2 = Vector3.Cross(v3_center, v3_HV_one);
-        Vector3 Plane_face3 = Vector3.Cross(v3_center, v3_HV_two);
+        Vector3 cam = Camera.main.transform.position;
+        Vector3 Plane_face1 = Vector3.Cross(v3_center - cam, v3_Vertical - cam);
+        Vector3 Plane_face2 = Vector3.Cross(v3_center - cam, v3_HV_one - cam);
+        Vector3 Plane_face3 = Vector3.Cross(v3_center - cam, v3_HV_two - cam);
 
         Vector3 Plane_face4 = FindGroundNormal(Plane_face1, Plane_face2, Plane_face3, vScreen_center, vScreen_Vertical, depth);
 
