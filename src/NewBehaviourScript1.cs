@@ -60,8 +60,8 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         float h = plane3_normal.y;
         float i = plane3_normal.z;
 
-        // First pass solves with X fixed to 0 and Y to 1. A root is accepted only if it satisfies
-        // plane 1 by exact float equality, which rarely holds, so most calls fall through.
+        // First pass solves with X fixed to 0 and Y to 1. A root is accepted if it satisfies plane 1
+        // to within 0.001, which holds when the normal has no X.
         float j = d * g + e * h;
         float k = i * e + f * h;
         k = (-1) * k;
@@ -79,11 +79,11 @@ public partial class NewBehaviourScript1 : MonoBehaviour
             x_z_1 = ((k + Mathf.Sqrt(d_jiujue)) * (-1)) / (2 * j);
             x_z = (Mathf.Sqrt(d_jiujue) - k) / (2 * j);
             Debug.Log((-1 * x_z_1 * c) + "  " + (-1 * x_z * c));
-            if (b == -1 * x_z_1 * c)
+            if (Mathf.Abs(b + x_z_1 * c) < 0.001f)
             {
                 return new Vector3(x, y, x_z_1);
             }
-            else if (b == -1 * x_z * c)
+            else if (Mathf.Abs(b + x_z * c) < 0.001f)
             {
                 return new Vector3(x, y, x_z);
             }
