@@ -33,11 +33,11 @@ public partial class newnewnew : MonoBehaviour
             v = GetPointers(vector2s[0], vector2s[1], vector2s[2], vector2s[3], 10);
             Debug.Log(v[1] - v[0]);
             // All four markers share one rotation that turns their up axis onto v[1] - v[0], the
-            // estimated floor normal scaled to length 2.
-            Instantiate(go, transform.TransformPoint(v[0]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[1]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[2]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[3]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            // estimated floor normal scaled to length 2. The points are already world points.
+            Instantiate(go, v[0], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[1], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[2], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[3], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
         }
     }
 
