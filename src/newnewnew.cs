@@ -158,11 +158,10 @@ public partial class newnewnew : MonoBehaviour
 
                 Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth)) - Camera.main.transform.position;
                 // Both products are absolute cosines with the direction from the camera to the
-                // centre point. The candidate (x, 1, x_z) is not normalized, so future_dot scales
-                // with its length.
+                // centre point.
                 float center_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, Vector3.up));
 
-                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, 1f, x_z)));
+                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, 1f, x_z).normalized));
 
                 // If the centre direction is closer to world up than the first candidate is, the
                 // root with the smaller Z is kept when both roots share a sign; otherwise the
@@ -265,7 +264,7 @@ public partial class newnewnew : MonoBehaviour
 
                 float center_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, Vector3.up));
 
-                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, -1f, x_z)));
+                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, -1f, x_z).normalized));
                 if (center_dot > future_dot)
                 {
                     Debug.Log("低头");
