@@ -330,32 +330,45 @@ public class PhotoArToolTests : JobTest
     public void Tools_ground_normal_from_four_marks_and_box_faces()
     {
         Menu();
-        // newnewnew: a floor corner marked (centre, up its wall edge, along both floor lines), camera at the origin
+        // newnewnew and NewBehaviourScript1 on moved objects: a tilted room's corner marked (centre, up its wall edge, along
+        // both floor lines) by a camera off the origin; markers at the corner, 2 up its edge and 2 along each floor line
         Camera cam = Camera.main;
-        cam.transform.position = Vector3.zero;
-        cam.transform.rotation = Quaternion.Euler(20, 0, 0);
-        newnewnew tool = new GameObject("Tool").AddComponent<newnewnew>();
-        tool.go = new GameObject("Marker");
-        Player.Frames(1);
-        Vector3 c = new Vector3(0.6f, -1.5f, 5f);
-        Vector3 d1 = Quaternion.Euler(0, 30, 0) * new Vector3(-1, 0, 1).normalized, d2 = Quaternion.Euler(0, 30, 0) * new Vector3(1, 0, 1).normalized;
-        foreach (Vector3 w in new[] { c, c + Vector3.up, c + d1, c + d2 })
+        cam.transform.position = new Vector3(0.1f, 1.9f, -1.2f);
+        cam.transform.rotation = Quaternion.Euler(30, 20, 0);
+        Vector3 c = new Vector3(1, 0.4f, 1.4f);
+        void Corner(MonoBehaviour tool, GameObject marker, Quaternion room)
         {
-            Input.SetMouse(cam.WorldToScreenPoint(w), true);
+            tool.transform.position = new Vector3(2, 0, 1);
+            tool.transform.rotation = Quaternion.Euler(0, 90, 0);
             Player.Frames(1);
-            Input.SetMouse(cam.WorldToScreenPoint(w), false);
-            Input.PressKey(KeyCode.L);
-            Player.Frames(1);
-            if (w != c + d2) Assert.Empty(Named("Marker(Clone)"));
+            Vector3 up = room * Vector3.up, d1 = room * Quaternion.Euler(0, 60, 0) * new Vector3(-1, 0, 1).normalized, d2 = room * Quaternion.Euler(0, 60, 0) * new Vector3(1, 0, 1).normalized;
+            foreach (Vector3 w in new[] { c, c + up, c + d1, c + d2 })
+            {
+                Input.SetMouse(cam.WorldToScreenPoint(w), true);
+                Player.Frames(1);
+                Input.SetMouse(cam.WorldToScreenPoint(w), false);
+                Input.PressKey(KeyCode.L);
+                Player.Frames(1);
+                if (w != c + d2) Assert.Empty(Named(marker.name + "(Clone)"));
+            }
+            List<Transform> m = Named(marker.name + "(Clone)");
+            Assert.Equal(4, m.Count);
+            Vector3 sc = cam.WorldToScreenPoint(c);
+            Near(cam.ScreenToWorldPoint(new Vector3(sc.x, sc.y, 10)), m[0].position);
+            Near(m[0].position + 2 * up, m[1].position);
+            Near(d1, (m[2].position - m[0].position) / 2);
+            Near(d2, (m[3].position - m[0].position) / 2);
+            foreach (Transform t in m) Near(up, t.up);
+            Object.Destroy(tool.gameObject);
         }
-        List<Transform> m = Named("Marker(Clone)");
-        Assert.Equal(4, m.Count);
-        Vector3 sc = cam.WorldToScreenPoint(c);
-        Near(cam.ScreenToWorldPoint(new Vector3(sc.x, sc.y, 10)), m[0].position);
-        Near(m[0].position + 2 * Vector3.up, m[1].position);
-        Near(d1, (m[2].position - m[0].position) / 2);
-        Near(d2, (m[3].position - m[0].position) / 2);
-        foreach (Transform t in m) Near(Vector3.up, t.up);
+        newnewnew tool = new GameObject("Tool").AddComponent<newnewnew>();
+        Corner(tool, tool.go = new GameObject("Marker"), Quaternion.Euler(10, 0, 10));
+        NewBehaviourScript1 tool1 = new GameObject("Tool1").AddComponent<NewBehaviourScript1>();
+        Corner(tool1, tool1.go = new GameObject("Marker1"), Quaternion.Euler(10, 0, 10));
+        // a corner tilted about X only: a normal without X, found in NewBehaviourScript1's first pass
+        c = new Vector3(0.6f, -1.5f, 5);
+        tool1 = new GameObject("Tool2").AddComponent<NewBehaviourScript1>();
+        Corner(tool1, tool1.go = new GameObject("Marker2"), Quaternion.Euler(-15, 0, 0));
 
         // fffff: the unit floor square and its box 4 high, each face a fan of two triangles, uv2 in edge lengths
         MeshFilter Face(string n) { return new GameObject(n, typeof(MeshFilter), typeof(MeshCollider)).GetComponent<MeshFilter>(); }
