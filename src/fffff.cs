@@ -16,11 +16,11 @@ public partial class fffff : MonoBehaviour
         // Ceiling UV2 runs to 5, so the texture repeats five times each way if the material tiles.
         g6.GetComponent<MeshFilter>().mesh.uv2 = new Vector2[] { new Vector2(0, 0), new Vector2(5, 0), new Vector2(5, 5), new Vector2(0, 5) };//天花板贴图  
         // vv1 to vv4 are the floor corners lifted by high. The floor is a unit square in the XY
-        // plane, so "high" offsets along Y within that plane.
-        vv1 = v1 + new Vector3(0, high, 0);
-        vv2 = v2 + new Vector3(0, high, 0);
-        vv3 = v3 + new Vector3(0, high, 0);
-        vv4 = v4 + new Vector3(0, high, 0);
+        // plane, so "high" offsets along Z, off that plane.
+        vv1 = v1 + new Vector3(0, 0, high);
+        vv2 = v2 + new Vector3(0, 0, high);
+        vv3 = v3 + new Vector3(0, 0, high);
+        vv4 = v4 + new Vector3(0, 0, high);
         CreatMesh(g1, new Vector3[] { v1, v2, v3, v4 });
         CreatMesh(g2, new Vector3[] { v1, vv1, vv2, v2 });
         CreatMesh(g3, new Vector3[] { v2, vv2, vv3, v3 });

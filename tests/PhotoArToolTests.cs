@@ -377,11 +377,11 @@ public class PhotoArToolTests : JobTest
         ceiling.mesh = new Mesh { vertices = new Vector3[4] };
         box.g1 = Face("Floor").gameObject; box.g2 = wall.gameObject; box.g3 = box.g4 = Face("Side").gameObject; box.g5 = top.gameObject; box.g6 = ceiling.gameObject;
         Player.Frames(1);
-        Assert.Equal(new[] { Vector3.zero, new Vector3(0, 4, 0), new Vector3(0, 5, 0), new Vector3(0, 1, 0) }, wall.sharedMesh.vertices);
+        Assert.Equal(new[] { Vector3.zero, new Vector3(0, 0, 4), new Vector3(0, 1, 4), new Vector3(0, 1, 0) }, wall.sharedMesh.vertices);
         Assert.Equal(new[] { 0, 2, 1, 0, 3, 2 }, wall.sharedMesh.triangles);
         Assert.Equal(new Vector2(4, 1), wall.sharedMesh.uv2[2]);
         Assert.Same(wall.sharedMesh, wall.GetComponent<MeshCollider>().sharedMesh);
-        Assert.Equal(new Vector3(1, 5, 0), top.sharedMesh.vertices[3]);
+        Assert.Equal(new Vector3(1, 1, 4), top.sharedMesh.vertices[3]);
         Assert.Equal(new Vector2(5, 5), ceiling.sharedMesh.uv2[2]);
     }
 
