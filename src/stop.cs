@@ -49,11 +49,12 @@ public class stop : MonoBehaviour
 
     public byte[] SaveImage(string path)
     {
-        // Neither the stream nor the reader is closed, so the file stays open until collected.
-        System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-        System.IO.BinaryReader ren = new System.IO.BinaryReader(fs);
-        byte[] imgBytes = ren.ReadBytes((int)fs.Length);
-        return imgBytes;
+        using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+        using (System.IO.BinaryReader ren = new System.IO.BinaryReader(fs))
+        {
+            byte[] imgBytes = ren.ReadBytes((int)fs.Length);
+            return imgBytes;
+        }
     }
     /// <summary>
     /// 读取图片

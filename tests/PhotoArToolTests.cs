@@ -397,6 +397,18 @@ public class PhotoArToolTests : JobTest
     }
 
     [Fact]
+    public void Tools_stop_reads_a_picture_and_lets_the_file_go()
+    {
+        GameObject holder = new GameObject("Stop");
+        holder.SetActive(false);
+        string path = Path.Combine(Path.GetTempPath(), "weldadex-stop-" + Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+        Assert.Equal(new byte[] { 1, 2, 3 }, holder.AddComponent<stop>().SaveImage(path));
+        using (new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None)) { }
+        File.Delete(path);
+    }
+
+    [Fact]
     public void Tools_flashing_by_keys_and_by_touch_a_tap_beside_ends_it()
     {
         ArOnFloor();
