@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Text;
+using System.Globalization;
 using System.Collections.Generic;
 
 public class SaveMesh : MonoBehaviour
@@ -27,7 +28,7 @@ public class SaveMesh : MonoBehaviour
         sb.Append("g ").Append(mf.name).Append("\n");
         foreach (Vector3 v in m.vertices)
         {
-            sb.Append(string.Format("v {0} {1} {2}\n", v.x * scale.x, v.y * scale.y, v.z * scale.z));
+            sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n", v.x * scale.x, v.y * scale.y, v.z * scale.z));
         }
         sb.Append("\n");
         Dictionary<int, int> hashtable = new Dictionary<int, int>();
@@ -62,11 +63,11 @@ public class SaveMesh : MonoBehaviour
             Vector2 v = Vector2.Scale(m.uv[j], o2) + o1;
             if (hashtable.ContainsKey(j))
             {
-                sb.Append(string.Format("vt {0} {1}\n", m.uv[j].x, m.uv[j].y));
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n", m.uv[j].x, m.uv[j].y));
             }
             else
             {
-                sb.Append(string.Format("vt {0} {1}\n", v.x, v.y));
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n", v.x, v.y));
             }
         }
         for (int sub = 0; sub < m.subMeshCount; sub++)
