@@ -66,7 +66,7 @@ public partial class newnewnew : MonoBehaviour
         float X_1_2 = Mathf.Pow(X_1, 2);
         float Z_1_2 = Mathf.Pow(Z_1, 2);
 
-        float add = X_1_2 * Y_2 * Y_3 + Z_2 * Z_3 * Z_1_2 + X_1 * Z_2 + X_3 * Z_1 + X_1_2 * Z_3 * Z_1 + X_1_2 * X_2 * X_3 + Y_2 * Y_3 * Z_1_2;
+        float add = X_1_2 * Y_2 * Y_3 + Z_2 * Z_3 * Z_1_2 + X_1 * Z_1 * Z_2 * X_3 + X_1 * X_2 * Z_3 * Z_1 + X_1_2 * X_2 * X_3 + Y_2 * Y_3 * Z_1_2;
 
         // When this sum is within 0.01 of zero, the quadratic solved below is treated as
         // degenerate and a horizontal direction is returned instead.
