@@ -246,15 +246,14 @@ public partial class newnewnew : MonoBehaviour
                 d = 0;
                 x_z = (-1) * B / (2 * A);
 
-                x = (Y_1 + Z_1 * x_z) / (-1 * X_1);
+                x = (Y_1 - Z_1 * x_z) / (X_1);
                 return new Vector3(x, -1f, x_z);
             }
             else
             {
                 x_z = (Mathf.Sqrt(d) - B) / (2 * A);
                 // With Y set to -1, perpendicularity gives X_1*x - Y_1 + Z_1*z = 0, so the signs
-                // differ from the Y = +1 branch. The double-root case above still uses the +1
-                // form.
+                // differ from the Y = +1 branch, as in the double-root case above.
                 x = (Y_1 - Z_1 * x_z) / (X_1);
 
                 x_z_back = (Mathf.Sqrt(d) + B) / (-2 * A);
