@@ -33,10 +33,10 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         {
             v = GetPointers(vector2s[0], vector2s[1], vector2s[2], vector2s[3], 10);
             Debug.Log(v[1] - v[0]);
-            Instantiate(go, transform.TransformPoint(v[0]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[1]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[2]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[3]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[0], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[1], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[2], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[3], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
         }
     }
 
@@ -60,8 +60,8 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         float h = plane3_normal.y;
         float i = plane3_normal.z;
 
-        // First pass solves with X fixed to 0 and Y to 1. A root is accepted only if it satisfies
-        // plane 1 by exact float equality, which rarely holds, so most calls fall through.
+        // First pass solves with X fixed to 0 and Y to 1. A root is accepted if it satisfies plane 1
+        // to within 0.001, which holds when the normal has no X.
         float j = d * g + e * h;
         float k = i * e + f * h;
         k = (-1) * k;
@@ -79,11 +79,11 @@ public partial class NewBehaviourScript1 : MonoBehaviour
             x_z_1 = ((k + Mathf.Sqrt(d_jiujue)) * (-1)) / (2 * j);
             x_z = (Mathf.Sqrt(d_jiujue) - k) / (2 * j);
             Debug.Log((-1 * x_z_1 * c) + "  " + (-1 * x_z * c));
-            if (b == -1 * x_z_1 * c)
+            if (Mathf.Abs(b + x_z_1 * c) < 0.001f)
             {
                 return new Vector3(x, y, x_z_1);
             }
-            else if (b == -1 * x_z * c)
+            else if (Mathf.Abs(b + x_z * c) < 0.001f)
             {
                 return new Vector3(x, y, x_z);
             }
@@ -121,9 +121,18 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         float x_1f_1 = (a + c * x_z_1) / (-1 * b);
         Vector3 two = new Vector3(1, x_1f_1, x_z_1);
 
-        // Both candidates are built but this path always returns Vector3.zero, so GetPointers then
-        // gets a zero normal.
-        return Vector3.zero;
+        // The root is picked as newnewnew does for a vertical mark above the centre: both taken with
+        // Y 1, the centre direction's angle to world up against its angle to the first one, then Z.
+        // All three planes hold the centre mark, so planes 1 and 2 cross along the line to it.
+        one = one / one.y;
+        two = two / two.y;
+        Vector3 center_n = Vector3.Cross(plane1_normal, plane2_normal).normalized;
+        bool up_closer = Mathf.Abs(Vector3.Dot(center_n, Vector3.up)) > Mathf.Abs(Vector3.Dot(center_n, one.normalized));
+        if (one.z * two.z > 0)
+        {
+            return up_closer == (one.z < two.z) ? one : two;
+        }
+        return up_closer == (one.z > 0) ? one : two;
         #endregion
     }
     /// <summary>
@@ -143,10 +152,11 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         Vector3 v3_HV_two = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_HorizontalTwo.x, vScreen_HorizontalTwo.y, depth));
 
         // Here the plane normals are normalized before solving, unlike the other class with the
-        // same method.
-        Vector3 Plane_face1 = Vector3.Cross(v3_center, v3_Vertical).normalized;
-        Vector3 Plane_face2 = Vector3.Cross(v3_center, v3_HV_one).normalized;
-        Vector3 Plane_face3 = Vector3.Cross(v3_center, v3_HV_two).normalized;
+        // same method. Each plane goes through the camera and two marks.
+        Vector3 cam = Camera.main.transform.position;
+        Vector3 Plane_face1 = Vector3.Cross(v3_center - cam, v3_Vertical - cam).normalized;
+        Vector3 Plane_face2 = Vector3.Cross(v3_center - cam, v3_HV_one - cam).normalized;
+        Vector3 Plane_face3 = Vector3.Cross(v3_center - cam, v3_HV_two - cam).normalized;
         Vector3 Plane_face4 = FindGroundNormal(Plane_face1, Plane_face2, Plane_face3);
         // Flips the normal to point upward so markers are not placed below the floor. A zero
         // vector is unchanged by this.

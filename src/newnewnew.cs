@@ -33,11 +33,11 @@ public partial class newnewnew : MonoBehaviour
             v = GetPointers(vector2s[0], vector2s[1], vector2s[2], vector2s[3], 10);
             Debug.Log(v[1] - v[0]);
             // All four markers share one rotation that turns their up axis onto v[1] - v[0], the
-            // estimated floor normal scaled to length 2.
-            Instantiate(go, transform.TransformPoint(v[0]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[1]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[2]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
-            Instantiate(go, transform.TransformPoint(v[3]), Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            // estimated floor normal scaled to length 2. The points are already world points.
+            Instantiate(go, v[0], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[1], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[2], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
+            Instantiate(go, v[3], Quaternion.FromToRotation(Vector3.up, v[1] - v[0]));
         }
     }
 
@@ -66,7 +66,7 @@ public partial class newnewnew : MonoBehaviour
         float X_1_2 = Mathf.Pow(X_1, 2);
         float Z_1_2 = Mathf.Pow(Z_1, 2);
 
-        float add = X_1_2 * Y_2 * Y_3 + Z_2 * Z_3 * Z_1_2 + X_1 * Z_2 + X_3 * Z_1 + X_1_2 * Z_3 * Z_1 + X_1_2 * X_2 * X_3 + Y_2 * Y_3 * Z_1_2;
+        float add = X_1_2 * Y_2 * Y_3 + Z_2 * Z_3 * Z_1_2 + X_1 * Z_1 * Z_2 * X_3 + X_1 * X_2 * Z_3 * Z_1 + X_1_2 * X_2 * X_3 + Y_2 * Y_3 * Z_1_2;
 
         // When this sum is within 0.01 of zero, the quadratic solved below is treated as
         // degenerate and a horizontal direction is returned instead.
@@ -156,12 +156,12 @@ public partial class newnewnew : MonoBehaviour
                 x_z_back = (Mathf.Sqrt(d) + B) / (-2 * A);
                 x_back = (Y_1 + Z_1 * x_z_back) / (-1 * X_1);
 
-                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth));
-                // Both products are absolute cosines with the direction to the centre point. The
-                // candidate (x, 1, x_z) is not normalized, so future_dot scales with its length.
+                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth)) - Camera.main.transform.position;
+                // Both products are absolute cosines with the direction from the camera to the
+                // centre point.
                 float center_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, Vector3.up));
 
-                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, 1f, x_z)));
+                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, 1f, x_z).normalized));
 
                 // If the centre direction is closer to world up than the first candidate is, the
                 // root with the smaller Z is kept when both roots share a sign; otherwise the
@@ -246,25 +246,24 @@ public partial class newnewnew : MonoBehaviour
                 d = 0;
                 x_z = (-1) * B / (2 * A);
 
-                x = (Y_1 + Z_1 * x_z) / (-1 * X_1);
+                x = (Y_1 - Z_1 * x_z) / (X_1);
                 return new Vector3(x, -1f, x_z);
             }
             else
             {
                 x_z = (Mathf.Sqrt(d) - B) / (2 * A);
                 // With Y set to -1, perpendicularity gives X_1*x - Y_1 + Z_1*z = 0, so the signs
-                // differ from the Y = +1 branch. The double-root case above still uses the +1
-                // form.
+                // differ from the Y = +1 branch, as in the double-root case above.
                 x = (Y_1 - Z_1 * x_z) / (X_1);
 
                 x_z_back = (Mathf.Sqrt(d) + B) / (-2 * A);
                 x_back = (Y_1 - Z_1 * x_z_back) / (X_1);
 
-                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth));
+                Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth)) - Camera.main.transform.position;
 
                 float center_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, Vector3.up));
 
-                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, -1f, x_z)));
+                float future_dot = Mathf.Abs(Vector3.Dot(v3_center.normalized, new Vector3(x, -1f, x_z).normalized));
                 if (center_dot > future_dot)
                 {
                     Debug.Log("低头");
@@ -346,15 +345,16 @@ public partial class newnewnew : MonoBehaviour
     private Vector3[] GetPointers(Vector2 vScreen_center, Vector2 vScreen_Vertical, Vector2 vScreen_HorizontalOne, Vector2 vScreen_HorizontalTwo, float depth)
     {
         // Each mark is unprojected at the same depth. The cross products of the centre with each
-        // other point then give the normals of planes through the world origin. These are not
-        // camera-relative, so the result changes with the camera position.
+        // other point, both seen from the camera, then give the normals of planes through the
+        // camera.
         Vector3 v3_center = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_center.x, vScreen_center.y, depth));
         Vector3 v3_Vertical = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_Vertical.x, vScreen_Vertical.y, depth));
         Vector3 v3_HV_one = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_HorizontalOne.x, vScreen_HorizontalOne.y, depth));
         Vector3 v3_HV_two = Camera.main.ScreenToWorldPoint(new Vector3(vScreen_HorizontalTwo.x, vScreen_HorizontalTwo.y, depth));
-        Vector3 Plane_face1 = Vector3.Cross(v3_center, v3_Vertical);
-        Vector3 Plane_face2 = Vector3.Cross(v3_center, v3_HV_one);
-        Vector3 Plane_face3 = Vector3.Cross(v3_center, v3_HV_two);
+        Vector3 cam = Camera.main.transform.position;
+        Vector3 Plane_face1 = Vector3.Cross(v3_center - cam, v3_Vertical - cam);
+        Vector3 Plane_face2 = Vector3.Cross(v3_center - cam, v3_HV_one - cam);
+        Vector3 Plane_face3 = Vector3.Cross(v3_center - cam, v3_HV_two - cam);
 
         Vector3 Plane_face4 = FindGroundNormal(Plane_face1, Plane_face2, Plane_face3, vScreen_center, vScreen_Vertical, depth);
 
