@@ -229,8 +229,9 @@ public partial class MeshController : MonoBehaviour
                 v2.y = v3.y = v4.y = v1.y;
                 break;
             case WallSpace.Right:
-                // A leftward drag is ignored while the v1–v4 edge is shorter than 0.5.
-                if ((v4 - v1).magnitude < 0.5f && x < 0)
+                // A leftward drag is ignored once it would bring this wall nearer than 0.5 to the
+                // left wall (v4.x), so the box never turns inside out.
+                if (v1.x + x * speed - v4.x < 0.5f && x < 0)
                 {
                     return;
                 }
@@ -248,8 +249,9 @@ public partial class MeshController : MonoBehaviour
                 vv2.z = vv3.z = v3.z = v2.z;
                 break;
             case WallSpace.Left:
-                // A rightward drag is ignored while the v1–v4 edge is shorter than 0.5.
-                if ((v4 - v1).magnitude < 0.5f && x > 0)
+                // A rightward drag is ignored once it would bring this wall nearer than 0.5 to the
+                // right wall (v1.x).
+                if (v1.x - (v3.x + x * speed) < 0.5f && x > 0)
                 {
                     return;
                 }
@@ -303,14 +305,17 @@ public partial class MeshController : MonoBehaviour
         }
         newTriangles = triangleslist.ToArray();
 
-        Mesh m_mesh = new Mesh();
+        // The face's own mesh is refilled, so rebuilding it every frame allocates no new one.
+        Mesh m_mesh = m_gameObject.GetComponent<MeshFilter>().mesh;
         // The GameObject needs a MeshFilter and a MeshCollider.
         m_gameObject.GetComponent<MeshFilter>().mesh = m_mesh;
 
         m_mesh.vertices = newVertices;
         m_mesh.uv = newUV;
         m_mesh.triangles = newTriangles;
-        // The collider is assigned after the data is filled, so raycasts hit the reshaped face.
+        // The collider is assigned after the data is filled, so raycasts hit the reshaped face;
+        // cleared first, as the same mesh assigned again is not taken up anew.
+        m_gameObject.GetComponent<MeshCollider>().sharedMesh = null;
         m_gameObject.GetComponent<MeshCollider>().sharedMesh = m_mesh;
     }
 

@@ -63,7 +63,9 @@ public class PhotoArToolTests : JobTest
 
         // a finger on the floor lowers it (10 px a frame: 1/3); faces and outlines follow
         Vector3 floor = cam.WorldToScreenPoint(new Vector3(0, -1.4f, 3f));
+        Mesh floorMesh = mc.g1.GetComponent<MeshFilter>().sharedMesh;
         Do(F("drag {0} {1} {0} {2} 10", floor.x, floor.y, floor.y - 100));
+        Assert.Same(floorMesh, mc.g1.GetComponent<MeshFilter>().sharedMesh);   // refilled, not a new mesh a frame
         Assert.Equal(-1.4f - 10 / 3f, mc.v1.y, 2);
         Assert.Equal(mc.v1.y, mc.v3.y);
         Assert.Equal(2.6f + 10 / 3f, mc.high, 2);
@@ -133,6 +135,12 @@ public class PhotoArToolTests : JobTest
         Do(F("drag {0} {1} {0} {2} 10", far.x, far.y, far.y - 150));
         Assert.Equal(2.5f, mc.v2.z, 3);
         Assert.Equal(mc.v2.z, mc.vv3.z);
+        // the side walls come together by 0.52 a frame and stop before they are nearer than 0.5
+        Vector3 left = Camera.main.WorldToScreenPoint(new Vector3(-2, 0, 2)), right = Camera.main.WorldToScreenPoint(new Vector3(2, 0, 2));
+        Do(F("drag {0} {1} {2} {1} 20", left.x, left.y, left.x + 310));
+        Assert.InRange(mc.v1.x - mc.v3.x, 0.5f, 1f);
+        Do(F("drag {0} {1} {2} {1} 20", right.x, right.y, right.x - 310));
+        Assert.InRange(mc.v1.x - mc.v4.x, 0.5f, 1f);
 
         Do("click Panal_StepOne/Button_Next");
         Do("click Panal_StepTwo/Button_Return");
