@@ -13,14 +13,28 @@ public class Message : MonoBehaviour
     private Text Text_Contont;
     private void Init()
     {
-        // GameObject.Find searches the whole scene for active objects. With two dialogs open,
-        // these may bind to the other dialog's controls.
-        Button_Cancle = GameObject.Find("Button_Cancle").GetComponent<Button>();
-        Button_Ok = GameObject.Find("Button_Ok").GetComponent<Button>();
-        Text_Title = GameObject.Find("Text_Title").GetComponent<Text>();
-        Text_Contont = GameObject.Find("Text_Contont").GetComponent<Text>();
+        // The controls are looked up under this dialog's own object, so another dialog open
+        // beside it keeps its own.
+        Button_Cancle = FindChild(transform, "Button_Cancle").GetComponent<Button>();
+        Button_Ok = FindChild(transform, "Button_Ok").GetComponent<Button>();
+        Text_Title = FindChild(transform, "Text_Title").GetComponent<Text>();
+        Text_Contont = FindChild(transform, "Text_Contont").GetComponent<Text>();
         Button_Cancle.onClick.AddListener(OnCancle);
         Button_Ok.onClick.AddListener(OnOk);
+    }
+    /// <summary>
+    /// The active object of this name under parent, at any depth (GameObject.Find within a dialog).
+    /// </summary>
+    public static Transform FindChild(Transform parent, string name)
+    {
+        foreach (Transform child in parent.GetComponentsInChildren<Transform>())
+        {
+            if (child.name == name)
+            {
+                return child;
+            }
+        }
+        return null;
     }
     public static void Show(string title, string contont, Transform parent, System.Action action_cancle = null, System.Action action_ok = null)
     {

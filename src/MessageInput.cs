@@ -13,12 +13,11 @@ public class MessageInput : MonoBehaviour
     private InputField Text_Contont;
     private void Init()
     {
-        // Like Message, this finds its controls by scene-wide name, so one dialog should be open
-        // at a time.
-        Button_Cancle = GameObject.Find("Button_Cancle").GetComponent<Button>();
-        Button_Ok = GameObject.Find("Button_Ok").GetComponent<Button>();
-        Text_Title = GameObject.Find("Text_Title").GetComponent<Text>();
-        Text_Contont = GameObject.Find("InputField").GetComponent<InputField>();
+        // Like Message, this finds its controls by name under its own object.
+        Button_Cancle = Message.FindChild(transform, "Button_Cancle").GetComponent<Button>();
+        Button_Ok = Message.FindChild(transform, "Button_Ok").GetComponent<Button>();
+        Text_Title = Message.FindChild(transform, "Text_Title").GetComponent<Text>();
+        Text_Contont = Message.FindChild(transform, "InputField").GetComponent<InputField>();
         Button_Cancle.onClick.AddListener(OnCancle);
         Button_Ok.onClick.AddListener(OnOk);
     }

@@ -12,10 +12,10 @@ public class MessageNoTitle : MonoBehaviour
     public Text Text_Contont;
     public void Init()
     {
-        // These fields are found by scene-wide name, overwriting any Inspector values.
-        Button_Cancle = GameObject.Find("Button_Cancle").GetComponent<Button>();
-        Button_GoOn = GameObject.Find("Button_GoOn").GetComponent<Button>();
-        Text_Contont = GameObject.Find("Text_Contont").GetComponent<Text>();
+        // These fields are found by name under this dialog, overwriting any Inspector values.
+        Button_Cancle = Message.FindChild(transform, "Button_Cancle").GetComponent<Button>();
+        Button_GoOn = Message.FindChild(transform, "Button_GoOn").GetComponent<Button>();
+        Text_Contont = Message.FindChild(transform, "Text_Contont").GetComponent<Text>();
         Button_Cancle.onClick.AddListener(OnCancle);
         // The GoOn button fires the ok callback.
         Button_GoOn.onClick.AddListener(OnOk);

@@ -413,6 +413,12 @@ public class RoomViewTests : JobTest
         Assert.True(PC.execute && !Active("Panel_LittleWindows") && !Active("MessageInput"));
         Do("click Button_SaveAndQuit");
         Assert.Equal("Draft", Player.Find("InputField").GetComponent<InputField>().text);
+        // a message shown over the open dialog takes its own title and buttons
+        GameObject input = Player.Find("MessageInput");
+        Message.Show("提示", "已保存", input.transform.parent);
+        Do("click Message/Panel/Button_Ok");
+        Assert.True(!Active("Message") && Active("MessageInput"));
+        Assert.Equal("方案名称", input.transform.Find("Panel/Text_Title").GetComponent<Text>().text);
     }
 
     [Fact]
