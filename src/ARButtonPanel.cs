@@ -44,9 +44,6 @@ public class ARButtonPanel : MonoBehaviour {
         buttonPanelThree.button_Replace.onClick.AddListener(On_Replace);
         buttonPanelThree.button_Delete.onClick.AddListener(On_Delete);
         Button_Return.onClick.AddListener(Return);
-        // A static event, so it is removed again in OnDisable to keep a disabled panel from still
-        // receiving product changes.
-        ProductsController.callback_currentProduct += ProductsController_callback_currentProduct;
     }
     void OnEnable()
     {
@@ -58,6 +55,9 @@ public class ARButtonPanel : MonoBehaviour {
             ProductsController.Instance.Button_Copy);
         ProductsController.Instance.button_Copy.onClick.AddListener(
             ProductsController.Instance.Button_CopyAR);
+        // A static event, so it is removed again in OnDisable to keep a disabled panel from still
+        // receiving product changes, and added again here when the panel shows once more.
+        ProductsController.callback_currentProduct += ProductsController_callback_currentProduct;
     }
 
 

@@ -68,6 +68,11 @@ public class MToggle : MonoBehaviour
         }
         button.onClick.AddListener(Onclick);
     }
+    void OnDestroy()
+    {
+        // A destroyed toggle leaves its group, so its siblings no longer reach it.
+        toggles[transform.parent][group].Remove(this);
+    }
     void Start()
     {
         if (On)

@@ -33,4 +33,13 @@ public class MonoEvent<T>
         ((MonoEvent<T>)(object)result).AddListener(call);
         return result;
     }
+
+    /// <summary>
+    /// <c>field -= handler</c> takes the handler off again; a null field stays null.
+    /// </summary>
+    public static ModelTouchEvent operator -(MonoEvent<T> e, Action<T> call)
+    {
+        if (e != null) e.calls.Remove(call);
+        return (ModelTouchEvent)(object)e;
+    }
 }

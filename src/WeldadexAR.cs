@@ -152,6 +152,12 @@ public class WeldadexAR : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        // The touch event is static: a left or reloaded AR scene must not stay on it.
+        ModelTouch.ModelTouchEvent -= OnModelTouchEvent;
+    }
+
     public void OnPlace()
     {
         Debug.Log("-------------OnPlace-----------"+this.CurrentProductItemData.id);

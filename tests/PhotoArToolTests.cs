@@ -268,7 +268,10 @@ public class PhotoArToolTests : JobTest
 
         // after the replace, touches work: the new product is selected and dragged (from a point clear of its handles)
         Transform r = pc.CurrentProduct;
+        ab.gameObject.SetActive(false);   // the panel hidden and shown again still follows the selection
+        ab.gameObject.SetActive(true);
         Do("click Button_Cancel");
+        Assert.Equal(ARStatue.CheckPanelEnd, ab.State);
         Vector3 s = Camera.main.WorldToScreenPoint(r.position + new Vector3(0.3f, 0, 0));
         Do(F("touch {0} {1}", s.x, s.y));
         Assert.Same(r, pc.CurrentProduct);
@@ -458,6 +461,9 @@ public class PhotoArToolTests : JobTest
         Do("click A");
         Assert.False(a.On);
         Assert.True(a.disableObject[0].activeSelf && !a.selectObject[0].activeSelf && !a.dSelectObject[0].activeSelf);
+        Object.Destroy(a.gameObject);   // a destroyed toggle leaves its group
+        Do("click B");
+        Assert.Equal(new[] { b }, MToggle.toggles[group.transform][0]);
     }
 
     [Fact]
