@@ -155,7 +155,7 @@ public partial class BELBENEXAllProductController : MonoBehaviour
                 if (productItemData.productsType == 0)
                 {
                     var target = (hit.point - Camera.main.transform.position);
-                    quaternion = Quaternion.FromToRotation(quaternion.eulerAngles, new Vector3(target.x, 0, target.z));//让正方向朝外
+                    quaternion = Quaternion.LookRotation(new Vector3(target.x, 0, target.z));//让正方向朝外
                     productItemData.model_angle.x = quaternion.eulerAngles.x;
                     productItemData.model_angle.y = quaternion.eulerAngles.z * -1;
                     productItemData.model_angle.z = quaternion.eulerAngles.y * -1;

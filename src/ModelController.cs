@@ -192,11 +192,11 @@ public partial class ModelController : MonoBehaviour
                 switch (controllerType)
                 {
                     case ControllerType.Move:
-                        // Vertical moves stop at the floor and at 2.5 units above it, but only in
-                        // the direction of the mouse axis reading.
-                        if (target.position.y <= floor_High && Input.GetAxis("Mouse Y") < 0)
+                        // Vertical moves stop at the floor and at 2.5 units above it, in the
+                        // direction the touch moves the item.
+                        if (target.position.y <= floor_High && TM < 0)
                             break;
-                        if (target.position.y >= floor_High + 2.5f && Input.GetAxis("Mouse Y") > 0)
+                        if (target.position.y >= floor_High + 2.5f && TM > 0)
                             break;
                         target.position += new Vector3(0, TM, 0);
 

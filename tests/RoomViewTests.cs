@@ -94,6 +94,8 @@ public class RoomViewTests : JobTest
     public void Added_floor_product_shows_a_blue_box_at_the_floor_point_then_its_model_selected()
     {
         Open("cam-t7", "add");
+        Transform cam = Camera.main.transform;
+        cam.Rotate(0, 20, 0, Space.World);
         Vector3 floor = Hit(Screen.width / 2, Screen.height / 10, PC.layerMask_Ground);
         Add("Oslo armchair");
 
@@ -107,6 +109,7 @@ public class RoomViewTests : JobTest
         Vector3 size = Data(chair).Size / 1000f;
         Near(new Vector3(size.x, size.z, size.y), boxSize);
         Near(floor, chair.position);
+        Near(Vector3.ProjectOnPlane(floor - cam.position, Vector3.up).normalized, chair.forward);   // turned the way the camera looks at it
         Assert.NotEmpty(chair.GetComponentsInChildren<MeshFilter>());
         foreach (MeshFilter mf in chair.GetComponentsInChildren<MeshFilter>()) Assert.True(mf.sharedMesh.vertices.Length >= 8);
         // the new product is selected: its actions instead of the menu, and the operation guide the first time
