@@ -17,6 +17,10 @@ public class Bridging : MonoBehaviour
     /// <returns></returns>
     public static string CallIosMethod(string method, string data)
     {
+#if UNITY_IOS
+        // On iOS the method name and data go to the iOS app's UnityCallIOS.
+        return UnityCallIOS(method, data);
+#else
         // Both known methods go through Android's current activity. Any other method does nothing,
         // and "OK" is always returned.
         if (method == "ExitUnity")
@@ -27,6 +31,8 @@ public class Bridging : MonoBehaviour
             // order.
             jo.Call("GetDesignScheme", data);                               //固定写法("方法名",参数)
             jo.Call("Finish");                               //固定写法("方法名",参数)
+            jo.Dispose();
+            jc.Dispose();
 
             return "OK";
         }
@@ -35,8 +41,11 @@ public class Bridging : MonoBehaviour
             AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");   //固定写法
             AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");  //固定写法
             jo.Call("showAlbumPhoto", data);                               //固定写法("方法名",参数)
+            jo.Dispose();
+            jc.Dispose();
             return "OK";
         }
         return "OK";
+#endif
     }
 }
