@@ -38,6 +38,7 @@ public class MCamera : MonoBehaviour {
 
         RenderTexture.active = currentRT;
         m_Camera.targetTexture = null;
+        Destroy (rt);
         return bytes;
     }
     public Texture2D TackPicture () {
@@ -64,6 +65,7 @@ public class MCamera : MonoBehaviour {
         System.IO.File.WriteAllBytes (path, bytes);
         RenderTexture.active = currentRT;
         Camera.main.targetTexture = null;
+        Destroy (rt);
 
        // Passes the saved file path to the native "SavePhoto" handler after the PNG is written.
        Bridging.CallIosMethod("SavePhoto",path);
@@ -74,8 +76,9 @@ public class MCamera : MonoBehaviour {
         Debug.Log (OnlayBackground);
         OnlayBackground.gameObject.SetActive (true);
         // Copies the first BeforeForwardOpaque command buffer of this object's camera onto
-        // OnlayBackground; this throws if that camera has none.
-        OnlayBackground.AddCommandBuffer (UnityEngine.Rendering.CameraEvent.BeforeForwardOpaque, GetComponent<Camera> ().GetCommandBuffers (UnityEngine.Rendering.CameraEvent.BeforeForwardOpaque)[0]);
+        // OnlayBackground for this capture; this throws if that camera has none.
+        UnityEngine.Rendering.CommandBuffer buffer = GetComponent<Camera> ().GetCommandBuffers (UnityEngine.Rendering.CameraEvent.BeforeForwardOpaque)[0];
+        OnlayBackground.AddCommandBuffer (UnityEngine.Rendering.CameraEvent.BeforeForwardOpaque, buffer);
 
         RenderTexture currentRT = RenderTexture.active;
         RenderTexture rt = new RenderTexture (Screen.width, Screen.height, 16);
@@ -87,7 +90,12 @@ public class MCamera : MonoBehaviour {
         Texture2D screenshot = new Texture2D (Screen.width, Screen.height);
         screenshot.ReadPixels (new Rect (0, 0, screenshot.width, screenshot.height), 0, 0);
         screenshot.Apply ();
-        // The background camera is turned off again after the readback.
+        // After the readback the added buffer comes off, the active target and the camera's target
+        // are put back, and the background camera is turned off again.
+        OnlayBackground.RemoveCommandBuffer (UnityEngine.Rendering.CameraEvent.BeforeForwardOpaque, buffer);
+        RenderTexture.active = currentRT;
+        OnlayBackground.targetTexture = null;
+        Destroy (rt);
         OnlayBackground.gameObject.SetActive (false);
         Debug.Log (OnlayBackground);
 

@@ -105,6 +105,12 @@ public class WeldadexAR : MonoBehaviour
     public void ARPause()
     {
         ProductsController.Instance.execute = false;
+        // The last pause's picture is let go, so pausing again and again keeps one.
+        if (UIRoot.Image.sprite != null)
+        {
+            Destroy(UIRoot.Image.sprite.texture);
+            Destroy(UIRoot.Image.sprite);
+        }
         Texture2D texture = Camera.main.GetComponentInChildren<MCamera>().TackPicture();
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         UIRoot.Image.sprite = sprite;

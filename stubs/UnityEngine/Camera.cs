@@ -138,6 +138,11 @@ namespace UnityEngine
             if (!m_CommandBuffers.TryGetValue(evt, out list)) m_CommandBuffers[evt] = list = new List<CommandBuffer>();
             list.Add(buffer);
         }
+        public void RemoveCommandBuffer(CameraEvent evt, CommandBuffer buffer)
+        {
+            List<CommandBuffer> list;
+            if (m_CommandBuffers.TryGetValue(evt, out list)) list.Remove(buffer);
+        }
         public CommandBuffer[] GetCommandBuffers(CameraEvent evt)
         {
             List<CommandBuffer> list;
