@@ -105,6 +105,12 @@ public class WeldadexAR : MonoBehaviour
     public void ARPause()
     {
         ProductsController.Instance.execute = false;
+        // The last pause's picture is let go, so pausing again and again keeps one.
+        if (UIRoot.Image.sprite != null)
+        {
+            Destroy(UIRoot.Image.sprite.texture);
+            Destroy(UIRoot.Image.sprite);
+        }
         Texture2D texture = Camera.main.GetComponentInChildren<MCamera>().TackPicture();
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         UIRoot.Image.sprite = sprite;
@@ -150,6 +156,12 @@ public class WeldadexAR : MonoBehaviour
             tempDeleteGameobject = null;
             isReplace = false;
         }
+    }
+
+    void OnDestroy()
+    {
+        // The touch event is static: a left or reloaded AR scene must not stay on it.
+        ModelTouch.ModelTouchEvent -= OnModelTouchEvent;
     }
 
     public void OnPlace()
