@@ -162,7 +162,7 @@ public partial class BELBENEXAllProductController : MonoBehaviour
                 }
             }
             //调取商品信息
-            ModelPool.Instance.AddDaata(productItemData);
+            ModelPool.Instance.AddData(productItemData);
             panal_Product.SetActive(true);
             // The operation guide opens only for the first product this instance places.
             if (firstTime)

@@ -32,7 +32,7 @@ public class InitScene : MonoBehaviour
 
     void LoadingAllProducts()
     {
-        ModelPool.Instance.AddDaata(CameraSettingData.Instace.LoginProductData);
+        ModelPool.Instance.AddData(CameraSettingData.Instace.LoginProductData);
     }
 
     void OnDisable()

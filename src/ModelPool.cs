@@ -21,7 +21,7 @@ public class ModelPool : MonoBehaviour
         Instance = this;
     }
 
-    public void AddDaata(ProductItemData productItemData)
+    public void AddData(ProductItemData productItemData)
     {
         CreateBlueBox(productItemData);
         // Inserted at activeIndex so it is the next item picked up by the loader.
@@ -34,7 +34,7 @@ public class ModelPool : MonoBehaviour
         }
     }
 
-    public void AddDaata(List<ProductItemData> productItemDatas)
+    public void AddData(List<ProductItemData> productItemDatas)
     {
         // Sorts by mesh file count, fewest first, so small products finish and appear sooner.
         productItemDatas.Sort(
@@ -68,7 +68,7 @@ public class ModelPool : MonoBehaviour
         }
     }
 
-    public void RemoveDaata(long uid)
+    public void RemoveData(long uid)
     {
         ProductItemDatas.Remove(ProductItemDatas.Find(s => s.uid == uid));
         DestroyBlueBox(uid);
@@ -93,7 +93,7 @@ public class ModelPool : MonoBehaviour
             var _uid = ProductItemDatas[0].uid;
             StartCoroutine(InitOBJFILE(ProductItemDatas[activeIndex], (uid) =>
             {
-                RemoveDaata(uid);
+                RemoveData(uid);
                 activeIndex -= 1;
             }));
             activeIndex += 1;

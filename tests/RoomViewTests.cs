@@ -187,10 +187,10 @@ public class RoomViewTests : JobTest
         missing.ValidData.picfile = string.Empty;
         ProductItemData Item(long uid, params OBJFILE[] files) { return new ProductItemData { uid = uid, id = "p106", sourceIndex = 2, OBJFILES = new List<OBJFILE>(files) }; }
         ProductItemData broken = Item(5, missing, table);
-        ModelPool.Instance.AddDaata(Item(1));   // no mesh files: done at once
-        ModelPool.Instance.AddDaata(Item(2, table));
-        ModelPool.Instance.AddDaata(Item(3, table));   // the loader waits for 2 only
-        ModelPool.Instance.AddDaata(new List<ProductItemData> { Item(4, table), broken });
+        ModelPool.Instance.AddData(Item(1));   // no mesh files: done at once
+        ModelPool.Instance.AddData(Item(2, table));
+        ModelPool.Instance.AddData(Item(3, table));   // the loader waits for 2 only
+        ModelPool.Instance.AddData(new List<ProductItemData> { Item(4, table), broken });
         Until(Loaded, "added products not loaded");
         Assert.Equal(9, PC.products.Count);
         Transform p = PC.products.Find(t => Data(t) == broken);
