@@ -90,7 +90,6 @@ public class ModelPool : MonoBehaviour
         // activeIndex counts loads in flight.
         while (ProductItemDatas.Count > 0 && activeIndex < ProductItemDatas.Count)
         {
-            var _uid = ProductItemDatas[0].uid;
             StartCoroutine(InitOBJFILE(ProductItemDatas[activeIndex], (uid) =>
             {
                 RemoveData(uid);
