@@ -6,7 +6,7 @@ using static ProductsController;
 
 public class ModelPool : MonoBehaviour
 {
-    private bool Exe;
+    private bool loaderRunning;
     private int activeIndex;
     public Dictionary<string, string> cache_models = new Dictionary<string, string>();
     public Dictionary<string, Texture2D> cache_pic = new Dictionary<string, Texture2D>();
@@ -27,9 +27,9 @@ public class ModelPool : MonoBehaviour
         // Inserted at activeIndex so it is the next item picked up by the loader.
         ProductItemDatas.Insert(activeIndex,productItemData);
         // Set before the start: a load with no mesh files completes inside it and clears the flag.
-        if (!Exe)
+        if (!loaderRunning)
         {
-            Exe = true;
+            loaderRunning = true;
             StartCoroutine(CheckTask());
         }
     }
@@ -61,9 +61,9 @@ public class ModelPool : MonoBehaviour
         ProductItemDatas.Clear();
         ProductItemDatas = productItemDatas;
         // Set before the start: a load with no mesh files completes inside it and clears the flag.
-        if (!Exe)
+        if (!loaderRunning)
         {
-            Exe = true;
+            loaderRunning = true;
             StartCoroutine(CheckTask());
         }
     }
@@ -72,8 +72,8 @@ public class ModelPool : MonoBehaviour
     {
         ProductItemDatas.Remove(ProductItemDatas.Find(s => s.uid == uid));
         DestroyBlueBox(uid);
-        // Exe is cleared when the queue empties so the next add starts a new loader.
-        if (ProductItemDatas.Count == 0) Exe = false;
+        // loaderRunning is cleared when the queue empties so the next add starts a new loader.
+        if (ProductItemDatas.Count == 0) loaderRunning = false;
     }
 
     private void DestroyBlueBox(long uid)
@@ -99,7 +99,7 @@ public class ModelPool : MonoBehaviour
             while (activeIndex >= ProductsLimit) yield return null;
         }
         // Every queued item is started: an item added from here on needs a new loader.
-        Exe = false;
+        loaderRunning = false;
 
         while (activeIndex > 0) yield return null;
         yield return null;
