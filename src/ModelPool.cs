@@ -85,7 +85,7 @@ public class ModelPool : MonoBehaviour
     
     private System.Collections.IEnumerator CheckTask()
     {
-        var n = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
+        var startTime = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
         // Items finished are removed from the queue and activeIndex drops with them, so
         // activeIndex counts loads in flight.
         while (ProductItemDatas.Count > 0 && activeIndex < ProductItemDatas.Count)
@@ -103,7 +103,7 @@ public class ModelPool : MonoBehaviour
 
         while (activeIndex > 0) yield return null;
         yield return null;
-        DebugGUIManager.Instance.shilihua = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - n;
+        DebugGUIManager.Instance.shilihua = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - startTime;
     }
 
     private System.Collections.IEnumerator InitOBJFILE(ProductItemData productItemData, Action<long> _callback)
