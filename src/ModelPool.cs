@@ -108,7 +108,7 @@ public class ModelPool : MonoBehaviour
 
     private System.Collections.IEnumerator InitOBJFILE(ProductItemData productItemData, Action<long> _callback)
     {
-        int cout = 0; //当前执行个数，
+        int running = 0; //当前执行个数，
         // Source data is in millimetres with Z up; it is divided by 1000 and Y and Z are swapped
         // for Unity's Y-up metres.
         GameObject _gameObject = Instantiate(Resources.Load<GameObject>("Cube"),
@@ -132,14 +132,14 @@ public class ModelPool : MonoBehaviour
         _gameObject.GetComponent<ProductsInfo>().productItemData = productItemData;
         foreach (var item in productItemData.OBJFILES)
         {
-            cout++;
+            running++;
             GameObject go = new GameObject(item.ValidData.objfile);
             go.transform.SetParent(_gameObject.transform, false);
-            go.AddComponent<CreateModel>().LoadModel(item, (name) => { cout--; });
-            while (cout >= Limit) yield return null;
+            go.AddComponent<CreateModel>().LoadModel(item, (name) => { running--; });
+            while (running >= Limit) yield return null;
         }
 
-        while (cout > 0) yield return null;
+        while (running > 0) yield return null;
         // The callback removes the placeholder box, then the meshes are shown together so parts do
         // not pop in one by one.
         _callback(productItemData.uid);
