@@ -12,8 +12,8 @@ public class CreateModel : MonoBehaviour
 {
     private Action<string> OnUnitFinishCallBack;
 
-    IEnumerator i;
-    IEnumerator j;
+    IEnumerator meshLoading;
+    IEnumerator textureLoading;
     Material mat;
 
     public void LoadModel(OBJFILE oBJFILE)
@@ -37,8 +37,8 @@ public class CreateModel : MonoBehaviour
         {
             mat = Resources.Load<Material>("Models/" + "default");
         }
-        i = LoadMesh(m_path, path_Mat, path_Pic, x, y, position, rotation, m_Color);
-        StartCoroutine(i);
+        meshLoading = LoadMesh(m_path, path_Mat, path_Pic, x, y, position, rotation, m_Color);
+        StartCoroutine(meshLoading);
     }
     public void LoadModel(OBJFILE oBJFILE, Action<string> _OnUnitFinishCallBack)
     {
@@ -118,8 +118,8 @@ public class CreateModel : MonoBehaviour
         // LoadTex (or above when the download failed).
         if (path_Pic != string.Empty)
         {
-            j = LoadTex(path_Pic, m_Color, mr);
-            StartCoroutine(j);
+            textureLoading = LoadTex(path_Pic, m_Color, mr);
+            StartCoroutine(textureLoading);
         }
         else if (OnUnitFinishCallBack != null)
             OnUnitFinishCallBack.Invoke(path_Pic);
