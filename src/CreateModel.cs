@@ -56,8 +56,8 @@ public class CreateModel : MonoBehaviour
         }
         else
         {
-            string path01 = DataManager.Instance.GetTheHttp(path_Pic, 300);
-            WWW www = new WWW(path01);
+            string url = DataManager.Instance.GetTheHttp(path_Pic, 300);
+            WWW www = new WWW(url);
             while (!www.isDone) { yield return null; }
             if (www.error == null)
             {
@@ -85,8 +85,8 @@ public class CreateModel : MonoBehaviour
 
     IEnumerator LoadMesh(string m_path, string path_Mat, string path_Pic, float x, float y, Vector3 position, Vector3 rotation, Color m_Color)
     {
-        string path01 = DataManager.Instance.loadingHttp + m_path + "/token/YOUR_ACCESS_TOKEN";
-        WWW www = new WWW(path01);
+        string url = DataManager.Instance.loadingHttp + m_path + "/token/YOUR_ACCESS_TOKEN";
+        WWW www = new WWW(url);
         while (!www.isDone) { yield return null; }
         // A failed download makes no mesh: the error text is no OBJ. The caller still gets its callback.
         if (www.error != null)
