@@ -21,7 +21,7 @@ public class CreateModel : MonoBehaviour
         string m_path = oBJFILE.ValidData.objfile;
         string path_Mat = oBJFILE.ValidData.material;
         string path_Pic = oBJFILE.ValidData.picfile;
-        float x = oBJFILE.ValidData.tiling.x, y = oBJFILE.ValidData.tiling.y;
+        float tilingX = oBJFILE.ValidData.tiling.x, tilingY = oBJFILE.ValidData.tiling.y;
         Color m_Color = oBJFILE.ValidData.color;
         Vector3 position = oBJFILE.ValidData.position;
         Vector3 rotation = oBJFILE.ValidData.rotation;
@@ -37,7 +37,7 @@ public class CreateModel : MonoBehaviour
         {
             mat = Resources.Load<Material>("Models/" + "default");
         }
-        meshLoading = LoadMesh(m_path, path_Mat, path_Pic, x, y, position, rotation, m_Color);
+        meshLoading = LoadMesh(m_path, path_Mat, path_Pic, tilingX, tilingY, position, rotation, m_Color);
         StartCoroutine(meshLoading);
     }
     public void LoadModel(OBJFILE oBJFILE, Action<string> _OnUnitFinishCallBack)
@@ -83,7 +83,7 @@ public class CreateModel : MonoBehaviour
         }
     }
 
-    IEnumerator LoadMesh(string m_path, string path_Mat, string path_Pic, float x, float y, Vector3 position, Vector3 rotation, Color m_Color)
+    IEnumerator LoadMesh(string m_path, string path_Mat, string path_Pic, float tilingX, float tilingY, Vector3 position, Vector3 rotation, Color m_Color)
     {
         string url = DataManager.Instance.loadingHttp + m_path + "/token/YOUR_ACCESS_TOKEN";
         WWW www = new WWW(url);
@@ -110,7 +110,7 @@ public class CreateModel : MonoBehaviour
         go.transform.SetParent(transform, false);
         MeshRenderer mr = go.transform.GetChild(0).gameObject.GetComponent<MeshRenderer>();
         mr.material = mat;
-        mr.material.SetTextureScale("_MainTex", new Vector2(x, y));
+        mr.material.SetTextureScale("_MainTex", new Vector2(tilingX, tilingY));
         // The renderer stays hidden here; nothing in this method turns it back on.
         mr.enabled = false;
         go.transform.root.GetComponent<ProductHighlightingController>().ResetHighliting();
