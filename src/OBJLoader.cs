@@ -206,15 +206,15 @@ public class OBJLoader : MonoBehaviour
                 for (int i = 1; i < cmps.Length; i++)
                 {
                     string fcmp = cmps[i];
-                    int ind_a = -1,
-                        ind_v = -1,
-                        ind_i = -1;
+                    int posIndex = -1,
+                        uvIndex = -1,
+                        normalIndex = -1;
                     // This is the "p//n" form: a position and a normal with no texture coordinate.
                     if (fcmp.Contains("//"))
                     {
                         string[] subcmps = fcmp.Split('/');
-                        ind_a = int.Parse(subcmps[0]) - 1;
-                        ind_i = int.Parse(subcmps[2]) - 1;
+                        posIndex = int.Parse(subcmps[0]) - 1;
+                        normalIndex = int.Parse(subcmps[2]) - 1;
                     }
                     else
                     {
@@ -222,30 +222,30 @@ public class OBJLoader : MonoBehaviour
                         if (fcmp.Count(x => x == '/') == 2)//"3/0/5"
                         {
                             string[] subcmps = fcmp.Split('/');
-                            ind_a = int.Parse(subcmps[0]) - 1;
-                            ind_v = int.Parse(subcmps[1]) - 1;
-                            ind_i = int.Parse(subcmps[2]) - 1;
+                            posIndex = int.Parse(subcmps[0]) - 1;
+                            uvIndex = int.Parse(subcmps[1]) - 1;
+                            normalIndex = int.Parse(subcmps[2]) - 1;
                         }
                         else if (!fcmp.Contains("/"))//只有点
                         {
-                            ind_a = int.Parse(fcmp) - 1;
+                            posIndex = int.Parse(fcmp) - 1;
                         }
                         else// 面
                         {
                             // This is the "p/t" form.
                             string[] subcmps = fcmp.Split('/');
-                            ind_a = int.Parse(subcmps[0]) - 1;
-                            ind_v = int.Parse(subcmps[1]) - 1;
+                            posIndex = int.Parse(subcmps[0]) - 1;
+                            uvIndex = int.Parse(subcmps[1]) - 1;
                         }
                     }
                     // A negative index counts back from the last one read so far: -1 (here -2) is
                     // the latest.
-                    if (ind_a < -1) ind_a += positions.Count + 1;
-                    if (ind_v < -1) ind_v += texcoords.Count + 1;
-                    if (ind_i < -1) ind_i += normals.Count + 1;
+                    if (posIndex < -1) posIndex += positions.Count + 1;
+                    if (uvIndex < -1) uvIndex += texcoords.Count + 1;
+                    if (normalIndex < -1) normalIndex += normals.Count + 1;
                     // The key makes each distinct position/uv/normal triple a single vertex, e.g.
                     // "4|-1|2". Repeated corners reuse the earlier index.
-                    string compKey = ind_a + "|" + ind_v + "|" + ind_i;
+                    string compKey = posIndex + "|" + uvIndex + "|" + normalIndex;
                     if (compressIndexLookup.ContainsKey(compKey))
                     {
                         indexes[i - 1] = compressIndexLookup[compKey];
@@ -256,25 +256,25 @@ public class OBJLoader : MonoBehaviour
                         // 1, 2… in step with newVertices.
                         indexes[i - 1] = compressIndexLookup.Count;
                         compressIndexLookup[compKey] = compressIndexLookup.Count;
-                        newVertices.Add(positions[ind_a]);
+                        newVertices.Add(positions[posIndex]);
                         // A missing or out-of-range normal becomes zero. hasNormal turns true if
                         // any face corner has a real normal.
-                        if (ind_i < 0 || ind_i > normals.Count - 1)
+                        if (normalIndex < 0 || normalIndex > normals.Count - 1)
                         {
                             newNormals.Add(Vector3.zero);
                         }
                         else
                         {
                             hasNormal = true;
-                            newNormals.Add(normals[ind_i]);
+                            newNormals.Add(normals[normalIndex]);
                         }
-                        if (ind_v < 0 || ind_v > texcoords.Count - 1)
+                        if (uvIndex < 0 || uvIndex > texcoords.Count - 1)
                         {
                             newUVs.Add(Vector2.zero);
                         }
                         else
                         {
-                            newUVs.Add(texcoords[ind_v]);
+                            newUVs.Add(texcoords[uvIndex]);
                         }
                     }
                 }
