@@ -322,7 +322,7 @@ public class OBJLoader : MonoBehaviour
             List<Vector3> ModelVertices = new List<Vector3>();
             List<Vector3> ModelNormals = new List<Vector3>();
             List<Vector2> ModelUV = new List<Vector2>();
-            List<int[]> ModelSubMehesTriangles = new List<int[]>();
+            List<int[]> ModelSubMeshesTriangles = new List<int[]>();
             // This maps a global vertex index to this mesh's own index. It is shared across
             // submeshes, so a vertex used by two materials is stored once.
             Dictionary<int, int> materialIndexLookup = new Dictionary<int, int>();
@@ -366,7 +366,7 @@ public class OBJLoader : MonoBehaviour
                             indexes[i] = materialIndexLookup[ind];
                         }
                     }
-                    ModelSubMehesTriangles.Add(indexes);
+                    ModelSubMeshesTriangles.Add(indexes);
                 }
             }
 
@@ -376,9 +376,9 @@ public class OBJLoader : MonoBehaviour
             mesh.vertices = ModelVertices.ToArray();
             mesh.normals = ModelNormals.ToArray();
             mesh.uv = ModelUV.ToArray();
-            for (int i = 0; i < ModelSubMehesTriangles.Count; i++)
+            for (int i = 0; i < ModelSubMeshesTriangles.Count; i++)
             {
-                mesh.SetTriangles(ModelSubMehesTriangles[i], i);
+                mesh.SetTriangles(ModelSubMeshesTriangles[i], i);
             }
             if (!hasNormal)
             {
