@@ -308,11 +308,10 @@ public class OBJLoader : MonoBehaviour
             meshNames.Add("default");
         }
 
-        GameObject result = gameObject;
         foreach (string objname in meshNames)
         {
             GameObject group = new GameObject(objname);
-            group.transform.SetParent( result.transform,false);
+            group.transform.SetParent( gameObject.transform,false);
             // A scale of 0.001 maps 1000 file units to 1 unit. The negative z mirrors the model
             // along z.
             group.transform.localScale = new Vector3(0.001f, 0.001f, -0.001f);
