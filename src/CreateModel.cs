@@ -12,8 +12,8 @@ public class CreateModel : MonoBehaviour
 {
     private Action<string> OnUnitFinishCallBack;
 
-    IEnumerator i;
-    IEnumerator j;
+    IEnumerator meshLoading;
+    IEnumerator textureLoading;
     Material mat;
 
     public void LoadModel(OBJFILE oBJFILE)
@@ -21,7 +21,7 @@ public class CreateModel : MonoBehaviour
         string m_path = oBJFILE.ValidData.objfile;
         string path_Mat = oBJFILE.ValidData.material;
         string path_Pic = oBJFILE.ValidData.picfile;
-        float x = oBJFILE.ValidData.tiling.x, y = oBJFILE.ValidData.tiling.y;
+        float tilingX = oBJFILE.ValidData.tiling.x, tilingY = oBJFILE.ValidData.tiling.y;
         Color m_Color = oBJFILE.ValidData.color;
         Vector3 position = oBJFILE.ValidData.position;
         Vector3 rotation = oBJFILE.ValidData.rotation;
@@ -37,8 +37,8 @@ public class CreateModel : MonoBehaviour
         {
             mat = Resources.Load<Material>("Models/" + "default");
         }
-        i = LoadMesh(m_path, path_Mat, path_Pic, x, y, position, rotation, m_Color);
-        StartCoroutine(i);
+        meshLoading = LoadMesh(m_path, path_Mat, path_Pic, tilingX, tilingY, position, rotation, m_Color);
+        StartCoroutine(meshLoading);
     }
     public void LoadModel(OBJFILE oBJFILE, Action<string> _OnUnitFinishCallBack)
     {
@@ -56,8 +56,8 @@ public class CreateModel : MonoBehaviour
         }
         else
         {
-            string path01 = DataManager.Instance.GetTheHttp(path_Pic, 300);
-            WWW www = new WWW(path01);
+            string url = DataManager.Instance.GetTheHttp(path_Pic, 300);
+            WWW www = new WWW(url);
             while (!www.isDone) { yield return null; }
             if (www.error == null)
             {
@@ -83,10 +83,10 @@ public class CreateModel : MonoBehaviour
         }
     }
 
-    IEnumerator LoadMesh(string m_path, string path_Mat, string path_Pic, float x, float y, Vector3 position, Vector3 rotation, Color m_Color)
+    IEnumerator LoadMesh(string m_path, string path_Mat, string path_Pic, float tilingX, float tilingY, Vector3 position, Vector3 rotation, Color m_Color)
     {
-        string path01 = DataManager.Instance.loadingHttp + m_path + "/token/YOUR_ACCESS_TOKEN";
-        WWW www = new WWW(path01);
+        string url = DataManager.Instance.loadingHttp + m_path + "/token/YOUR_ACCESS_TOKEN";
+        WWW www = new WWW(url);
         while (!www.isDone) { yield return null; }
         // A failed download makes no mesh: the error text is no OBJ. The caller still gets its callback.
         if (www.error != null)
@@ -110,7 +110,7 @@ public class CreateModel : MonoBehaviour
         go.transform.SetParent(transform, false);
         MeshRenderer mr = go.transform.GetChild(0).gameObject.GetComponent<MeshRenderer>();
         mr.material = mat;
-        mr.material.SetTextureScale("_MainTex", new Vector2(x, y));
+        mr.material.SetTextureScale("_MainTex", new Vector2(tilingX, tilingY));
         // The renderer stays hidden here; nothing in this method turns it back on.
         mr.enabled = false;
         go.transform.root.GetComponent<ProductHighlightingController>().ResetHighliting();
@@ -118,8 +118,8 @@ public class CreateModel : MonoBehaviour
         // LoadTex (or above when the download failed).
         if (path_Pic != string.Empty)
         {
-            j = LoadTex(path_Pic, m_Color, mr);
-            StartCoroutine(j);
+            textureLoading = LoadTex(path_Pic, m_Color, mr);
+            StartCoroutine(textureLoading);
         }
         else if (OnUnitFinishCallBack != null)
             OnUnitFinishCallBack.Invoke(path_Pic);

@@ -6,7 +6,7 @@ using static ProductsController;
 
 public class ModelPool : MonoBehaviour
 {
-    private bool Exe;
+    private bool loaderRunning;
     private int activeIndex;
     public Dictionary<string, string> cache_models = new Dictionary<string, string>();
     public Dictionary<string, Texture2D> cache_pic = new Dictionary<string, Texture2D>();
@@ -21,20 +21,20 @@ public class ModelPool : MonoBehaviour
         Instance = this;
     }
 
-    public void AddDaata(ProductItemData productItemData)
+    public void AddData(ProductItemData productItemData)
     {
         CreateBlueBox(productItemData);
         // Inserted at activeIndex so it is the next item picked up by the loader.
         ProductItemDatas.Insert(activeIndex,productItemData);
         // Set before the start: a load with no mesh files completes inside it and clears the flag.
-        if (!Exe)
+        if (!loaderRunning)
         {
-            Exe = true;
+            loaderRunning = true;
             StartCoroutine(CheckTask());
         }
     }
 
-    public void AddDaata(List<ProductItemData> productItemDatas)
+    public void AddData(List<ProductItemData> productItemDatas)
     {
         // Sorts by mesh file count, fewest first, so small products finish and appear sooner.
         productItemDatas.Sort(
@@ -61,19 +61,19 @@ public class ModelPool : MonoBehaviour
         ProductItemDatas.Clear();
         ProductItemDatas = productItemDatas;
         // Set before the start: a load with no mesh files completes inside it and clears the flag.
-        if (!Exe)
+        if (!loaderRunning)
         {
-            Exe = true;
+            loaderRunning = true;
             StartCoroutine(CheckTask());
         }
     }
 
-    public void RemoveDaata(long uid)
+    public void RemoveData(long uid)
     {
         ProductItemDatas.Remove(ProductItemDatas.Find(s => s.uid == uid));
         DestroyBlueBox(uid);
-        // Exe is cleared when the queue empties so the next add starts a new loader.
-        if (ProductItemDatas.Count == 0) Exe = false;
+        // loaderRunning is cleared when the queue empties so the next add starts a new loader.
+        if (ProductItemDatas.Count == 0) loaderRunning = false;
     }
 
     private void DestroyBlueBox(long uid)
@@ -85,31 +85,30 @@ public class ModelPool : MonoBehaviour
     
     private System.Collections.IEnumerator CheckTask()
     {
-        var n = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
+        var startTime = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
         // Items finished are removed from the queue and activeIndex drops with them, so
         // activeIndex counts loads in flight.
         while (ProductItemDatas.Count > 0 && activeIndex < ProductItemDatas.Count)
         {
-            var _uid = ProductItemDatas[0].uid;
             StartCoroutine(InitOBJFILE(ProductItemDatas[activeIndex], (uid) =>
             {
-                RemoveDaata(uid);
+                RemoveData(uid);
                 activeIndex -= 1;
             }));
             activeIndex += 1;
             while (activeIndex >= ProductsLimit) yield return null;
         }
         // Every queued item is started: an item added from here on needs a new loader.
-        Exe = false;
+        loaderRunning = false;
 
         while (activeIndex > 0) yield return null;
         yield return null;
-        DebugGUIManager.Instance.shilihua = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - n;
+        DebugGUIManager.Instance.shilihua = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - startTime;
     }
 
     private System.Collections.IEnumerator InitOBJFILE(ProductItemData productItemData, Action<long> _callback)
     {
-        int cout = 0; //当前执行个数，
+        int running = 0; //当前执行个数，
         // Source data is in millimetres with Z up; it is divided by 1000 and Y and Z are swapped
         // for Unity's Y-up metres.
         GameObject _gameObject = Instantiate(Resources.Load<GameObject>("Cube"),
@@ -133,14 +132,14 @@ public class ModelPool : MonoBehaviour
         _gameObject.GetComponent<ProductsInfo>().productItemData = productItemData;
         foreach (var item in productItemData.OBJFILES)
         {
-            cout++;
+            running++;
             GameObject go = new GameObject(item.ValidData.objfile);
             go.transform.SetParent(_gameObject.transform, false);
-            go.AddComponent<CreateModel>().LoadModel(item, (name) => { cout--; });
-            while (cout >= Limit) yield return null;
+            go.AddComponent<CreateModel>().LoadModel(item, (name) => { running--; });
+            while (running >= Limit) yield return null;
         }
 
-        while (cout > 0) yield return null;
+        while (running > 0) yield return null;
         // The callback removes the placeholder box, then the meshes are shown together so parts do
         // not pop in one by one.
         _callback(productItemData.uid);
