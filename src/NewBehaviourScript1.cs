@@ -121,7 +121,7 @@ public partial class NewBehaviourScript1 : MonoBehaviour
         float x_1f_1 = (a + c * x_z_1) / (-1 * b);
         Vector3 two = new Vector3(1, x_1f_1, x_z_1);
 
-        // The root is picked as newnewnew does for a vertical mark above the centre: both taken with
+        // The root is picked as GroundNormalFromMarks does for a vertical mark above the centre: both taken with
         // Y 1, the centre direction's angle to world up against its angle to the first one, then Z.
         // All three planes hold the centre mark, so planes 1 and 2 cross along the line to it.
         one = one / one.y;

@@ -51,7 +51,7 @@ public partial class NewBehaviourScript1
     Vector3[] v;    //四个标记点
 }
 
-public partial class newnewnew
+public partial class GroundNormalFromMarks
 {
     Vector3[] v;    //四个标记点
 }

@@ -341,7 +341,7 @@ public class PhotoArToolTests : JobTest
     public void Tools_ground_normal_from_four_marks_and_box_faces()
     {
         Menu();
-        // newnewnew and NewBehaviourScript1 on moved objects: a tilted room's corner marked (centre, up its wall edge, along
+        // GroundNormalFromMarks and NewBehaviourScript1 on moved objects: a tilted room's corner marked (centre, up its wall edge, along
         // both floor lines) by a camera off the origin; markers at the corner, 2 up its edge and 2 along each floor line
         Camera cam = Camera.main;
         cam.transform.position = new Vector3(0.1f, 1.9f, -1.2f);
@@ -372,7 +372,7 @@ public class PhotoArToolTests : JobTest
             foreach (Transform t in m) Near(up, t.up);
             Object.Destroy(tool.gameObject);
         }
-        newnewnew tool = new GameObject("Tool").AddComponent<newnewnew>();
+        GroundNormalFromMarks tool = new GameObject("Tool").AddComponent<GroundNormalFromMarks>();
         Corner(tool, tool.go = new GameObject("Marker"), Quaternion.Euler(10, 0, 10));
         NewBehaviourScript1 tool1 = new GameObject("Tool1").AddComponent<NewBehaviourScript1>();
         Corner(tool1, tool1.go = new GameObject("Marker1"), Quaternion.Euler(10, 0, 10));

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public partial class newnewnew : MonoBehaviour
+public partial class GroundNormalFromMarks : MonoBehaviour
 {
     public GameObject go;
     List<Vector2> vector2s;
