@@ -46,7 +46,7 @@ public partial class ModelUIController
     public Vector3 offset;
 }
 
-public partial class NewBehaviourScript1
+public partial class UpwardGroundNormalFromMarks
 {
     Vector3[] v;    //四个标记点
 }

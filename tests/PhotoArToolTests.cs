@@ -341,7 +341,7 @@ public class PhotoArToolTests : JobTest
     public void Tools_ground_normal_from_four_marks_and_box_faces()
     {
         Menu();
-        // GroundNormalFromMarks and NewBehaviourScript1 on moved objects: a tilted room's corner marked (centre, up its wall edge, along
+        // GroundNormalFromMarks and UpwardGroundNormalFromMarks on moved objects: a tilted room's corner marked (centre, up its wall edge, along
         // both floor lines) by a camera off the origin; markers at the corner, 2 up its edge and 2 along each floor line
         Camera cam = Camera.main;
         cam.transform.position = new Vector3(0.1f, 1.9f, -1.2f);
@@ -374,11 +374,11 @@ public class PhotoArToolTests : JobTest
         }
         GroundNormalFromMarks tool = new GameObject("Tool").AddComponent<GroundNormalFromMarks>();
         Corner(tool, tool.go = new GameObject("Marker"), Quaternion.Euler(10, 0, 10));
-        NewBehaviourScript1 tool1 = new GameObject("Tool1").AddComponent<NewBehaviourScript1>();
+        UpwardGroundNormalFromMarks tool1 = new GameObject("Tool1").AddComponent<UpwardGroundNormalFromMarks>();
         Corner(tool1, tool1.go = new GameObject("Marker1"), Quaternion.Euler(10, 0, 10));
-        // a corner tilted about X only: a normal without X, found in NewBehaviourScript1's first pass
+        // a corner tilted about X only: a normal without X, found in UpwardGroundNormalFromMarks's first pass
         c = new Vector3(0.6f, -1.5f, 5);
-        tool1 = new GameObject("Tool2").AddComponent<NewBehaviourScript1>();
+        tool1 = new GameObject("Tool2").AddComponent<UpwardGroundNormalFromMarks>();
         Corner(tool1, tool1.go = new GameObject("Marker2"), Quaternion.Euler(-15, 0, 0));
 
         // fffff: the unit floor square and its box 4 high, each face a fan of two triangles, uv2 in edge lengths

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public partial class NewBehaviourScript1 : MonoBehaviour
+public partial class UpwardGroundNormalFromMarks : MonoBehaviour
 {
     public GameObject go;
     List<Vector2> vector2s;
