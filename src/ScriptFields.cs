@@ -27,7 +27,7 @@ public partial class MeshController
     public Vector3 vv1, vv2, vv3, vv4;
 }
 
-public partial class fffff
+public partial class RoomFromCorners
 {
     Vector3 vv1, vv2, vv3, vv4;
 }

@@ -381,9 +381,9 @@ public class PhotoArToolTests : JobTest
         tool1 = new GameObject("Tool2").AddComponent<UpwardGroundNormalFromMarks>();
         Corner(tool1, tool1.go = new GameObject("Marker2"), Quaternion.Euler(-15, 0, 0));
 
-        // fffff: the unit floor square and its box 4 high, each face a fan of two triangles, uv2 in edge lengths
+        // RoomFromCorners: the unit floor square and its box 4 high, each face a fan of two triangles, uv2 in edge lengths
         MeshFilter Face(string n) { return new GameObject(n, typeof(MeshFilter), typeof(MeshCollider)).GetComponent<MeshFilter>(); }
-        fffff box = new GameObject("Box").AddComponent<fffff>();
+        RoomFromCorners box = new GameObject("Box").AddComponent<RoomFromCorners>();
         MeshFilter wall = Face("Wall"), top = Face("Top"), ceiling = Face("Ceiling");
         ceiling.mesh = new Mesh { vertices = new Vector3[4] };
         box.g1 = Face("Floor").gameObject; box.g2 = wall.gameObject; box.g3 = box.g4 = Face("Side").gameObject; box.g5 = top.gameObject; box.g6 = ceiling.gameObject;

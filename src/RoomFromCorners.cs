@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public partial class fffff : MonoBehaviour
+public partial class RoomFromCorners : MonoBehaviour
 {
     public GameObject g1, g2, g3, g4, g5, g6;
     Vector3 v1 = new Vector3(0, 0, 0), v2 = new Vector3(0, 1, 0), v3 = new Vector3(1, 1, 0), v4 = new Vector3(1, 0, 0);
