@@ -408,13 +408,13 @@ public class PhotoArToolTests : JobTest
     }
 
     [Fact]
-    public void Tools_stop_reads_a_picture_and_lets_the_file_go()
+    public void Tools_image_read_test_reads_a_picture_and_lets_the_file_go()
     {
-        GameObject holder = new GameObject("Stop");
+        GameObject holder = new GameObject("ImageReadTest");
         holder.SetActive(false);
-        string path = Path.Combine(Path.GetTempPath(), "weldadex-stop-" + Guid.NewGuid().ToString("N") + ".png");
+        string path = Path.Combine(Path.GetTempPath(), "weldadex-image-read-" + Guid.NewGuid().ToString("N") + ".png");
         File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
-        Assert.Equal(new byte[] { 1, 2, 3 }, holder.AddComponent<stop>().SaveImage(path));
+        Assert.Equal(new byte[] { 1, 2, 3 }, holder.AddComponent<ImageReadTest>().SaveImage(path));
         using (new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None)) { }
         File.Delete(path);
     }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class stop : MonoBehaviour
+public class ImageReadTest : MonoBehaviour
 {
 
     public Text textBox1;
