@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-public class NewBehaviourScript2 : MonoBehaviour
+public class PhotoViewSetup : MonoBehaviour
 {
 
     public Image image;
