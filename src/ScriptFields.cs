@@ -107,7 +107,7 @@ public partial class StepTwoEventsController
 
 public partial class TriggerTest
 {
-    Vector3 vvvv;   //上次命中点
+    Vector3 lastHitPoint;   //上次命中点
 }
 
 public partial class UIFollow

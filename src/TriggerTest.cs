@@ -23,11 +23,11 @@ public partial class TriggerTest : MonoBehaviour {
         // The object snaps back to the last point hit on the layer when nothing is under it.
         if (Physics.Raycast(r,out hit,100f,layer))
         {
-            vvvv = hit.point;
+            lastHitPoint = hit.point;
         }
         else
         {
-            transform.position = vvvv;
+            transform.position = lastHitPoint;
         }
 	}
 
