@@ -32,7 +32,7 @@ public class ImageReadTest : MonoBehaviour
 
     }
 
-    private IEnumerator vv()
+    private IEnumerator CountDownAndHide()
     {
         Debug.Log("enter");
         // Counts _int down by 2 every 2 seconds. From 10 that is five waits, 10 seconds, then the
