@@ -52,8 +52,7 @@ public class ImageReadTest : MonoBehaviour
         using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
         using (System.IO.BinaryReader ren = new System.IO.BinaryReader(fs))
         {
-            byte[] imgBytes = ren.ReadBytes((int)fs.Length);
-            return imgBytes;
+            return ren.ReadBytes((int)fs.Length);
         }
     }
     /// <summary>
