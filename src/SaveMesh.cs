@@ -21,8 +21,8 @@ public class SaveMesh : MonoBehaviour
         Mesh m = mf.mesh;
         Material[] mats = mf.GetComponent<Renderer>().sharedMaterials;
 
-        Vector2 o1 = mf.GetComponent<Renderer>().material.GetTextureOffset("_MainTex");
-        Vector2 o2 = mf.GetComponent<Renderer>().material.GetTextureScale("_MainTex");
+        Vector2 texOffset = mf.GetComponent<Renderer>().material.GetTextureOffset("_MainTex");
+        Vector2 texScale = mf.GetComponent<Renderer>().material.GetTextureScale("_MainTex");
 
         StringBuilder sb = new StringBuilder().Append("mtllib design.mtl").Append("\n");
         sb.Append("g ").Append(mf.name).Append("\n");
@@ -60,7 +60,7 @@ public class SaveMesh : MonoBehaviour
 
         for (int j = 0; j != m.uv.Length; j++)
         {
-            Vector2 v = Vector2.Scale(m.uv[j], o2) + o1;
+            Vector2 v = Vector2.Scale(m.uv[j], texScale) + texOffset;
             if (hashtable.ContainsKey(j))
             {
                 sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n", m.uv[j].x, m.uv[j].y));
