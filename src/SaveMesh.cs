@@ -31,7 +31,7 @@ public class SaveMesh : MonoBehaviour
             sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n", v.x * scale.x, v.y * scale.y, v.z * scale.z));
         }
         sb.Append("\n");
-        Dictionary<int, int> hashtable = new Dictionary<int, int>();
+        Dictionary<int, int> logoVertices = new Dictionary<int, int>();
         // Vertices used by submesh 1 keep their raw UVs. All other vertices get the main texture's
         // scale and offset applied, so a vertex shared by both submeshes is written unscaled.
         if (m.subMeshCount > 1)
@@ -39,20 +39,20 @@ public class SaveMesh : MonoBehaviour
             int[] triangles = m.GetTriangles(1);
             for (int i = 0; i < triangles.Length; i += 3)
             {
-                if (!hashtable.ContainsKey(triangles[i]))
+                if (!logoVertices.ContainsKey(triangles[i]))
                 {
-                    hashtable.Add(triangles[i], 1);
+                    logoVertices.Add(triangles[i], 1);
                 }
 
-                if (!hashtable.ContainsKey(triangles[i + 1]))
+                if (!logoVertices.ContainsKey(triangles[i + 1]))
                 {
-                    hashtable.Add(triangles[i + 1], 1);
+                    logoVertices.Add(triangles[i + 1], 1);
                 }
 
 
-                if (!hashtable.ContainsKey(triangles[i + 2]))
+                if (!logoVertices.ContainsKey(triangles[i + 2]))
                 {
-                    hashtable.Add(triangles[i + 2], 1);
+                    logoVertices.Add(triangles[i + 2], 1);
                 }
             }
         }
@@ -61,7 +61,7 @@ public class SaveMesh : MonoBehaviour
         for (int j = 0; j != m.uv.Length; j++)
         {
             Vector2 v = Vector2.Scale(m.uv[j], texScale) + texOffset;
-            if (hashtable.ContainsKey(j))
+            if (logoVertices.ContainsKey(j))
             {
                 sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n", m.uv[j].x, m.uv[j].y));
             }
