@@ -73,9 +73,9 @@ public class PhotoViewSetup : MonoBehaviour
         m_gameObject.GetComponent<MeshCollider>().sharedMesh = m;
 
         // Loaded from Resources each call; a missing asset leaves the renderer with no material.
-        Material m_m = Resources.Load<Material>("Materials/FX_Matte Shadow");
-        MeshRenderer m_r = m_gameObject.AddComponent<MeshRenderer>();
-        m_r.material = m_m;
+        Material mat = Resources.Load<Material>("Materials/FX_Matte Shadow");
+        MeshRenderer meshRenderer = m_gameObject.AddComponent<MeshRenderer>();
+        meshRenderer.material = mat;
 
     }
 }
