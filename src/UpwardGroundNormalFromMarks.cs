@@ -68,16 +68,16 @@ public partial class UpwardGroundNormalFromMarks : MonoBehaviour
         float l = i * f + d * g;
         float x = 0, y = 1;
         float x_z, x_z_1;
-        float d_jiujue = Mathf.Pow(k, 2) - 4 * j * l;
+        float discriminant = Mathf.Pow(k, 2) - 4 * j * l;
         // Discriminants in (-0.001, 0) are clamped to zero to absorb rounding.
-        if (d_jiujue > -0.001f && d_jiujue < 0)
+        if (discriminant > -0.001f && discriminant < 0)
         {
-            d_jiujue = 0;
+            discriminant = 0;
         }
-        if (d_jiujue > 0)
+        if (discriminant > 0)
         {
-            x_z_1 = ((k + Mathf.Sqrt(d_jiujue)) * (-1)) / (2 * j);
-            x_z = (Mathf.Sqrt(d_jiujue) - k) / (2 * j);
+            x_z_1 = ((k + Mathf.Sqrt(discriminant)) * (-1)) / (2 * j);
+            x_z = (Mathf.Sqrt(discriminant) - k) / (2 * j);
             Debug.Log((-1 * x_z_1 * c) + "  " + (-1 * x_z * c));
             if (Mathf.Abs(b + x_z_1 * c) < 0.001f)
             {
@@ -96,18 +96,18 @@ public partial class UpwardGroundNormalFromMarks : MonoBehaviour
         j = e * h * Y_2 + b * e * i * c + b * f * c * h + i * Z_2 * f + d * g * Y_2 + d * g * Z_2;
         k = a * b * e * i + a * b * f * h + a * f * i * c * 2 - f * g * Y_2 - d * i * Y_2 + a * d * g * c * 2 + b * d * h * c + b * e * g * c;
         l = X_2 * i * f + Y_2 * f * i + X_2 * d * g + a * b * d * h + a * b * e * g + Y_2 * e * h;
-        d_jiujue = Mathf.Pow(k, 2) - 4 * j * l;
+        discriminant = Mathf.Pow(k, 2) - 4 * j * l;
         // In the second pass a discriminant below -0.001 gives Vector3.zero.
-        if (d_jiujue < -0.001f)
+        if (discriminant < -0.001f)
         {
             Debug.Log("fi太小");
             return Vector3.zero;
         }
-        else if (d_jiujue < 0 && d_jiujue > -0.001f)
+        else if (discriminant < 0 && discriminant > -0.001f)
         {
-            d_jiujue = 0;
+            discriminant = 0;
         }
-        x_z = (Mathf.Sqrt(d_jiujue) - k) / (2 * j);
+        x_z = (Mathf.Sqrt(discriminant) - k) / (2 * j);
 
         float x_1f = (a + c * x_z) / (-1 * b);
         // b of zero makes x_1f infinite, and straight up is returned then.
@@ -117,7 +117,7 @@ public partial class UpwardGroundNormalFromMarks : MonoBehaviour
         }
 
         Vector3 one = new Vector3(1, x_1f, x_z);
-        x_z_1 = (Mathf.Sqrt(d_jiujue) + k) / (-2 * j);
+        x_z_1 = (Mathf.Sqrt(discriminant) + k) / (-2 * j);
         float x_1f_1 = (a + c * x_z_1) / (-1 * b);
         Vector3 two = new Vector3(1, x_1f_1, x_z_1);
 
