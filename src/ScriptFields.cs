@@ -27,7 +27,7 @@ public partial class MeshController
     public Vector3 vv1, vv2, vv3, vv4;
 }
 
-public partial class fffff
+public partial class RoomFromCorners
 {
     Vector3 vv1, vv2, vv3, vv4;
 }
@@ -46,12 +46,12 @@ public partial class ModelUIController
     public Vector3 offset;
 }
 
-public partial class NewBehaviourScript1
+public partial class UpwardGroundNormalFromMarks
 {
     Vector3[] v;    //四个标记点
 }
 
-public partial class newnewnew
+public partial class GroundNormalFromMarks
 {
     Vector3[] v;    //四个标记点
 }
@@ -107,7 +107,7 @@ public partial class StepTwoEventsController
 
 public partial class TriggerTest
 {
-    Vector3 vvvv;   //上次命中点
+    Vector3 lastHitPoint;   //上次命中点
 }
 
 public partial class UIFollow

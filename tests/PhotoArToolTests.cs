@@ -341,7 +341,7 @@ public class PhotoArToolTests : JobTest
     public void Tools_ground_normal_from_four_marks_and_box_faces()
     {
         Menu();
-        // newnewnew and NewBehaviourScript1 on moved objects: a tilted room's corner marked (centre, up its wall edge, along
+        // GroundNormalFromMarks and UpwardGroundNormalFromMarks on moved objects: a tilted room's corner marked (centre, up its wall edge, along
         // both floor lines) by a camera off the origin; markers at the corner, 2 up its edge and 2 along each floor line
         Camera cam = Camera.main;
         cam.transform.position = new Vector3(0.1f, 1.9f, -1.2f);
@@ -372,18 +372,18 @@ public class PhotoArToolTests : JobTest
             foreach (Transform t in m) Near(up, t.up);
             Object.Destroy(tool.gameObject);
         }
-        newnewnew tool = new GameObject("Tool").AddComponent<newnewnew>();
+        GroundNormalFromMarks tool = new GameObject("Tool").AddComponent<GroundNormalFromMarks>();
         Corner(tool, tool.go = new GameObject("Marker"), Quaternion.Euler(10, 0, 10));
-        NewBehaviourScript1 tool1 = new GameObject("Tool1").AddComponent<NewBehaviourScript1>();
+        UpwardGroundNormalFromMarks tool1 = new GameObject("Tool1").AddComponent<UpwardGroundNormalFromMarks>();
         Corner(tool1, tool1.go = new GameObject("Marker1"), Quaternion.Euler(10, 0, 10));
-        // a corner tilted about X only: a normal without X, found in NewBehaviourScript1's first pass
+        // a corner tilted about X only: a normal without X, found in UpwardGroundNormalFromMarks's first pass
         c = new Vector3(0.6f, -1.5f, 5);
-        tool1 = new GameObject("Tool2").AddComponent<NewBehaviourScript1>();
+        tool1 = new GameObject("Tool2").AddComponent<UpwardGroundNormalFromMarks>();
         Corner(tool1, tool1.go = new GameObject("Marker2"), Quaternion.Euler(-15, 0, 0));
 
-        // fffff: the unit floor square and its box 4 high, each face a fan of two triangles, uv2 in edge lengths
+        // RoomFromCorners: the unit floor square and its box 4 high, each face a fan of two triangles, uv2 in edge lengths
         MeshFilter Face(string n) { return new GameObject(n, typeof(MeshFilter), typeof(MeshCollider)).GetComponent<MeshFilter>(); }
-        fffff box = new GameObject("Box").AddComponent<fffff>();
+        RoomFromCorners box = new GameObject("Box").AddComponent<RoomFromCorners>();
         MeshFilter wall = Face("Wall"), top = Face("Top"), ceiling = Face("Ceiling");
         ceiling.mesh = new Mesh { vertices = new Vector3[4] };
         box.g1 = Face("Floor").gameObject; box.g2 = wall.gameObject; box.g3 = box.g4 = Face("Side").gameObject; box.g5 = top.gameObject; box.g6 = ceiling.gameObject;
@@ -408,13 +408,13 @@ public class PhotoArToolTests : JobTest
     }
 
     [Fact]
-    public void Tools_stop_reads_a_picture_and_lets_the_file_go()
+    public void Tools_image_read_test_reads_a_picture_and_lets_the_file_go()
     {
-        GameObject holder = new GameObject("Stop");
+        GameObject holder = new GameObject("ImageReadTest");
         holder.SetActive(false);
-        string path = Path.Combine(Path.GetTempPath(), "weldadex-stop-" + Guid.NewGuid().ToString("N") + ".png");
+        string path = Path.Combine(Path.GetTempPath(), "weldadex-image-read-" + Guid.NewGuid().ToString("N") + ".png");
         File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
-        Assert.Equal(new byte[] { 1, 2, 3 }, holder.AddComponent<stop>().SaveImage(path));
+        Assert.Equal(new byte[] { 1, 2, 3 }, holder.AddComponent<ImageReadTest>().SaveImage(path));
         using (new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.None)) { }
         File.Delete(path);
     }

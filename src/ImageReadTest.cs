@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class stop : MonoBehaviour
+public class ImageReadTest : MonoBehaviour
 {
 
     public Text textBox1;
@@ -32,7 +32,7 @@ public class stop : MonoBehaviour
 
     }
 
-    private IEnumerator vv()
+    private IEnumerator CountDownAndHide()
     {
         Debug.Log("enter");
         // Counts _int down by 2 every 2 seconds. From 10 that is five waits, 10 seconds, then the
@@ -52,8 +52,7 @@ public class stop : MonoBehaviour
         using (System.IO.FileStream fs = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read))
         using (System.IO.BinaryReader ren = new System.IO.BinaryReader(fs))
         {
-            byte[] imgBytes = ren.ReadBytes((int)fs.Length);
-            return imgBytes;
+            return ren.ReadBytes((int)fs.Length);
         }
     }
     /// <summary>
