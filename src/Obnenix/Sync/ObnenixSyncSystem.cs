@@ -130,23 +130,23 @@ namespace Obnenix.Sync
 
 		private void OnDownComplete(string errorMsg,byte[] data)
 		{
-			bool isTshi = false;
+			bool failed = false;
 			if(errorMsg == string.Empty)
 			{
 				Console.WriteLine("write file to path---- "+curWritePath);
 				if(Obnenix.Utils.ObnenixFile.WriteFileContent(curWritePath, data) != 0)
 				{
 					DeleteFile(curWritePath);
-					isTshi = true;
+					failed = true;
 				}
 			}
 			else
 			{
-				isTshi = true;
+				failed = true;
 				Console.WriteLine("download file error,path ---- "+ errorMsg);
 			}
 
-			if (isTshi)
+			if (failed)
 			{
 				Reload();
 				return;
