@@ -148,7 +148,7 @@ namespace Obnenix.Sync
 
 			if (failed)
 			{
-				Reload();
+				MarkFailed();
 				return;
 			}
 				
@@ -159,7 +159,7 @@ namespace Obnenix.Sync
 			}
 			catch(Exception)
 			{
-				Reload();
+				MarkFailed();
 				return;
 			}
 			DeleteFile(curWritePath);
@@ -172,7 +172,7 @@ namespace Obnenix.Sync
 		}
 
 		// A download or unzip failed: Sync stops and returns -1.
-		private void Reload()
+		private void MarkFailed()
 		{
 			curBytesDown = 0;
 			curFileBytesToDown = 0;
