@@ -197,13 +197,13 @@ namespace Obnenix.Sync
 
 			if(string.IsNullOrEmpty(updateStr))
 				return;
-			Hashtable theCodes1 = Obnenix.Utils.JsonSerializer.Decode<Hashtable>(updateStr);
+			Hashtable updateTable = Obnenix.Utils.JsonSerializer.Decode<Hashtable>(updateStr);
 			
-			if(theCodes1 == null)
+			if(updateTable == null)
 				return;
-			foreach(string fkey in theCodes1.Keys)
+			foreach(string fkey in updateTable.Keys)
 			{
-				string tmpStr = theCodes1[fkey].ToString();
+				string tmpStr = updateTable[fkey].ToString();
 				string[] radeFiles = tmpStr.Split(';');
 				int radeFileNo = radeFiles.Length;
 				for(int j = 0;j < radeFileNo;j ++)
