@@ -204,31 +204,31 @@ namespace Obnenix.Sync
 			foreach(string fkey in updateTable.Keys)
 			{
 				string tmpStr = updateTable[fkey].ToString();
-				string[] radeFiles = tmpStr.Split(';');
-				int radeFileNo = radeFiles.Length;
-				for(int j = 0;j < radeFileNo;j ++)
+				string[] fileEntries = tmpStr.Split(';');
+				int fileEntryCount = fileEntries.Length;
+				for(int j = 0;j < fileEntryCount;j ++)
 				{
-					if(string.IsNullOrEmpty(radeFiles[j]))
+					if(string.IsNullOrEmpty(fileEntries[j]))
 						continue;
-					string[] rades = radeFiles[j].Split(',');
-					if(rades.Length != 2)
+					string[] entry = fileEntries[j].Split(',');
+					if(entry.Length != 2)
 						continue;
 
-					if(rades[1].Equals("delete"))
+					if(entry[1].Equals("delete"))
 					{
-						if(IsUnderFolder(getSyncFilePath(), rades[0]))
+						if(IsUnderFolder(getSyncFilePath(), entry[0]))
 						{
-							DeleteFile(getSyncFilePath() + rades[0]);
+							DeleteFile(getSyncFilePath() + entry[0]);
 						}
 					}
 					else
 					{
-						if(!IsUnderFolder(_to, rades[0]) || !IsUnderFolder(_to, rades[1]))
+						if(!IsUnderFolder(_to, entry[0]) || !IsUnderFolder(_to, entry[1]))
 						{
 							continue;
 						}
-						string thisFExt = GetFileExt(rades[0]);
-						byte[] _fileResBytes = Obnenix.Utils.ObnenixFile.ReadFileContent(_to+rades[1]);
+						string thisFExt = GetFileExt(entry[0]);
+						byte[] _fileResBytes = Obnenix.Utils.ObnenixFile.ReadFileContent(_to+entry[1]);
 						if(_fileResBytes == null)
 						{
 							continue;
@@ -238,19 +238,19 @@ namespace Obnenix.Sync
 						{
 							if(thisFExt == string.Empty || !encryptExtFilter.Contains(thisFExt))
 							{
-								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + GetFileBody(rades[0]),Obnenix.Utils.ObnenixFile.EncryptDES(_fileResBytes,encryptKey));
+								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + GetFileBody(entry[0]),Obnenix.Utils.ObnenixFile.EncryptDES(_fileResBytes,encryptKey));
 							}
 							else
 							{
-								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + rades[0],_fileResBytes);
+								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + entry[0],_fileResBytes);
 							}
 						}
 						else
 						{
-							Obnenix.Utils.ObnenixFile.WriteFileContent(_to+rades[0],_fileResBytes);
+							Obnenix.Utils.ObnenixFile.WriteFileContent(_to+entry[0],_fileResBytes);
 						}
 
-						DeleteFile(_to+rades[1]);
+						DeleteFile(_to+entry[1]);
 					}
 				}
 			}
