@@ -231,7 +231,7 @@ namespace Obnenix.Global
 				// Application paths are read here, on the main thread, not in the worker below.
 				string _localDir = Application.persistentDataPath + "/";
 				
-				Func<object, object> am = delegate(object one)
+				Func<object, object> work = delegate(object _param)
 				{
 					Debug.Log(" PATH ::: "+filePath);
 
@@ -250,7 +250,7 @@ namespace Obnenix.Global
 					
 					return 0;
 				};
-				ObnenixThread.Create(am, null, syncCallBack);
+				ObnenixThread.Create(work, null, syncCallBack);
 			}
 		}
 		
@@ -280,7 +280,7 @@ namespace Obnenix.Global
 				byte[] _bytes = this.www.bytes;
 				string _localDir = Application.persistentDataPath + "/";
 				
-				Func<object, object> am = delegate(object one)
+				Func<object, object> work = delegate(object _param)
 				{
 					Debug.Log(" PATH ::: "+filePath);
 
@@ -297,7 +297,7 @@ namespace Obnenix.Global
 					return 0;
 				};
 				
-				ObnenixThread.Create(am, null, SyncPartNext);
+				ObnenixThread.Create(work, null, SyncPartNext);
 			}
 			else
 			{

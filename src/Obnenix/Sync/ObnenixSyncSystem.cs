@@ -467,12 +467,12 @@ namespace Obnenix.Sync
 
 			currentState = SyncState.S_SyncStart;
 
-			Func<object, object> am = delegate(object one)
+			Func<object, object> work = delegate(object _param)
 			{
 				currentState = SyncState.S_SyncFile;
 				return this.syncInstance.Sync();
 			};
-			ObnenixThread.Create(am, null, syncCallBack);
+			ObnenixThread.Create(work, null, syncCallBack);
 		}
 		
 		private int syncCallBack(object _obj)
