@@ -68,9 +68,9 @@ namespace Obnenix.Global
 				+ "." 
 				+ this.version_number 
 				+ "." 
-				+ (int)(this.platform + 1) 
-					+ "." + (int)(this.channel+1) 
-						+ "." + (int)(this.language+1) 
+				+ (this.platform + 1) 
+					+ "." + (this.channel+1) 
+						+ "." + (this.language+1) 
 							+ "." + t.Year + String.Format("{0:00}", t.Month) + String.Format("{0:00}", t.Day);
 		}
 		
