@@ -60,8 +60,7 @@ namespace Obnenix.Url
 		/// </summary>
 		public static bool IsConnected()
 		{
-			int i = 0;
-			if(InternetGetConnectedState(i,0))
+			if(InternetGetConnectedState(0,0))
 				return true;
 			else
 				return false;
