@@ -114,14 +114,14 @@ namespace Obnenix.Url
 		/// <returns>0 on success, -1 without a configured server address.</returns>
 		public static int ServerConnect()
 		{
-			string[] s_address = Global.GlobalData.GetOne().getServerAddress();
-			if(s_address == null || (s_address!=null && s_address.Length<=0))
+			string[] addresses = Global.GlobalData.GetOne().getServerAddress();
+			if(addresses == null || (addresses!=null && addresses.Length<=0))
 			{
 				Debug.Log("No Config server address!!!");
 				return -1;
 			}
 			// Only the first configured address is used.
-			s_urlconnection.serveraddress = s_address[0];
+			s_urlconnection.serveraddress = addresses[0];
 			Lib.ObnenixLog.Log("HTTP", (int)Lib.OBNENIX_PRIORITY.OBNENIX_PRIORITY_DEBUG, "current server address: " + s_urlconnection.serveraddress);
 			return 0;
 		}
