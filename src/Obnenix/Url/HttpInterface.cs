@@ -192,11 +192,11 @@ namespace Obnenix.Url
 			HandleReceivedData(returnValue.cmd, returnValue.subcmd, err, valueClone);
 			// The pending callback is found by the reply's subcmd, fires only if that matches the
 			// subname it was registered under, and receives the error code, not the data.
-			string cmd = returnValue.subcmd;
-			if (asynCallBacks.ContainsKey(cmd))
+			string subcmd = returnValue.subcmd;
+			if (asynCallBacks.ContainsKey(subcmd))
 			{
-				Action<object> cb = asynCallBacks[cmd];
-				asynCallBacks.Remove(cmd);
+				Action<object> cb = asynCallBacks[subcmd];
+				asynCallBacks.Remove(subcmd);
 				cb(err);
 			}
 			return ;            
