@@ -46,7 +46,7 @@ namespace Obnenix.Url
 
 		public static Msg CreateFromJsonString(string _jstr)
 		{
-			return (Msg)(JsonSerializer.Decode<Msg>(_jstr));
+			return JsonSerializer.Decode<Msg>(_jstr);
 		}
 
 		/// <summary>
