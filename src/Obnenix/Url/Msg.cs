@@ -68,11 +68,11 @@ namespace Obnenix.Url
 				{
 					Hashtable valueHash = valueObj as Hashtable;
 					toLogStr += item.Name + ":{";
-					foreach(string i in valueHash.Keys)
+					foreach(string key in valueHash.Keys)
 					{
-						toLogStr += i;
+						toLogStr += key;
 						toLogStr += ":";
-						object ob = valueHash[i];
+						object ob = valueHash[key];
 						if(ob.GetType() != typeof(ArrayList))
 						{
 							toLogStr += ob;
