@@ -45,7 +45,7 @@ public class Param {
     /// <returns></returns>
 	public int AddPara( string _fieldname,int _value )
 	{
-		m_paralist.Add( _fieldname,(int)_value );
+		m_paralist.Add( _fieldname,_value );
 		return 0;
 	}
 	
