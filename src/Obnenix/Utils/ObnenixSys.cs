@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Obnenix.Utils {
 public class ObnenixSys 
 {
-    static SysType sysType = 0;
+    static SysType sysType = SysType.Unknown;
     static OSType osType;
  
     public ObnenixSys() 
@@ -14,7 +14,7 @@ public class ObnenixSys
         // A value of 0 means not yet detected, and after that the result is cached. An iPhone
         // screen that matches no listed size, or a platform not listed, leaves it at 0, so
         // detection runs again on every call and 0 is returned.
-        if (sysType == 0) 
+        if (sysType == SysType.Unknown) 
         {
             switch (Application.platform) 
             {
@@ -70,7 +70,7 @@ public class ObnenixSys
     {
         // Same caching rule as GetSysType: 0 means undetected, and unlisted platforms stay 0 and
         // are re-checked on every call.
-        if (osType == 0) 
+        if (osType == OSType.Unknown) 
         {
             switch (Application.platform) 
             {
