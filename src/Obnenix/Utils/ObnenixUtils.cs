@@ -75,7 +75,7 @@ namespace Obnenix.Utils
             DateTime startDt = new DateTime(1970, 1, 1);
             // Input is in seconds since 1970. It is shifted by 8 hours (28800 s) and then scaled
             // to ticks at 10^7 per second. Example: 0 gives 1970-01-01 08:00.
-            long lTime = ((long)time + (long)8 * 3600) * (long)10000000 + startDt.Ticks;
+            long lTime = (time + (long)8 * 3600) * (long)10000000 + startDt.Ticks;
             DateTime toDt = new DateTime(lTime);
 
             return toDt;
