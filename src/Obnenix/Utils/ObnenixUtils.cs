@@ -76,9 +76,7 @@ namespace Obnenix.Utils
             // Input is in seconds since 1970. It is shifted by 8 hours (28800 s) and then scaled
             // to ticks at 10^7 per second. Example: 0 gives 1970-01-01 08:00.
             long lTime = (time + (long)8 * 3600) * (long)10000000 + startDt.Ticks;
-            DateTime toDt = new DateTime(lTime);
-
-            return toDt;
+            return new DateTime(lTime);
         }
 
         public static long ConvertDateTimeInt(DateTime time)
@@ -86,8 +84,7 @@ namespace Obnenix.Utils
             DateTime startDt = new DateTime(1970, 1, 1);
             // Returns milliseconds, not seconds: ticks / 10000 gives ms, and 28800000 ms is the
             // same 8-hour shift. Example: 1970-01-01 08:00:01 gives 1000.
-            long ret = (time.Ticks - startDt.Ticks) / 10000 - 28800000;
-            return ret;
+            return (time.Ticks - startDt.Ticks) / 10000 - 28800000;
         }
 
         public static int GetNumberTen(int _x, int _index)
