@@ -256,8 +256,8 @@ namespace Obnenix.Utils
                 }
                 try
                 {
-                    object _value2 = Convert.ChangeType(_value, f.FieldType);
-                    f.SetValue(_newObj, _value2);
+                    object _converted = Convert.ChangeType(_value, f.FieldType);
+                    f.SetValue(_newObj, _converted);
                 }
                 catch (Exception e)
                 {
@@ -286,8 +286,8 @@ namespace Obnenix.Utils
 
                     try
                     {
-                        object _value2 = Convert.ChangeType(_value, p.PropertyType);
-                        p.SetValue(_newObj, _value2, null);
+                        object _converted = Convert.ChangeType(_value, p.PropertyType);
+                        p.SetValue(_newObj, _converted, null);
                     }
                     catch (Exception e)
                     {
