@@ -171,8 +171,7 @@ namespace Obnenix.Utils
 			try
 			{
 				byte[] bytes = System.Text.Encoding.UTF8.GetBytes(encryptString);
-				string str = Convert.ToBase64String(ObnenixFile.EncryptDES(bytes, encryptKey));
-				return str;
+				return Convert.ToBase64String(ObnenixFile.EncryptDES(bytes, encryptKey));
 			}
 			catch
 			{
@@ -185,8 +184,7 @@ namespace Obnenix.Utils
 			try
 			{
 				byte[] inputByteArray = Convert.FromBase64String(decryptString);
-				string str = System.Text.Encoding.UTF8.GetString(ObnenixFile.DecryptDES(inputByteArray, decryptKey));
-				return str;
+				return System.Text.Encoding.UTF8.GetString(ObnenixFile.DecryptDES(inputByteArray, decryptKey));
 			}
 			catch
 			{
