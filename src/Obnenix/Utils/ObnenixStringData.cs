@@ -254,9 +254,7 @@ namespace Obnenix.Utils
 		
 		public ObnenixStringData getDataValue( string _key )
 		{
-			ObnenixStringData ostr = getObject( _key ) as ObnenixStringData;
-			
-			return ostr;
+			return getObject( _key ) as ObnenixStringData;
 		}
 		
 		private void setObjectArray( string _key, object[] _value )
