@@ -16,9 +16,9 @@ namespace Obnenix.Utils
         public ObnenixThreadWorker(){}
         public static ObnenixThreadWorker CreateWorker(Action _workDo)
         {
-            ObnenixThreadWorker thredWorker = new ObnenixThreadWorker();
-                thredWorker.workDo = _workDo;
-            return thredWorker;
+            ObnenixThreadWorker threadWorker = new ObnenixThreadWorker();
+                threadWorker.workDo = _workDo;
+            return threadWorker;
         }
 
         public void ExecuteThreadedWork()
