@@ -101,8 +101,8 @@ namespace Obnenix.Utils
 
         public void QueueThreadWork(Action _workerDo)
         {
-            ObnenixThreadWorker ws = ObnenixThreadWorker.CreateWorker(_workerDo);
-            threadWorkers.Add(ws);
+            ObnenixThreadWorker worker = ObnenixThreadWorker.CreateWorker(_workerDo);
+            threadWorkers.Add(worker);
         }
     }
 
