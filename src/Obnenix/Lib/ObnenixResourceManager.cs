@@ -161,16 +161,16 @@ namespace Obnenix.Lib
                 proStr = @"file:///";
             }
 
-            int firSet = _path.LastIndexOf('/');
-            int las = _path.LastIndexOf('.');
-            if (las > firSet) {
-                int start = firSet + 1;
-                int length = las - start;
+            int slashIndex = _path.LastIndexOf('/');
+            int dotIndex = _path.LastIndexOf('.');
+            if (dotIndex > slashIndex) {
+                int start = slashIndex + 1;
+                int length = dotIndex - start;
                 name = _path.Substring(start, length);
-                usePath = proStr + _path.Substring(0, las);
-                ext = _path.Substring(las);
+                usePath = proStr + _path.Substring(0, dotIndex);
+                ext = _path.Substring(dotIndex);
             } else {
-                int start = firSet + 1;
+                int start = slashIndex + 1;
                 name = _path.Substring(start);
                 usePath = proStr + _path.Substring(0);
             }
@@ -375,10 +375,10 @@ namespace Obnenix.Lib
 
         public string GetLocalStringResource(String _path) {
             string name = string.Empty;
-            int ind = _path.LastIndexOf('.');
-            int firSet = _path.LastIndexOf('/');
-            if (ind > firSet) {
-                name = _path.Substring(0, ind);
+            int dotIndex = _path.LastIndexOf('.');
+            int slashIndex = _path.LastIndexOf('/');
+            if (dotIndex > slashIndex) {
+                name = _path.Substring(0, dotIndex);
             } else {
                 name = _path;
             }
