@@ -462,7 +462,7 @@ namespace Obnenix.Lib
                 }
 
 				Debug.Log("float Data has " + f.Length + " bytes of data");
-                rtn = AudioClip.Create(_name, f.Length / mp3Stream.ChannelCount, (int)mp3Stream.ChannelCount, mp3Stream.Frequency, _is3D, false);
+                rtn = AudioClip.Create(_name, f.Length / mp3Stream.ChannelCount, mp3Stream.ChannelCount, mp3Stream.Frequency, _is3D, false);
                 rtn.SetData(f, 0);
             } catch (Exception e) {
                 Debug.Log(e);
