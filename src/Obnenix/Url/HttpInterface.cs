@@ -296,8 +296,7 @@ namespace Obnenix.Url
 			ArrayList al = new ArrayList();
 			for(int i=0;i<arr.Length;i++)
 			{
-				int tar = Convert.ToInt32(arr[i]);
-				al.Add(tar);
+				al.Add(Convert.ToInt32(arr[i]));
 
 			}
 			return al.ToArray(typeof(int)) as int[];
@@ -311,8 +310,7 @@ namespace Obnenix.Url
 			ArrayList al = new ArrayList();
 			for(int i=0;i<arr.Length;i++)
 			{
-				string tar = Convert.ToString(arr[i]);
-				al.Add(tar);
+				al.Add(Convert.ToString(arr[i]));
 				
 			}
 			return al.ToArray(typeof(string)) as string[];
@@ -326,8 +324,7 @@ namespace Obnenix.Url
 			ArrayList al = new ArrayList();
 			for(int i=0;i<arr.Length;i++)
 			{
-				T tar = CreateFrom<T>(arr[i] as Hashtable);
-				al.Add(tar);
+				al.Add(CreateFrom<T>(arr[i] as Hashtable));
 
 			}
 			return al.ToArray(typeof(T)) as T[];
