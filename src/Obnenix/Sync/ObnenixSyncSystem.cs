@@ -130,25 +130,25 @@ namespace Obnenix.Sync
 
 		private void OnDownComplete(string errorMsg,byte[] data)
 		{
-			bool isTshi = false;
+			bool failed = false;
 			if(errorMsg == string.Empty)
 			{
 				Console.WriteLine("write file to path---- "+curWritePath);
 				if(Obnenix.Utils.ObnenixFile.WriteFileContent(curWritePath, data) != 0)
 				{
 					DeleteFile(curWritePath);
-					isTshi = true;
+					failed = true;
 				}
 			}
 			else
 			{
-				isTshi = true;
+				failed = true;
 				Console.WriteLine("download file error,path ---- "+ errorMsg);
 			}
 
-			if (isTshi)
+			if (failed)
 			{
-				Reload();
+				MarkFailed();
 				return;
 			}
 				
@@ -159,7 +159,7 @@ namespace Obnenix.Sync
 			}
 			catch(Exception)
 			{
-				Reload();
+				MarkFailed();
 				return;
 			}
 			DeleteFile(curWritePath);
@@ -172,7 +172,7 @@ namespace Obnenix.Sync
 		}
 
 		// A download or unzip failed: Sync stops and returns -1.
-		private void Reload()
+		private void MarkFailed()
 		{
 			curBytesDown = 0;
 			curFileBytesToDown = 0;
@@ -197,38 +197,38 @@ namespace Obnenix.Sync
 
 			if(string.IsNullOrEmpty(updateStr))
 				return;
-			Hashtable theCodes1 = Obnenix.Utils.JsonSerializer.Decode<Hashtable>(updateStr);
+			Hashtable updateTable = Obnenix.Utils.JsonSerializer.Decode<Hashtable>(updateStr);
 			
-			if(theCodes1 == null)
+			if(updateTable == null)
 				return;
-			foreach(string fkey in theCodes1.Keys)
+			foreach(string fkey in updateTable.Keys)
 			{
-				string tmpStr = theCodes1[fkey].ToString();
-				string[] radeFiles = tmpStr.Split(';');
-				int radeFileNo = radeFiles.Length;
-				for(int j = 0;j < radeFileNo;j ++)
+				string tmpStr = updateTable[fkey].ToString();
+				string[] fileEntries = tmpStr.Split(';');
+				int fileEntryCount = fileEntries.Length;
+				for(int j = 0;j < fileEntryCount;j ++)
 				{
-					if(string.IsNullOrEmpty(radeFiles[j]))
+					if(string.IsNullOrEmpty(fileEntries[j]))
 						continue;
-					string[] rades = radeFiles[j].Split(',');
-					if(rades.Length != 2)
+					string[] entry = fileEntries[j].Split(',');
+					if(entry.Length != 2)
 						continue;
 
-					if(rades[1].Equals("delete"))
+					if(entry[1].Equals("delete"))
 					{
-						if(IsUnderFolder(getSyncFilePath(), rades[0]))
+						if(IsUnderFolder(getSyncFilePath(), entry[0]))
 						{
-							DeleteFile(getSyncFilePath() + rades[0]);
+							DeleteFile(getSyncFilePath() + entry[0]);
 						}
 					}
 					else
 					{
-						if(!IsUnderFolder(_to, rades[0]) || !IsUnderFolder(_to, rades[1]))
+						if(!IsUnderFolder(_to, entry[0]) || !IsUnderFolder(_to, entry[1]))
 						{
 							continue;
 						}
-						string thisFExt = GetFileExt(rades[0]);
-						byte[] _fileResBytes = Obnenix.Utils.ObnenixFile.ReadFileContent(_to+rades[1]);
+						string thisFExt = GetFileExt(entry[0]);
+						byte[] _fileResBytes = Obnenix.Utils.ObnenixFile.ReadFileContent(_to+entry[1]);
 						if(_fileResBytes == null)
 						{
 							continue;
@@ -238,19 +238,19 @@ namespace Obnenix.Sync
 						{
 							if(thisFExt == string.Empty || !encryptExtFilter.Contains(thisFExt))
 							{
-								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + GetFileBody(rades[0]),Obnenix.Utils.ObnenixFile.EncryptDES(_fileResBytes,encryptKey));
+								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + GetFileBody(entry[0]),Obnenix.Utils.ObnenixFile.EncryptDES(_fileResBytes,encryptKey));
 							}
 							else
 							{
-								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + rades[0],_fileResBytes);
+								Obnenix.Utils.ObnenixFile.WriteFileContent(_to + entry[0],_fileResBytes);
 							}
 						}
 						else
 						{
-							Obnenix.Utils.ObnenixFile.WriteFileContent(_to+rades[0],_fileResBytes);
+							Obnenix.Utils.ObnenixFile.WriteFileContent(_to+entry[0],_fileResBytes);
 						}
 
-						DeleteFile(_to+rades[1]);
+						DeleteFile(_to+entry[1]);
 					}
 				}
 			}
@@ -467,12 +467,12 @@ namespace Obnenix.Sync
 
 			currentState = SyncState.S_SyncStart;
 
-			Func<object, object> am = delegate(object one)
+			Func<object, object> work = delegate(object _param)
 			{
 				currentState = SyncState.S_SyncFile;
 				return this.syncInstance.Sync();
 			};
-			ObnenixThread.Create(am, null, syncCallBack);
+			ObnenixThread.Create(work, null, syncCallBack);
 		}
 		
 		private int syncCallBack(object _obj)

@@ -192,11 +192,11 @@ namespace Obnenix.Url
 			HandleReceivedData(returnValue.cmd, returnValue.subcmd, err, valueClone);
 			// The pending callback is found by the reply's subcmd, fires only if that matches the
 			// subname it was registered under, and receives the error code, not the data.
-			string cmd = returnValue.subcmd;
-			if (asynCallBacks.ContainsKey(cmd))
+			string subcmd = returnValue.subcmd;
+			if (asynCallBacks.ContainsKey(subcmd))
 			{
-				Action<object> cb = asynCallBacks[cmd];
-				asynCallBacks.Remove(cmd);
+				Action<object> cb = asynCallBacks[subcmd];
+				asynCallBacks.Remove(subcmd);
 				cb(err);
 			}
 			return ;            
@@ -296,8 +296,7 @@ namespace Obnenix.Url
 			ArrayList al = new ArrayList();
 			for(int i=0;i<arr.Length;i++)
 			{
-				int tar = Convert.ToInt32(arr[i]);
-				al.Add(tar);
+				al.Add(Convert.ToInt32(arr[i]));
 
 			}
 			return al.ToArray(typeof(int)) as int[];
@@ -311,8 +310,7 @@ namespace Obnenix.Url
 			ArrayList al = new ArrayList();
 			for(int i=0;i<arr.Length;i++)
 			{
-				string tar = Convert.ToString(arr[i]);
-				al.Add(tar);
+				al.Add(Convert.ToString(arr[i]));
 				
 			}
 			return al.ToArray(typeof(string)) as string[];
@@ -326,8 +324,7 @@ namespace Obnenix.Url
 			ArrayList al = new ArrayList();
 			for(int i=0;i<arr.Length;i++)
 			{
-				T tar = CreateFrom<T>(arr[i] as Hashtable);
-				al.Add(tar);
+				al.Add(CreateFrom<T>(arr[i] as Hashtable));
 
 			}
 			return al.ToArray(typeof(T)) as T[];

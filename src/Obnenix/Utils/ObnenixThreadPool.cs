@@ -16,9 +16,9 @@ namespace Obnenix.Utils
         public ObnenixThreadWorker(){}
         public static ObnenixThreadWorker CreateWorker(Action _workDo)
         {
-            ObnenixThreadWorker thredWorker = new ObnenixThreadWorker();
-                thredWorker.workDo = _workDo;
-            return thredWorker;
+            ObnenixThreadWorker threadWorker = new ObnenixThreadWorker();
+                threadWorker.workDo = _workDo;
+            return threadWorker;
         }
 
         public void ExecuteThreadedWork()
@@ -101,8 +101,8 @@ namespace Obnenix.Utils
 
         public void QueueThreadWork(Action _workerDo)
         {
-            ObnenixThreadWorker ws = ObnenixThreadWorker.CreateWorker(_workerDo);
-            threadWorkers.Add(ws);
+            ObnenixThreadWorker worker = ObnenixThreadWorker.CreateWorker(_workerDo);
+            threadWorkers.Add(worker);
         }
     }
 
