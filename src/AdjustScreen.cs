@@ -6,14 +6,14 @@ public class AdjustScreen : MonoBehaviour {
     // Use this for initialization
     void Start() {
         s.sprite= SceneDataController.Instance.background;
-        CC(SceneDataController.Instance.background);
+        ConfigScreen(SceneDataController.Instance.background);
     }
 
     // Update is called once per frame
     void Update() {
 
     }
-    public void CC(Sprite s)
+    public void ConfigScreen(Sprite s)
     {
         // Despite the name, this is width divided by height. The camera viewport is letterboxed to
         // the photo's aspect: a 2.0 photo on a 1.5 screen gets a height of 0.75 with y at 0.125.
