@@ -15,17 +15,17 @@ public class AdjustScreen : MonoBehaviour {
     }
     public void ConfigScreen(Sprite s)
     {
-        // Despite the name, this is width divided by height. The camera viewport is letterboxed to
+        // The photo's aspect, width divided by height. The camera viewport is letterboxed to
         // the photo's aspect: a 2.0 photo on a 1.5 screen gets a height of 0.75 with y at 0.125.
-        float _imageOriginHeight = (float)s.texture.width / s.texture.height;//图片原始高宽比
+        float imageAspect = (float)s.texture.width / s.texture.height;//图片原始高宽比
         float screenScale = (float)Screen.width / Screen.height;      //当前屏幕高宽比
-        if (_imageOriginHeight >= screenScale)
+        if (imageAspect >= screenScale)
         {
-            Camera.main.rect = new Rect(0, (1f - (screenScale / _imageOriginHeight)) / 2, 1, (screenScale / _imageOriginHeight));
+            Camera.main.rect = new Rect(0, (1f - (screenScale / imageAspect)) / 2, 1, (screenScale / imageAspect));
         }
-        if (_imageOriginHeight < screenScale)//图片铺满
+        if (imageAspect < screenScale)//图片铺满
         {
-            Camera.main.rect = new Rect((1f - (_imageOriginHeight / screenScale)) / 2, 0.0f, (_imageOriginHeight / screenScale), 1);
+            Camera.main.rect = new Rect((1f - (imageAspect / screenScale)) / 2, 0.0f, (imageAspect / screenScale), 1);
         }
     }
 }
