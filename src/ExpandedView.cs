@@ -10,10 +10,10 @@ public class ExpandedView : MonoBehaviour {
     public Image image_guan;
     private bool b=true;
     void Start () {
-        GetComponent<Toggle>().onValueChanged.AddListener(CC);
+        GetComponent<Toggle>().onValueChanged.AddListener(OnToggleChanged);
     }
 
-    private void CC(bool arg0)
+    private void OnToggleChanged(bool arg0)
     {
         b = arg0;
         image_guan.enabled = arg0;
