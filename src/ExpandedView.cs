@@ -13,11 +13,11 @@ public class ExpandedView : MonoBehaviour {
         GetComponent<Toggle>().onValueChanged.AddListener(OnToggleChanged);
     }
 
-    private void OnToggleChanged(bool arg0)
+    private void OnToggleChanged(bool isOn)
     {
-        b = arg0;
-        image_guan.enabled = arg0;
-        image_kai.enabled = !arg0;
+        b = isOn;
+        image_guan.enabled = isOn;
+        image_kai.enabled = !isOn;
     }
 
     void Update () {
