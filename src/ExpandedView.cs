@@ -8,20 +8,20 @@ public class ExpandedView : MonoBehaviour {
     public RectTransform rect;
     public Image image_kai;
     public Image image_guan;
-    private bool b=true;
+    private bool expanded=true;
     void Start () {
         GetComponent<Toggle>().onValueChanged.AddListener(OnToggleChanged);
     }
 
     private void OnToggleChanged(bool isOn)
     {
-        b = isOn;
+        expanded = isOn;
         image_guan.enabled = isOn;
         image_kai.enabled = !isOn;
     }
 
     void Update () {
-        if (b == true)
+        if (expanded == true)
         {
             if (rect.localPosition.y != 0)
             {
@@ -35,7 +35,7 @@ public class ExpandedView : MonoBehaviour {
 
             }
         }
-        if (b == false)
+        if (expanded == false)
         {
             if (rect.localPosition.y != 1456)
             {
