@@ -78,16 +78,16 @@ public class InitScene : MonoBehaviour
     public void ConfigScreen(Sprite s)
     {
         float b = (s.texture.width + 0.0f) / (s.texture.height + 0.0f);
-        float a = (Screen.width + 0.0f) / (Screen.height + 0.0f);
-        if (b >= a)
+        float screenAspect = (Screen.width + 0.0f) / (Screen.height + 0.0f);
+        if (b >= screenAspect)
         {
-            Camera.main.rect = new Rect(0f, (1 - a / b) / 2, 1, a / b);
-            UICamera.rect = new Rect(0f, (1 - a / b) / 2, 1, a / b);
+            Camera.main.rect = new Rect(0f, (1 - screenAspect / b) / 2, 1, screenAspect / b);
+            UICamera.rect = new Rect(0f, (1 - screenAspect / b) / 2, 1, screenAspect / b);
         }
-        if (b < a)
+        if (b < screenAspect)
         {
-            Camera.main.rect = new Rect((1 - b / a) / 2, 0, b / a, 1);
-            UICamera.rect = new Rect((1 - b / a) / 2, 0, b / a, 1);
+            Camera.main.rect = new Rect((1 - b / screenAspect) / 2, 0, b / screenAspect, 1);
+            UICamera.rect = new Rect((1 - b / screenAspect) / 2, 0, b / screenAspect, 1);
         }
     }
 
