@@ -77,17 +77,17 @@ public class InitScene : MonoBehaviour
     /// </summary>
     public void ConfigScreen(Sprite s)
     {
-        float b = (s.texture.width + 0.0f) / (s.texture.height + 0.0f);
+        float imageAspect = (s.texture.width + 0.0f) / (s.texture.height + 0.0f);
         float screenAspect = (Screen.width + 0.0f) / (Screen.height + 0.0f);
-        if (b >= screenAspect)
+        if (imageAspect >= screenAspect)
         {
-            Camera.main.rect = new Rect(0f, (1 - screenAspect / b) / 2, 1, screenAspect / b);
-            UICamera.rect = new Rect(0f, (1 - screenAspect / b) / 2, 1, screenAspect / b);
+            Camera.main.rect = new Rect(0f, (1 - screenAspect / imageAspect) / 2, 1, screenAspect / imageAspect);
+            UICamera.rect = new Rect(0f, (1 - screenAspect / imageAspect) / 2, 1, screenAspect / imageAspect);
         }
-        if (b < screenAspect)
+        if (imageAspect < screenAspect)
         {
-            Camera.main.rect = new Rect((1 - b / screenAspect) / 2, 0, b / screenAspect, 1);
-            UICamera.rect = new Rect((1 - b / screenAspect) / 2, 0, b / screenAspect, 1);
+            Camera.main.rect = new Rect((1 - imageAspect / screenAspect) / 2, 0, imageAspect / screenAspect, 1);
+            UICamera.rect = new Rect((1 - imageAspect / screenAspect) / 2, 0, imageAspect / screenAspect, 1);
         }
     }
 
