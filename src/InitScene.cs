@@ -133,16 +133,16 @@ public class InitScene : MonoBehaviour
             int j = (i + 1) % (points.Length);
             CreatMesh(wall, new Vector3[] { points[j], points[i], new Vector3(points[i].x, points[i].y + high, points[i].z), new Vector3(points[j].x, points[j].y + high, points[j].z) });
         }
-        Vector3[] p = new Vector3[points.Length];
+        Vector3[] ceilingPoints = new Vector3[points.Length];
         for (int i = 0; i < points.Length; i++)
         {
             points[i] += new Vector3(0, high, 0);
             // Ceiling vertices are reversed so its triangles face down into the room, opposite the
             // floor.
-            p[points.Length - 1 - i] = points[i];
+            ceilingPoints[points.Length - 1 - i] = points[i];
         }
         GameObject up = new GameObject("Up");
-        CreatMesh(up, p);
+        CreatMesh(up, ceilingPoints);
         up.layer = LayerMask.NameToLayer("Ceiling");
     }
 }
