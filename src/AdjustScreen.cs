@@ -18,14 +18,14 @@ public class AdjustScreen : MonoBehaviour {
         // The photo's aspect, width divided by height. The camera viewport is letterboxed to
         // the photo's aspect: a 2.0 photo on a 1.5 screen gets a height of 0.75 with y at 0.125.
         float imageAspect = (float)s.texture.width / s.texture.height;//图片原始高宽比
-        float screenScale = (float)Screen.width / Screen.height;      //当前屏幕高宽比
-        if (imageAspect >= screenScale)
+        float screenAspect = (float)Screen.width / Screen.height;      //当前屏幕高宽比
+        if (imageAspect >= screenAspect)
         {
-            Camera.main.rect = new Rect(0, (1f - (screenScale / imageAspect)) / 2, 1, (screenScale / imageAspect));
+            Camera.main.rect = new Rect(0, (1f - (screenAspect / imageAspect)) / 2, 1, (screenAspect / imageAspect));
         }
-        if (imageAspect < screenScale)//图片铺满
+        if (imageAspect < screenAspect)//图片铺满
         {
-            Camera.main.rect = new Rect((1f - (imageAspect / screenScale)) / 2, 0.0f, (imageAspect / screenScale), 1);
+            Camera.main.rect = new Rect((1f - (imageAspect / screenAspect)) / 2, 0.0f, (imageAspect / screenAspect), 1);
         }
     }
 }
