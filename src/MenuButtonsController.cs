@@ -26,7 +26,7 @@ public class MenuButtonsController : MonoBehaviour
     public LittleWindowsController littleWindowsController;
     public ProductsController c;
 
-    IEnumerator IEnum1;
+    IEnumerator warningFade;
 
     private void Update()
     {
@@ -76,10 +76,10 @@ public class MenuButtonsController : MonoBehaviour
     /// </summary>
     public void NoFloorWarning()
     {
-        if (IEnum1 != null)
-            StopCoroutine(IEnum1);
-        IEnum1 = TextShow();
-        StartCoroutine(IEnum1);
+        if (warningFade != null)
+            StopCoroutine(warningFade);
+        warningFade = TextShow();
+        StartCoroutine(warningFade);
     }
 
     IEnumerator TextShow()
