@@ -39,11 +39,11 @@ public class LittleWindowsController : MonoBehaviour
     /// </summary>
     void Button_Save(string projectName)
     {
-        SceneDataController cdc = SceneDataController.Instance;
+        SceneDataController sceneData = SceneDataController.Instance;
         DataManager.Instance.CreateInterface().createSlidePage((obj) => 
         {
             Bridging.CallIosMethod("ExitUnity", "success");
-        },  DataManager.Instance.slide_page_id, "3", cdc._id, projectName);
+        },  DataManager.Instance.slide_page_id, "3", sceneData._id, projectName);
     }
 
     void Button_GoOn()
