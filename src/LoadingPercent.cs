@@ -29,7 +29,7 @@ public class LoadingPercent : MonoBehaviour
                 curProgressVaule++;
             }
             text.text = curProgressVaule + "%";
-            slider.value = (float)curProgressVaule;
+            slider.value = curProgressVaule;
             async = DataManager.Instance.async;
             return;
         }
@@ -49,7 +49,7 @@ public class LoadingPercent : MonoBehaviour
             curProgressVaule++;
         }
         text.text = curProgressVaule + "%";
-        slider.value = (float)curProgressVaule;
+        slider.value = curProgressVaule;
 
         // Shared state is cleared before activation, so the next load starts from 0 and the error
         // listener is removed.
