@@ -8,20 +8,20 @@ public class ExpandedView : MonoBehaviour {
     public RectTransform rect;
     public Image image_kai;
     public Image image_guan;
-    private bool b=true;
+    private bool expanded=true;
     void Start () {
-        GetComponent<Toggle>().onValueChanged.AddListener(CC);
+        GetComponent<Toggle>().onValueChanged.AddListener(OnToggleChanged);
     }
 
-    private void CC(bool arg0)
+    private void OnToggleChanged(bool isOn)
     {
-        b = arg0;
-        image_guan.enabled = arg0;
-        image_kai.enabled = !arg0;
+        expanded = isOn;
+        image_guan.enabled = isOn;
+        image_kai.enabled = !isOn;
     }
 
     void Update () {
-        if (b == true)
+        if (expanded == true)
         {
             if (rect.localPosition.y != 0)
             {
@@ -35,7 +35,7 @@ public class ExpandedView : MonoBehaviour {
 
             }
         }
-        if (b == false)
+        if (expanded == false)
         {
             if (rect.localPosition.y != 1456)
             {

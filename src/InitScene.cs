@@ -77,17 +77,17 @@ public class InitScene : MonoBehaviour
     /// </summary>
     public void ConfigScreen(Sprite s)
     {
-        float b = (s.texture.width + 0.0f) / (s.texture.height + 0.0f);
-        float a = (Screen.width + 0.0f) / (Screen.height + 0.0f);
-        if (b >= a)
+        float imageAspect = (s.texture.width + 0.0f) / (s.texture.height + 0.0f);
+        float screenAspect = (Screen.width + 0.0f) / (Screen.height + 0.0f);
+        if (imageAspect >= screenAspect)
         {
-            Camera.main.rect = new Rect(0f, (1 - a / b) / 2, 1, a / b);
-            UICamera.rect = new Rect(0f, (1 - a / b) / 2, 1, a / b);
+            Camera.main.rect = new Rect(0f, (1 - screenAspect / imageAspect) / 2, 1, screenAspect / imageAspect);
+            UICamera.rect = new Rect(0f, (1 - screenAspect / imageAspect) / 2, 1, screenAspect / imageAspect);
         }
-        if (b < a)
+        if (imageAspect < screenAspect)
         {
-            Camera.main.rect = new Rect((1 - b / a) / 2, 0, b / a, 1);
-            UICamera.rect = new Rect((1 - b / a) / 2, 0, b / a, 1);
+            Camera.main.rect = new Rect((1 - imageAspect / screenAspect) / 2, 0, imageAspect / screenAspect, 1);
+            UICamera.rect = new Rect((1 - imageAspect / screenAspect) / 2, 0, imageAspect / screenAspect, 1);
         }
     }
 
@@ -133,16 +133,16 @@ public class InitScene : MonoBehaviour
             int j = (i + 1) % (points.Length);
             CreatMesh(wall, new Vector3[] { points[j], points[i], new Vector3(points[i].x, points[i].y + high, points[i].z), new Vector3(points[j].x, points[j].y + high, points[j].z) });
         }
-        Vector3[] p = new Vector3[points.Length];
+        Vector3[] ceilingPoints = new Vector3[points.Length];
         for (int i = 0; i < points.Length; i++)
         {
             points[i] += new Vector3(0, high, 0);
             // Ceiling vertices are reversed so its triangles face down into the room, opposite the
             // floor.
-            p[points.Length - 1 - i] = points[i];
+            ceilingPoints[points.Length - 1 - i] = points[i];
         }
         GameObject up = new GameObject("Up");
-        CreatMesh(up, p);
+        CreatMesh(up, ceilingPoints);
         up.layer = LayerMask.NameToLayer("Ceiling");
     }
 }
