@@ -222,7 +222,7 @@ public partial class ProductsController : MonoBehaviour
 
             else
             {
-                b = false;
+                touchesRecorded = false;
                 bb = false;
                 i = 0;
             }
@@ -485,14 +485,14 @@ public partial class ProductsController : MonoBehaviour
     void RotOrMove()
     {
         //使用v1变量储存第一帧两个触点坐标差的值//
-        if (b == false)  //B的类型是bool。判断b是否是true或者false
+        if (touchesRecorded == false)  //touchesRecorded的类型是bool。判断touchesRecorded是否是true或者false
         {
             // The first two-finger frame only records the finger vector and start points;
             // classification begins on the next frame.
             v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
             v3 = Input.GetTouch(0).position;
             v4 = Input.GetTouch(1).position;
-            b = true;
+            touchesRecorded = true;
             return;
         }
         //首先是一次判断方法：判断触电围更改   bb含义是是否被确定任务
@@ -589,11 +589,11 @@ public partial class ProductsController : MonoBehaviour
     /// </summary>
     void RotOrScale()
     {
-        if (b == false)
+        if (touchesRecorded == false)
         {
             v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
             //判断方法
-            b = true;
+            touchesRecorded = true;
         }
         if (bb == false)
         {
@@ -678,7 +678,7 @@ public partial class ProductsController : MonoBehaviour
     /// <summary>
     /// 是否已记录初始触点
     /// </summary>
-    bool b = false;
+    bool touchesRecorded = false;
 
     /// <summary>
     /// 是否开始进入操作
