@@ -223,7 +223,7 @@ public partial class ProductsController : MonoBehaviour
             else
             {
                 touchesRecorded = false;
-                bb = false;
+                gestureChosen = false;
                 i = 0;
             }
         }
@@ -495,8 +495,8 @@ public partial class ProductsController : MonoBehaviour
             touchesRecorded = true;
             return;
         }
-        //首先是一次判断方法：判断触电围更改   bb含义是是否被确定任务
-        if (bb == false)
+        //首先是一次判断方法：判断触电围更改   gestureChosen含义是是否被确定任务
+        if (gestureChosen == false)
         {
             //两指都移动
             if (Input.GetTouch(0).position - v3 != Vector2.zero && Input.GetTouch(1).position - v4 != Vector2.zero)
@@ -506,7 +506,7 @@ public partial class ProductsController : MonoBehaviour
                 {
                     //执行移动函数。
                     i = 1;
-                    bb = true;
+                    gestureChosen = true;
                     return;
                 }
                 else if (Vector3.Angle((Input.GetTouch(0).position - v3), (Input.GetTouch(1).position - v4)) >= 90)
@@ -514,7 +514,7 @@ public partial class ProductsController : MonoBehaviour
                     //执行旋转函数
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                     i = 2;
-                    bb = true;
+                    gestureChosen = true;
                     return;
                 }
             }
@@ -528,7 +528,7 @@ public partial class ProductsController : MonoBehaviour
                     //执行旋转
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                     i = 2;
-                    bb = true;
+                    gestureChosen = true;
                     return;
                 }
             }
@@ -539,7 +539,7 @@ public partial class ProductsController : MonoBehaviour
                 {
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                     i = 2;
-                    bb = true;
+                    gestureChosen = true;
                     return;
                 }
             }
@@ -595,7 +595,7 @@ public partial class ProductsController : MonoBehaviour
             //判断方法
             touchesRecorded = true;
         }
-        if (bb == false)
+        if (gestureChosen == false)
         {
             // A spread change over 100 px locks in scaling and the scale at that moment; otherwise
             // a turn over 5° locks in rotation.
@@ -604,13 +604,13 @@ public partial class ProductsController : MonoBehaviour
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                 i = 1;
                 scl = CurrentProduct.localScale;
-                bb = true;
+                gestureChosen = true;
             }
             else if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                 i = 2;
-                bb = true;
+                gestureChosen = true;
             }
         }
         //分类方法
@@ -683,7 +683,7 @@ public partial class ProductsController : MonoBehaviour
     /// <summary>
     /// 是否开始进入操作
     /// </summary>
-    bool bb = false;
+    bool gestureChosen = false;
 
     /// <summary>
     /// 当前操作类型
