@@ -224,7 +224,7 @@ public partial class ProductsController : MonoBehaviour
             {
                 touchesRecorded = false;
                 gestureChosen = false;
-                i = 0;
+                gestureType = 0;
             }
         }
     }
@@ -505,7 +505,7 @@ public partial class ProductsController : MonoBehaviour
                 if (Vector3.Angle((Input.GetTouch(0).position - v3), (Input.GetTouch(1).position - v4)) < 90)
                 {
                     //执行移动函数。
-                    i = 1;
+                    gestureType = 1;
                     gestureChosen = true;
                     return;
                 }
@@ -513,7 +513,7 @@ public partial class ProductsController : MonoBehaviour
                 {
                     //执行旋转函数
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 2;
+                    gestureType = 2;
                     gestureChosen = true;
                     return;
                 }
@@ -527,7 +527,7 @@ public partial class ProductsController : MonoBehaviour
                 {
                     //执行旋转
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 2;
+                    gestureType = 2;
                     gestureChosen = true;
                     return;
                 }
@@ -538,7 +538,7 @@ public partial class ProductsController : MonoBehaviour
                 if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
                 {
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 2;
+                    gestureType = 2;
                     gestureChosen = true;
                     return;
                 }
@@ -548,12 +548,12 @@ public partial class ProductsController : MonoBehaviour
         //判断部分，执行方法
 
 
-        if (i == 1)
+        if (gestureType == 1)
         {
             ObjectMove();
         }
 
-        if (i == 2)
+        if (gestureType == 2)
         {
             ObjectRot();
         }
@@ -602,23 +602,23 @@ public partial class ProductsController : MonoBehaviour
             if (Mathf.Abs((Input.GetTouch(1).position - Input.GetTouch(0).position).magnitude - v1.magnitude) > 100)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                i = 1;
+                gestureType = 1;
                 scl = CurrentProduct.localScale;
                 gestureChosen = true;
             }
             else if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                i = 2;
+                gestureType = 2;
                 gestureChosen = true;
             }
         }
         //分类方法
-        if (i == 1)
+        if (gestureType == 1)
         {
             ObjectScl();
         }
-        if (i == 2)
+        if (gestureType == 2)
         {
             ObjectRot();
         }
@@ -688,7 +688,7 @@ public partial class ProductsController : MonoBehaviour
     /// <summary>
     /// 当前操作类型
     /// </summary>
-    int i = 0;
+    int gestureType = 0;
 
     #region ar专用判断
     //_______________________________OPERATITION
