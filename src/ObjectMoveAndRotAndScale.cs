@@ -23,7 +23,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
     //本次是单击
     private float m_OneClickTime = 0;
     private bool haveResult = false;
-    private bool b;
+    private bool touchesRecorded;
 
     #endregion
 
@@ -127,10 +127,10 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
     {
         if (Input.touchCount >= 2)
         {
-            if (b == false)
+            if (touchesRecorded == false)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                b = true;
+                touchesRecorded = true;
             }
 
             if (bb == false)
@@ -168,7 +168,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
         else
         {
             // Lifting below two fingers resets the gesture so the next one picks a new mode.
-            b = false;
+            touchesRecorded = false;
             bb = false;
             i = 0;
         }
