@@ -29,7 +29,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
 
     #region 缩放和旋转
 
-    private bool bb;
+    private bool gestureChosen;
 
     private Vector2 v1;
     private Vector2 v2;
@@ -133,7 +133,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
                 touchesRecorded = true;
             }
 
-            if (bb == false)
+            if (gestureChosen == false)
             {
                 // The first two-finger gesture picks the mode and keeps it: pinch over 100 pixels
                 // means scale, a turn over 5 degrees means rotate.
@@ -142,7 +142,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                     i = 1;
                     scl = m_ControllerObject.localScale;
-                    bb = true;
+                    gestureChosen = true;
                 }
                 else
                 {
@@ -150,7 +150,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
                     {
                         v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
                         i = 2;
-                        bb = true;
+                        gestureChosen = true;
                     }
                 }
             }
@@ -169,7 +169,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
         {
             // Lifting below two fingers resets the gesture so the next one picks a new mode.
             touchesRecorded = false;
-            bb = false;
+            gestureChosen = false;
             i = 0;
         }
     }
