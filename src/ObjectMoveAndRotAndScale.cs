@@ -35,7 +35,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
     private Vector2 v2;
 
     //0什么也不做 1缩放 2旋转
-    private int i;
+    private int gestureType;
 
     #endregion
 
@@ -140,7 +140,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
                 if (Mathf.Abs((Input.GetTouch(1).position - Input.GetTouch(0).position).magnitude - v1.magnitude) > 100)
                 {
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 1;
+                    gestureType = 1;
                     scl = m_ControllerObject.localScale;
                     gestureChosen = true;
                 }
@@ -149,18 +149,18 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
                     if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5f)
                     {
                         v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                        i = 2;
+                        gestureType = 2;
                         gestureChosen = true;
                     }
                 }
             }
 
-            if (i == 1)
+            if (gestureType == 1)
             {
                 ObjectScl();
             }
 
-            if (i == 2)
+            if (gestureType == 2)
             {
                 ObjectRot();
             }
@@ -170,7 +170,7 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
             // Lifting below two fingers resets the gesture so the next one picks a new mode.
             touchesRecorded = false;
             gestureChosen = false;
-            i = 0;
+            gestureType = 0;
         }
     }
 
