@@ -13,7 +13,7 @@ public partial class ModelController : MonoBehaviour
     public Text text;
     public LayerMask layer;
 
-    private bool b;
+    private bool dragging;
     private float floor_High;
     private float scale = 1;
 
@@ -137,7 +137,7 @@ public partial class ModelController : MonoBehaviour
                                 // Stops the products controller acting on the same touch while
                                 // this handle is dragged.
                                 productsController.execute = false;
-                                b = true;
+                                dragging = true;
                                 pointerDown = true;
                                 // Hides the sibling handle during the drag; it is shown again and
                                 // repositioned on release.
@@ -159,7 +159,7 @@ public partial class ModelController : MonoBehaviour
                     {
                         pointerDown = false;
                         productsController.execute = true;
-                        b = false;
+                        dragging = false;
                         if (controllerType == ControllerType.Rotate)
                         {
                             // The rotation ring resets to its rest pose on release, since it turns
@@ -184,9 +184,9 @@ public partial class ModelController : MonoBehaviour
             }
 
 
-            // b only holds while a drag that began on this handle is active, so GetTouch(0) is
+            // dragging only holds while a drag that began on this handle is active, so GetTouch(0) is
             // valid here.
-            if (b)
+            if (dragging)
             {
                 var TM = Input.GetTouch(0).deltaPosition.y * speed * Time.deltaTime;
                 switch (controllerType)
