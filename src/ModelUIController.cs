@@ -11,7 +11,7 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
     public ControllerType controllerType;
     public ProductsController productsController;
 
-    private bool b;
+    private bool dragging;
     private float floor_High;
     private float scale = 1;
 
@@ -32,7 +32,7 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         // Stops the products controller acting on touches during a drag.
         productsController.execute = false;
 
-        b = true;
+        dragging = true;
     }
 
     public void OnPointerUp(PointerEventData eventData)
@@ -44,7 +44,7 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         }
 
         productsController.execute = true;
-        b = false;
+        dragging = false;
     }
 
     private void Awake()
@@ -63,11 +63,11 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         if (target != null)
         {
             // The height display has no press event, so it updates every frame.
-            if (controllerType == ControllerType.ShowHigh) b = true;
+            if (controllerType == ControllerType.ShowHigh) dragging = true;
             var viewportPoint = Camera.main.WorldToScreenPoint(target.position);
             // offset is added in screen pixels to keep the handle beside the item.
             transform.position = viewportPoint + offset;
-            if (b)
+            if (dragging)
             {
                 float value = 0;
                 float rotation = 0;
