@@ -64,9 +64,9 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         {
             // The height display has no press event, so it updates every frame.
             if (controllerType == ControllerType.ShowHigh) dragging = true;
-            var viewportPoint = Camera.main.WorldToScreenPoint(target.position);
+            var screenPoint = Camera.main.WorldToScreenPoint(target.position);
             // offset is added in screen pixels to keep the handle beside the item.
-            transform.position = viewportPoint + offset;
+            transform.position = screenPoint + offset;
             if (dragging)
             {
                 float value = 0;
@@ -104,10 +104,10 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
                         var _v2 = Camera.main.WorldToScreenPoint(new Vector3(target.position.x, floor_High,
                             target.position.z));
                         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical,
-                            (viewportPoint - _v2).magnitude);
+                            (screenPoint - _v2).magnitude);
                         // The height bar hides under 20 pixels or when the floor point is above
                         // the item on screen.
-                        if ((viewportPoint - _v2).magnitude < 20 || viewportPoint.y < _v2.y)
+                        if ((screenPoint - _v2).magnitude < 20 || screenPoint.y < _v2.y)
                         {
                             GetComponent<Image>().enabled = false;
                             rectTransform.GetChild(0).gameObject.SetActive(false);
