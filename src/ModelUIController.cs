@@ -101,13 +101,13 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
                         break;
                     case ControllerType.ShowHigh:
                         var rectTransform = transform as RectTransform;
-                        var _v2 = Camera.main.WorldToScreenPoint(new Vector3(target.position.x, floor_High,
+                        var floorPoint = Camera.main.WorldToScreenPoint(new Vector3(target.position.x, floor_High,
                             target.position.z));
                         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical,
-                            (screenPoint - _v2).magnitude);
+                            (screenPoint - floorPoint).magnitude);
                         // The height bar hides under 20 pixels or when the floor point is above
                         // the item on screen.
-                        if ((screenPoint - _v2).magnitude < 20 || screenPoint.y < _v2.y)
+                        if ((screenPoint - floorPoint).magnitude < 20 || screenPoint.y < floorPoint.y)
                         {
                             GetComponent<Image>().enabled = false;
                             rectTransform.GetChild(0).gameObject.SetActive(false);
