@@ -147,12 +147,12 @@ public partial class ProductsController : MonoBehaviour
                 if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
                 {
                     Ray r = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
-                    Vector3 v3 = Camera.main.ScreenToViewportPoint(Input.GetTouch(0).position);
-                    float x = v3.x;
-                    float y = v3.y;
+                    Vector3 viewportPoint = Camera.main.ScreenToViewportPoint(Input.GetTouch(0).position);
+                    float x = viewportPoint.x;
+                    float y = viewportPoint.y;
                     //touch.phase是否触摸的为began移动为moved，
                     //r初始化相机到touch点的射线。
-                    //v3触点转化为viewport的向量，方便计算。分别转为xy坐标。
+                    //viewportPoint触点转化为viewport的向量，方便计算。分别转为xy坐标。
 
 
                     RaycastHit hit;
