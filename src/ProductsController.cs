@@ -182,8 +182,8 @@ public partial class ProductsController : MonoBehaviour
                         }
                         // Camera forward flattened onto the ground plane, so vertical swipes move
                         // along the floor away from the camera regardless of camera tilt.
-                        Vector3 v = Vector3.ProjectOnPlane(Camera.main.transform.forward, Vector3.up).normalized;
-                        Vector3 v2 = Vector3.Cross(Vector3.up, v).normalized;
+                        Vector3 groundForward = Vector3.ProjectOnPlane(Camera.main.transform.forward, Vector3.up).normalized;
+                        Vector3 groundRight = Vector3.Cross(Vector3.up, groundForward).normalized;
 
                         Vector3 v_up = Vector3.up;
                         // The horizontal axis along the wall, perpendicular to the product's
@@ -196,7 +196,7 @@ public partial class ProductsController : MonoBehaviour
                             case 0:
                                 // Screen-pixel delta scaled by frame time and 0.2; for example a
                                 // 100 px swipe over a 1/60 s frame moves about 0.33 units.
-                                CurrentProduct.Translate((Input.GetTouch(0).deltaPosition.x * v2 + Input.GetTouch(0).deltaPosition.y * v) * Time.deltaTime * 0.2f, Space.World);
+                                CurrentProduct.Translate((Input.GetTouch(0).deltaPosition.x * groundRight + Input.GetTouch(0).deltaPosition.y * groundForward) * Time.deltaTime * 0.2f, Space.World);
                                 break;
                             case 1:
                                 CurrentProduct.Translate((Input.GetTouch(0).deltaPosition.x * v_front * -1 + Input.GetTouch(0).deltaPosition.y * v_up) * Time.deltaTime * 0.2f, Space.World);   //(posit_x * 前方向的Vector3 * -1 + posit_y * 上方向的Vector3)
