@@ -304,9 +304,9 @@ public partial class ProductsController : MonoBehaviour
     {
         // The bound is 2π, so the angle covers a full circle.
         float randomradian = (float)GetRandomValue(0, 6.28318548202515);  //生成一个随机数，  计算2pi得到的值，2*圆周率 是一个圆的弧度
-        float sin_y = m_Radius * Mathf.Cos(randomradian);   //半径*cos求得
-        float sin_x = m_Radius * Mathf.Sin(randomradian);   //半径*sin求得
-        Vector2 circlepoint = new Vector2(sin_y, sin_x);    // 圆周点
+        float x = m_Radius * Mathf.Cos(randomradian);   //半径*cos求得
+        float y = m_Radius * Mathf.Sin(randomradian);   //半径*sin求得
+        Vector2 circlepoint = new Vector2(x, y);    // 圆周点
         return circlepoint;  //返回圆周点
     }
     /// <summary>
