@@ -645,23 +645,23 @@ public partial class ProductsController : MonoBehaviour
     void ObjectRot()
     {
         v2 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-        float angle2 = Vector2.Angle(v1, v2);
+        float angle = Vector2.Angle(v1, v2);
         // A positive z cross product means a counter-clockwise turn on screen, which is negated
         // here.
         if (Vector3.Cross(new Vector3(v1.x, v1.y, 0), new Vector3(v2.x, v2.y, 0)).z > 0)
         {
-            angle2 = -1 * angle2;
+            angle = -1 * angle;
         }
 
         if (type == 0)
         {
             // Twice the finger angle, about local Y for floor items and local Z (the facing axis)
             // for wall items; ceiling items do not rotate.
-            CurrentProduct.rotation *= Quaternion.Euler(0f, angle2 * 2, 0f);
+            CurrentProduct.rotation *= Quaternion.Euler(0f, angle * 2, 0f);
         }
         else if (type == 1)
         {
-            CurrentProduct.rotation *= Quaternion.Euler(0, 0, angle2 * 2);
+            CurrentProduct.rotation *= Quaternion.Euler(0, 0, angle * 2);
         }
         // The baseline is reset every frame, so each frame adds only that frame's incremental
         // turn.
