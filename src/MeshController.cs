@@ -69,7 +69,7 @@ public partial class MeshController : MonoBehaviour
     [Tooltip("盒子层")]
     public LayerMask layer;
 
-    private GameObject ggg;
+    private GameObject hitFace;
     public bool b = true;
     static MeshController instance;
     /// <summary>
@@ -146,26 +146,26 @@ public partial class MeshController : MonoBehaviour
                     RaycastHit hit;
                     if (Physics.Raycast(ray, out hit, 100, (int)layer))
                     {
-                        ggg = hit.transform.gameObject;
+                        hitFace = hit.transform.gameObject;
                         // Faces are matched by name, so g1 to g5 need distinct names. A hit
                         // matching none leaves wallSpace unchanged.
-                        if (ggg.name == g1.name)
+                        if (hitFace.name == g1.name)
                         {
                             wallSpace = WallSpace.Down;
                         }
-                        else if (ggg.name == g2.name)
+                        else if (hitFace.name == g2.name)
                         {
                             wallSpace = WallSpace.Right;
                         }
-                        else if (ggg.name == g3.name)
+                        else if (hitFace.name == g3.name)
                         {
                             wallSpace = WallSpace.Forword;
                         }
-                        else if (ggg.name == g4.name)
+                        else if (hitFace.name == g4.name)
                         {
                             wallSpace = WallSpace.Left;
                         }
-                        else if (ggg.name == g5.name)
+                        else if (hitFace.name == g5.name)
                         {
                             wallSpace = WallSpace.Up;
                         }
