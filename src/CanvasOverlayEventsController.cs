@@ -28,11 +28,11 @@ public class CanvasOverlayEventsController : MonoBehaviour {
     public RectTransform arrow;
 
 
-    MeshController t;
+    MeshController meshController;
 
     void Awake()
     {
-        t = MeshController.Instance;
+        meshController = MeshController.Instance;
     }
     // Use this for initialization
     void Start () {
@@ -60,17 +60,17 @@ public class CanvasOverlayEventsController : MonoBehaviour {
         sceneDataController.cameraData.near = Camera.main.nearClipPlane;
         sceneDataController.cameraData.position = Camera.main.transform.position;
         sceneDataController.cameraData.rotation = Camera.main.transform.rotation;
-        sceneDataController.background = t.background.sprite;
-        sceneDataController.high = t.high;
+        sceneDataController.background = meshController.background.sprite;
+        sceneDataController.high = meshController.high;
         // The scale is model height per metre measured on the ruler. For example, a height of 2.4
         // with the ruler at 2 m 40 cm gives 1.0.
-        sceneDataController.scale = t.high / (scrollViewRuler.ValueM+scrollViewRuler.ValueCM/100);
+        sceneDataController.scale = meshController.high / (scrollViewRuler.ValueM+scrollViewRuler.ValueCM/100);
         sceneDataController.pointers.Clear();
         // The corners are stored in world space, in the order v1 to v4.
-        sceneDataController.pointers.Add(t.g1.transform.TransformPoint(t.v1));
-        sceneDataController.pointers.Add(t.g1.transform.TransformPoint(t.v2));
-        sceneDataController.pointers.Add(t.g1.transform.TransformPoint(t.v3));
-        sceneDataController.pointers.Add(t.g1.transform.TransformPoint(t.v4));
+        sceneDataController.pointers.Add(meshController.g1.transform.TransformPoint(meshController.v1));
+        sceneDataController.pointers.Add(meshController.g1.transform.TransformPoint(meshController.v2));
+        sceneDataController.pointers.Add(meshController.g1.transform.TransformPoint(meshController.v3));
+        sceneDataController.pointers.Add(meshController.g1.transform.TransformPoint(meshController.v4));
         DataManager.Instance.addUserPhoto((obj) => {
             Debug.Log("-------------------------addUserPhoto Return -----------------------" + obj);
             // The next scene loads only after the photo upload calls back.
@@ -92,7 +92,7 @@ public class CanvasOverlayEventsController : MonoBehaviour {
     void StepTwoReturn()
     {
 
-        t.b = true;
+        meshController.b = true;
         panal_Controller.SetActive(true);
 
         panal_StepTwo.SetActive(false);
@@ -107,7 +107,7 @@ public class CanvasOverlayEventsController : MonoBehaviour {
         panal_StepOne.SetActive(false);
         // The arrow is laid out in screen space while the camera is still where it was when the
         // corners were set.
-        ResizeArrow(arrow, t.g1.transform.TransformPoint(t.v3), t.g1.transform.TransformPoint(t.vv3));    //选择仪器，(所有相关3d到2d的）坐标转换在调节仪器之前
+        ResizeArrow(arrow, meshController.g1.transform.TransformPoint(meshController.v3), meshController.g1.transform.TransformPoint(meshController.vv3));    //选择仪器，(所有相关3d到2d的）坐标转换在调节仪器之前
     }
 
     public void ResizeArrow(RectTransform arrow, Vector3 v1, Vector3 v2)

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
 {
-    MeshController t;
+    MeshController meshController;
     public WallSpace sign_WallSpace;
 
     private bool pointerDown=false;
@@ -17,7 +17,7 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     void Awake()
     {
         // Fetched in Awake, so MeshController.Instance has to exist before this object wakes.
-        t = MeshController.Instance;
+        meshController = MeshController.Instance;
     }
 
     void Start()
@@ -28,7 +28,7 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         if (pointerDown)//按下放大镜，则相应的墙更新点、线、面位置
         {
-                t.MoveWalls(sign_WallSpace);
+                meshController.MoveWalls(sign_WallSpace);
             
         }
         //解决drag放大镜未松开#1的问题   
@@ -49,7 +49,7 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             case WallSpace.None:
                 break;
             case WallSpace.Down:
-                Vector3 v = CalculateWorldPosition(t.g1.transform,t.v2);
+                Vector3 v = CalculateWorldPosition(meshController.g1.transform,meshController.v2);
                 float f = Camera.main.WorldToViewportPoint(v).y;
                 // The handle shows when the point is in the bottom 10% of the viewport. The other
                 // cases use the other edges in the same way.
@@ -63,7 +63,7 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 }
                 break;
             case WallSpace.Right:
-                Vector3 v1 = CalculateWorldPosition(t.g1.transform,t.v2);
+                Vector3 v1 = CalculateWorldPosition(meshController.g1.transform,meshController.v2);
                 float f1 = Camera.main.WorldToViewportPoint(v1).x;//向右关
                 if (f1 > 0.9)
                 {
@@ -77,7 +77,7 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             case WallSpace.Forword://前面门自动关了，所以不显示
                 break;
             case WallSpace.Left:
-                Vector3 v2 = CalculateWorldPosition(t.g1.transform,t.vv3);
+                Vector3 v2 = CalculateWorldPosition(meshController.g1.transform,meshController.vv3);
                 float f2 = Camera.main.WorldToViewportPoint(v2).x;
                 if (f2 < 0.1)
                 {
@@ -89,7 +89,7 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 }
                 break;
             case WallSpace.Up:
-                Vector3 v3 = CalculateWorldPosition(t.g1.transform, t.vv3);
+                Vector3 v3 = CalculateWorldPosition(meshController.g1.transform, meshController.vv3);
                 float f3 = Camera.main.WorldToViewportPoint(v3).y;
                 if (f3 > 0.9)
                 {
@@ -123,13 +123,13 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     public void OnPointerDown(PointerEventData eventData)
     {
         // MeshController's flag is cleared while the handle is held and set again on release.
-        t.b = false;    //解决touch times：1 的问题
+        meshController.b = false;    //解决touch times：1 的问题
         pointerDown = true;
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        t.b = true;
+        meshController.b = true;
         pointerDown = false;
     }
 }

@@ -16,7 +16,7 @@ public partial class StepTwoEventsController : MonoBehaviour
 
     public RectTransform arrow;
 
-    MeshController t;
+    MeshController meshController;
     // Start is called before the first frame update
     void Start()
     {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
     bool pointerDown;
-    MeshController t;//单例不需要获取也可以用static方式
+    MeshController meshController;//单例不需要获取也可以用static方式
     public WhichSide side;
     public Camera cam;
     public float speed = 10;
@@ -16,19 +16,19 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     public void OnPointerDown(PointerEventData eventData)
     {
         pointerDown = true;
-        t.b = false;
+        meshController.b = false;
     }
 
     public void OnPointerUp(PointerEventData eventData)
     {
         pointerDown = false;
-        t.b = true;
+        meshController.b = true;
     }
 
     // Start is called before the first frame update
     void Start()
     {
-        t = MeshController.Instance;
+        meshController = MeshController.Instance;
     }
 
     // Update is called once per frame
@@ -56,10 +56,10 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             case WhichSide.Right:
                 // All faces share this root, so turning it about the vertical axis through
                 // centerPoint turns the whole box. The drag direction is inverted.
-                t.g1.transform.root.RotateAround(centerPoint, Vector3.up, x * speed * -1);//只有g1旋转即可影响其他物体位置
+                meshController.g1.transform.root.RotateAround(centerPoint, Vector3.up, x * speed * -1);//只有g1旋转即可影响其他物体位置
                 break;
             case WhichSide.Left:
-                t.g1.transform.root.RotateAround(centerPoint, Vector3.up, x * speed * -1);
+                meshController.g1.transform.root.RotateAround(centerPoint, Vector3.up, x * speed * -1);
                 break;
             case WhichSide.Center:
                 // The Center handle tilts the main camera about its local x axis by the vertical
@@ -78,7 +78,7 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             case WhichSide.Right:
                 // The Right handle sits at the world midpoint of edge v2–vv2. The Left handle uses
                 // v3–vv3.
-                centerPoint = CalculateCenter(t.g1.transform, t.v2, t.vv2);
+                centerPoint = CalculateCenter(meshController.g1.transform, meshController.v2, meshController.vv2);
                 Vector3 centerPoint1 = Camera.main.WorldToScreenPoint(centerPoint);
                 // Outside the 0–1 viewport range, both the handle image and its grandchild image
                 // are hidden. They show again when the point returns.
@@ -97,7 +97,7 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                 transform.position = new Vector3(centerPoint1.x, centerPoint1.y, 0);
                 break;
             case WhichSide.Left:
-                centerPoint = CalculateCenter(t.g1.transform, t.v3, t.vv3);
+                centerPoint = CalculateCenter(meshController.g1.transform, meshController.v3, meshController.vv3);
                 Vector3 centerPoint2 = Camera.main.WorldToScreenPoint(centerPoint);
                 if (Camera.main.ScreenToViewportPoint(centerPoint2).x < 0 || Camera.main.ScreenToViewportPoint(centerPoint2).x > 1 || Camera.main.ScreenToViewportPoint(centerPoint2).y < 0 || Camera.main.ScreenToViewportPoint(centerPoint2).y > 1)
                 {
