@@ -144,7 +144,7 @@ public partial class MeshController : MonoBehaviour
                 {
                     Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                     RaycastHit hit;
-                    if (Physics.Raycast(ray, out hit, 100, (int)layer))
+                    if (Physics.Raycast(ray, out hit, 100, layer))
                     {
                         hitFace = hit.transform.gameObject;
                         // Faces are matched by name, so g1 to g5 need distinct names. A hit

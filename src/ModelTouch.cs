@@ -28,7 +28,7 @@ public class ModelTouch : MonoBehaviour
                     RaycastHit hit;
                     Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
                     // The range is unlimited; only layerMask filters the hits.
-                    if (Physics.Raycast(ray, out hit, Mathf.Infinity, (int)layerMask))
+                    if (Physics.Raycast(ray, out hit, Mathf.Infinity, layerMask))
                     {
                         if (ModelTouchEvent != null)
                         {
