@@ -28,11 +28,11 @@ public class HighlightingToggle : MonoBehaviour
     {
         ho.ConstantOff();
     }
-    public void TrunOn()
+    public void TurnOn()
     {
         ho.ConstantOn(_Color);
     }
-    public void TrunOn(Color color)
+    public void TurnOn(Color color)
     {
         ho.ConstantOn(color);
     }

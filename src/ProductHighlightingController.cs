@@ -12,7 +12,7 @@ public class ProductHighlightingController : HighlightingToggle
 
     public void HighlightingOn()
     {
-        TrunOn();
+        TurnOn();
     }
 
     public void HighlightingOff()
