@@ -36,7 +36,7 @@ public class HighlightingToggle : MonoBehaviour
     {
         ho.ConstantOn(color);
     }
-    public void TrunOff()
+    public void TurnOff()
     {
         ho.ConstantOff();
     }

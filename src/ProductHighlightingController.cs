@@ -17,7 +17,7 @@ public class ProductHighlightingController : HighlightingToggle
 
     public void HighlightingOff()
     {
-        TrunOff();
+        TurnOff();
     }
 
     /// <summary>
