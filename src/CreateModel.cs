@@ -113,7 +113,7 @@ public class CreateModel : MonoBehaviour
         mr.material.SetTextureScale("_MainTex", new Vector2(x, y));
         // The renderer stays hidden here; nothing in this method turns it back on.
         mr.enabled = false;
-        go.transform.root.GetComponent<ProductHighlightingController>().ResetHighliting();
+        go.transform.root.GetComponent<ProductHighlightingController>().ResetHighlighting();
         // The callback fires exactly once: here when there is no texture, otherwise at the end of
         // LoadTex (or above when the download failed).
         if (path_Pic != string.Empty)

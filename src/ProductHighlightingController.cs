@@ -23,7 +23,7 @@ public class ProductHighlightingController : HighlightingToggle
     /// <summary>
     /// 重新收集材质: called after a mesh has been added under the product.
     /// </summary>
-    public void ResetHighliting()
+    public void ResetHighlighting()
     {
         ho.ReinitMaterials();
     }
