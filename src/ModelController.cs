@@ -188,17 +188,17 @@ public partial class ModelController : MonoBehaviour
             // valid here.
             if (dragging)
             {
-                var TM = Input.GetTouch(0).deltaPosition.y * speed * Time.deltaTime;
+                var lift = Input.GetTouch(0).deltaPosition.y * speed * Time.deltaTime;
                 switch (controllerType)
                 {
                     case ControllerType.Move:
                         // Vertical moves stop at the floor and at 2.5 units above it, in the
                         // direction the touch moves the item.
-                        if (target.position.y <= floor_High && TM < 0)
+                        if (target.position.y <= floor_High && lift < 0)
                             break;
-                        if (target.position.y >= floor_High + 2.5f && TM > 0)
+                        if (target.position.y >= floor_High + 2.5f && lift > 0)
                             break;
-                        target.position += new Vector3(0, TM, 0);
+                        target.position += new Vector3(0, lift, 0);
 
                         break;
                     case ControllerType.Rotate:
