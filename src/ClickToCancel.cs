@@ -3,7 +3,7 @@ using UnityEngine;
 public partial class ClickToCancel : MonoBehaviour
 {
     bool pointerDown;
-    float ti;
+    float tapTime;
     public LayerMask objectLayer;
     private void Awake()
     {
@@ -33,7 +33,7 @@ public partial class ClickToCancel : MonoBehaviour
                 {
                     pointerDown = true;
                     pointer = Input.GetTouch(0).position;
-                    ti = 0;
+                    tapTime = 0;
                 }
 
             }
@@ -42,12 +42,12 @@ public partial class ClickToCancel : MonoBehaviour
         // cleared only if it is still empty.
         if (pointerDown)
         {
-            ti += Time.deltaTime;
+            tapTime += Time.deltaTime;
             if (Input.touchCount == 0)
             {
                 pointerDown = false;
                 Ray raypoint = Camera.main.ScreenPointToRay(new Vector3(pointer.x, pointer.y, 10));
-                if (ti < 0.2f && !Physics.Raycast(raypoint, 100, objectLayer))
+                if (tapTime < 0.2f && !Physics.Raycast(raypoint, 100, objectLayer))
                 {
                     ProductsController.Instance.CurrentProduct = null;
                     
