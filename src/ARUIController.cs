@@ -16,6 +16,6 @@ public class ARUIController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     }
     void Update() {
 
-        transform.transform.LookAt(Camera.main.transform);
+        transform.LookAt(Camera.main.transform);
     }
 }
