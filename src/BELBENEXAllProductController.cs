@@ -19,7 +19,7 @@ public partial class BELBENEXAllProductController : MonoBehaviour
 
     private void OnEnable()
     {
-        EventManager.Instance.RegisterEvent(EventKey.OnProductPanelClose, Return);
+        EventManager.Instance.RegisterEvent(EventKey.OnProductPanelClose, OnSelectProductItem);
     }
 
     private void OnDisable()
@@ -31,7 +31,7 @@ public partial class BELBENEXAllProductController : MonoBehaviour
     /// Handles the product-panel close event. A null argument means nothing was picked and the
     /// current selection is assigned back unchanged. Any other argument must be a ProductItem.
     /// </summary>
-    private void Return(object obj)
+    private void OnSelectProductItem(object obj)
     {
 
         ProductsController.Instance.execute = true;
