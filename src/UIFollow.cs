@@ -79,10 +79,10 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                 // The Right handle sits at the world midpoint of edge v2–vv2. The Left handle uses
                 // v3–vv3.
                 centerPoint = CalculateCenter(meshController.g1.transform, meshController.v2, meshController.vv2);
-                Vector3 centerPoint1 = Camera.main.WorldToScreenPoint(centerPoint);
+                Vector3 rightScreenPoint = Camera.main.WorldToScreenPoint(centerPoint);
                 // Outside the 0–1 viewport range, both the handle image and its grandchild image
                 // are hidden. They show again when the point returns.
-                if (Camera.main.ScreenToViewportPoint(centerPoint1).x < 0 || Camera.main.ScreenToViewportPoint(centerPoint1).x > 1 || Camera.main.ScreenToViewportPoint(centerPoint1).y < 0 || Camera.main.ScreenToViewportPoint(centerPoint1).y > 1)
+                if (Camera.main.ScreenToViewportPoint(rightScreenPoint).x < 0 || Camera.main.ScreenToViewportPoint(rightScreenPoint).x > 1 || Camera.main.ScreenToViewportPoint(rightScreenPoint).y < 0 || Camera.main.ScreenToViewportPoint(rightScreenPoint).y > 1)
                 {
                     GetComponent<Image>().enabled = false;
                     transform.GetChild(0).GetChild(0).GetComponent<Image>().enabled = false;
@@ -94,12 +94,12 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                 }
                 // Screen pixels are written straight into position, which matches the pointer on a
                 // Screen Space Overlay canvas. z is zeroed.
-                transform.position = new Vector3(centerPoint1.x, centerPoint1.y, 0);
+                transform.position = new Vector3(rightScreenPoint.x, rightScreenPoint.y, 0);
                 break;
             case WhichSide.Left:
                 centerPoint = CalculateCenter(meshController.g1.transform, meshController.v3, meshController.vv3);
-                Vector3 centerPoint2 = Camera.main.WorldToScreenPoint(centerPoint);
-                if (Camera.main.ScreenToViewportPoint(centerPoint2).x < 0 || Camera.main.ScreenToViewportPoint(centerPoint2).x > 1 || Camera.main.ScreenToViewportPoint(centerPoint2).y < 0 || Camera.main.ScreenToViewportPoint(centerPoint2).y > 1)
+                Vector3 leftScreenPoint = Camera.main.WorldToScreenPoint(centerPoint);
+                if (Camera.main.ScreenToViewportPoint(leftScreenPoint).x < 0 || Camera.main.ScreenToViewportPoint(leftScreenPoint).x > 1 || Camera.main.ScreenToViewportPoint(leftScreenPoint).y < 0 || Camera.main.ScreenToViewportPoint(leftScreenPoint).y > 1)
                 {
                     GetComponent<Image>().enabled = false;
                     transform.GetChild(0).GetChild(0).GetComponent<Image>().enabled = false;
@@ -109,7 +109,7 @@ public partial class UIFollow : MonoBehaviour, IPointerDownHandler, IPointerUpHa
                     GetComponent<Image>().enabled = true;
                     transform.GetChild(0).GetChild(0).GetComponent<Image>().enabled = true;
                 }
-                transform.position = new Vector3(centerPoint2.x, centerPoint2.y, 0);
+                transform.position = new Vector3(leftScreenPoint.x, leftScreenPoint.y, 0);
                 break;
             case WhichSide.Center:
                 break;
