@@ -49,11 +49,11 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             case WallSpace.None:
                 break;
             case WallSpace.Down:
-                Vector3 v = CalculateWorldPosition(meshController.g1.transform,meshController.v2);
-                float f = Camera.main.WorldToViewportPoint(v).y;
+                Vector3 downCorner = CalculateWorldPosition(meshController.g1.transform,meshController.v2);
+                float downY = Camera.main.WorldToViewportPoint(downCorner).y;
                 // The handle shows when the point is in the bottom 10% of the viewport. The other
                 // cases use the other edges in the same way.
-                if (f < 0.1)
+                if (downY < 0.1)
                 {
                     GetComponent<Image>().enabled = true ;
                 }
@@ -63,9 +63,9 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 }
                 break;
             case WallSpace.Right:
-                Vector3 v1 = CalculateWorldPosition(meshController.g1.transform,meshController.v2);
-                float f1 = Camera.main.WorldToViewportPoint(v1).x;//向右关
-                if (f1 > 0.9)
+                Vector3 rightCorner = CalculateWorldPosition(meshController.g1.transform,meshController.v2);
+                float rightX = Camera.main.WorldToViewportPoint(rightCorner).x;//向右关
+                if (rightX > 0.9)
                 {
                     GetComponent<Image>().enabled = true ;
                 }
@@ -77,9 +77,9 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             case WallSpace.Forword://前面门自动关了，所以不显示
                 break;
             case WallSpace.Left:
-                Vector3 v2 = CalculateWorldPosition(meshController.g1.transform,meshController.vv3);
-                float f2 = Camera.main.WorldToViewportPoint(v2).x;
-                if (f2 < 0.1)
+                Vector3 leftCorner = CalculateWorldPosition(meshController.g1.transform,meshController.vv3);
+                float leftX = Camera.main.WorldToViewportPoint(leftCorner).x;
+                if (leftX < 0.1)
                 {
                     GetComponent<Image>().enabled= true;
                 }
@@ -89,9 +89,9 @@ public class ImageDrag: MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 }
                 break;
             case WallSpace.Up:
-                Vector3 v3 = CalculateWorldPosition(meshController.g1.transform, meshController.vv3);
-                float f3 = Camera.main.WorldToViewportPoint(v3).y;
-                if (f3 > 0.9)
+                Vector3 upCorner = CalculateWorldPosition(meshController.g1.transform, meshController.vv3);
+                float upY = Camera.main.WorldToViewportPoint(upCorner).y;
+                if (upY > 0.9)
                 {
                     GetComponent<Image>().enabled= true  ;
                 }
