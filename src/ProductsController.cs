@@ -490,8 +490,8 @@ public partial class ProductsController : MonoBehaviour
             // The first two-finger frame only records the finger vector and start points;
             // classification begins on the next frame.
             v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-            v3 = Input.GetTouch(0).position;
-            v4 = Input.GetTouch(1).position;
+            touch0Start = Input.GetTouch(0).position;
+            touch1Start = Input.GetTouch(1).position;
             touchesRecorded = true;
             return;
         }
@@ -499,17 +499,17 @@ public partial class ProductsController : MonoBehaviour
         if (gestureChosen == false)
         {
             //两指都移动
-            if (Input.GetTouch(0).position - v3 != Vector2.zero && Input.GetTouch(1).position - v4 != Vector2.zero)
+            if (Input.GetTouch(0).position - touch0Start != Vector2.zero && Input.GetTouch(1).position - touch1Start != Vector2.zero)
             {
                 //判断是否同时向相同方向移动
-                if (Vector3.Angle((Input.GetTouch(0).position - v3), (Input.GetTouch(1).position - v4)) < 90)
+                if (Vector3.Angle((Input.GetTouch(0).position - touch0Start), (Input.GetTouch(1).position - touch1Start)) < 90)
                 {
                     //执行移动函数。
                     gestureType = 1;
                     gestureChosen = true;
                     return;
                 }
-                else if (Vector3.Angle((Input.GetTouch(0).position - v3), (Input.GetTouch(1).position - v4)) >= 90)
+                else if (Vector3.Angle((Input.GetTouch(0).position - touch0Start), (Input.GetTouch(1).position - touch1Start)) >= 90)
                 {
                     //执行旋转函数
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
@@ -520,7 +520,7 @@ public partial class ProductsController : MonoBehaviour
             }
 
             //判断任意手指是否移动
-            if (Input.GetTouch(0).position - v3 == Vector2.zero && Input.GetTouch(1).position - v4 != Vector2.zero)
+            if (Input.GetTouch(0).position - touch0Start == Vector2.zero && Input.GetTouch(1).position - touch1Start != Vector2.zero)
             {
                 //判断两触点坐标差方向和上一帧进行对比
                 if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
@@ -532,7 +532,7 @@ public partial class ProductsController : MonoBehaviour
                     return;
                 }
             }
-            if (Input.GetTouch(0).position - v3 != Vector2.zero && Input.GetTouch(1).position - v4 == Vector2.zero)
+            if (Input.GetTouch(0).position - touch0Start != Vector2.zero && Input.GetTouch(1).position - touch1Start == Vector2.zero)
             {
                 //判断两触点坐标差方向和上一帧进行对比
                 if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
@@ -672,8 +672,8 @@ public partial class ProductsController : MonoBehaviour
 
     Vector2 v1;
     Vector2 v2;
-    Vector2 v3;
-    Vector2 v4;
+    Vector2 touch0Start;
+    Vector2 touch1Start;
 
     /// <summary>
     /// 是否已记录初始触点
