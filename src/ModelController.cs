@@ -13,7 +13,7 @@ public partial class ModelController : MonoBehaviour
     public Text text;
     public LayerMask layer;
 
-    private bool b;
+    private bool dragging;
     private float floor_High;
     private float scale = 1;
 
@@ -137,7 +137,7 @@ public partial class ModelController : MonoBehaviour
                                 // Stops the products controller acting on the same touch while
                                 // this handle is dragged.
                                 productsController.execute = false;
-                                b = true;
+                                dragging = true;
                                 pointerDown = true;
                                 // Hides the sibling handle during the drag; it is shown again and
                                 // repositioned on release.
@@ -159,7 +159,7 @@ public partial class ModelController : MonoBehaviour
                     {
                         pointerDown = false;
                         productsController.execute = true;
-                        b = false;
+                        dragging = false;
                         if (controllerType == ControllerType.Rotate)
                         {
                             // The rotation ring resets to its rest pose on release, since it turns
@@ -184,21 +184,21 @@ public partial class ModelController : MonoBehaviour
             }
 
 
-            // b only holds while a drag that began on this handle is active, so GetTouch(0) is
+            // dragging only holds while a drag that began on this handle is active, so GetTouch(0) is
             // valid here.
-            if (b)
+            if (dragging)
             {
-                var TM = Input.GetTouch(0).deltaPosition.y * speed * Time.deltaTime;
+                var lift = Input.GetTouch(0).deltaPosition.y * speed * Time.deltaTime;
                 switch (controllerType)
                 {
                     case ControllerType.Move:
                         // Vertical moves stop at the floor and at 2.5 units above it, in the
                         // direction the touch moves the item.
-                        if (target.position.y <= floor_High && TM < 0)
+                        if (target.position.y <= floor_High && lift < 0)
                             break;
-                        if (target.position.y >= floor_High + 2.5f && TM > 0)
+                        if (target.position.y >= floor_High + 2.5f && lift > 0)
                             break;
-                        target.position += new Vector3(0, TM, 0);
+                        target.position += new Vector3(0, lift, 0);
 
                         break;
                     case ControllerType.Rotate:

@@ -11,7 +11,7 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
     public ControllerType controllerType;
     public ProductsController productsController;
 
-    private bool b;
+    private bool dragging;
     private float floor_High;
     private float scale = 1;
 
@@ -32,7 +32,7 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         // Stops the products controller acting on touches during a drag.
         productsController.execute = false;
 
-        b = true;
+        dragging = true;
     }
 
     public void OnPointerUp(PointerEventData eventData)
@@ -44,7 +44,7 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         }
 
         productsController.execute = true;
-        b = false;
+        dragging = false;
     }
 
     private void Awake()
@@ -63,11 +63,11 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
         if (target != null)
         {
             // The height display has no press event, so it updates every frame.
-            if (controllerType == ControllerType.ShowHigh) b = true;
-            var viewportPoint = Camera.main.WorldToScreenPoint(target.position);
+            if (controllerType == ControllerType.ShowHigh) dragging = true;
+            var screenPoint = Camera.main.WorldToScreenPoint(target.position);
             // offset is added in screen pixels to keep the handle beside the item.
-            transform.position = viewportPoint + offset;
-            if (b)
+            transform.position = screenPoint + offset;
+            if (dragging)
             {
                 float value = 0;
                 float rotation = 0;
@@ -101,13 +101,13 @@ public partial class ModelUIController : MonoBehaviour, IPointerDownHandler, IPo
                         break;
                     case ControllerType.ShowHigh:
                         var rectTransform = transform as RectTransform;
-                        var _v2 = Camera.main.WorldToScreenPoint(new Vector3(target.position.x, floor_High,
+                        var floorPoint = Camera.main.WorldToScreenPoint(new Vector3(target.position.x, floor_High,
                             target.position.z));
                         rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical,
-                            (viewportPoint - _v2).magnitude);
+                            (screenPoint - floorPoint).magnitude);
                         // The height bar hides under 20 pixels or when the floor point is above
                         // the item on screen.
-                        if ((viewportPoint - _v2).magnitude < 20 || viewportPoint.y < _v2.y)
+                        if ((screenPoint - floorPoint).magnitude < 20 || screenPoint.y < floorPoint.y)
                         {
                             GetComponent<Image>().enabled = false;
                             rectTransform.GetChild(0).gameObject.SetActive(false);

@@ -23,19 +23,19 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
     //本次是单击
     private float m_OneClickTime = 0;
     private bool haveResult = false;
-    private bool b;
+    private bool touchesRecorded;
 
     #endregion
 
     #region 缩放和旋转
 
-    private bool bb;
+    private bool gestureChosen;
 
     private Vector2 v1;
     private Vector2 v2;
 
     //0什么也不做 1缩放 2旋转
-    private int i;
+    private int gestureType;
 
     #endregion
 
@@ -127,40 +127,40 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
     {
         if (Input.touchCount >= 2)
         {
-            if (b == false)
+            if (touchesRecorded == false)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                b = true;
+                touchesRecorded = true;
             }
 
-            if (bb == false)
+            if (gestureChosen == false)
             {
                 // The first two-finger gesture picks the mode and keeps it: pinch over 100 pixels
                 // means scale, a turn over 5 degrees means rotate.
                 if (Mathf.Abs((Input.GetTouch(1).position - Input.GetTouch(0).position).magnitude - v1.magnitude) > 100)
                 {
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 1;
+                    gestureType = 1;
                     scl = m_ControllerObject.localScale;
-                    bb = true;
+                    gestureChosen = true;
                 }
                 else
                 {
                     if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5f)
                     {
                         v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                        i = 2;
-                        bb = true;
+                        gestureType = 2;
+                        gestureChosen = true;
                     }
                 }
             }
 
-            if (i == 1)
+            if (gestureType == 1)
             {
                 ObjectScl();
             }
 
-            if (i == 2)
+            if (gestureType == 2)
             {
                 ObjectRot();
             }
@@ -168,9 +168,9 @@ public class ObjectMoveAndRotAndScale : MonoBehaviour
         else
         {
             // Lifting below two fingers resets the gesture so the next one picks a new mode.
-            b = false;
-            bb = false;
-            i = 0;
+            touchesRecorded = false;
+            gestureChosen = false;
+            gestureType = 0;
         }
     }
 

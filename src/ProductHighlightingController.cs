@@ -12,18 +12,18 @@ public class ProductHighlightingController : HighlightingToggle
 
     public void HighlightingOn()
     {
-        TrunOn();
+        TurnOn();
     }
 
     public void HighlightingOff()
     {
-        TrunOff();
+        TurnOff();
     }
 
     /// <summary>
     /// 重新收集材质: called after a mesh has been added under the product.
     /// </summary>
-    public void ResetHighliting()
+    public void ResetHighlighting()
     {
         ho.ReinitMaterials();
     }

@@ -147,12 +147,12 @@ public partial class ProductsController : MonoBehaviour
                 if (touch.phase == TouchPhase.Began || touch.phase == TouchPhase.Moved)
                 {
                     Ray r = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
-                    Vector3 v3 = Camera.main.ScreenToViewportPoint(Input.GetTouch(0).position);
-                    float x = v3.x;
-                    float y = v3.y;
+                    Vector3 viewportPoint = Camera.main.ScreenToViewportPoint(Input.GetTouch(0).position);
+                    float x = viewportPoint.x;
+                    float y = viewportPoint.y;
                     //touch.phase是否触摸的为began移动为moved，
                     //r初始化相机到touch点的射线。
-                    //v3触点转化为viewport的向量，方便计算。分别转为xy坐标。
+                    //viewportPoint触点转化为viewport的向量，方便计算。分别转为xy坐标。
 
 
                     RaycastHit hit;
@@ -182,8 +182,8 @@ public partial class ProductsController : MonoBehaviour
                         }
                         // Camera forward flattened onto the ground plane, so vertical swipes move
                         // along the floor away from the camera regardless of camera tilt.
-                        Vector3 v = Vector3.ProjectOnPlane(Camera.main.transform.forward, Vector3.up).normalized;
-                        Vector3 v2 = Vector3.Cross(Vector3.up, v).normalized;
+                        Vector3 groundForward = Vector3.ProjectOnPlane(Camera.main.transform.forward, Vector3.up).normalized;
+                        Vector3 groundRight = Vector3.Cross(Vector3.up, groundForward).normalized;
 
                         Vector3 v_up = Vector3.up;
                         // The horizontal axis along the wall, perpendicular to the product's
@@ -196,7 +196,7 @@ public partial class ProductsController : MonoBehaviour
                             case 0:
                                 // Screen-pixel delta scaled by frame time and 0.2; for example a
                                 // 100 px swipe over a 1/60 s frame moves about 0.33 units.
-                                CurrentProduct.Translate((Input.GetTouch(0).deltaPosition.x * v2 + Input.GetTouch(0).deltaPosition.y * v) * Time.deltaTime * 0.2f, Space.World);
+                                CurrentProduct.Translate((Input.GetTouch(0).deltaPosition.x * groundRight + Input.GetTouch(0).deltaPosition.y * groundForward) * Time.deltaTime * 0.2f, Space.World);
                                 break;
                             case 1:
                                 CurrentProduct.Translate((Input.GetTouch(0).deltaPosition.x * v_front * -1 + Input.GetTouch(0).deltaPosition.y * v_up) * Time.deltaTime * 0.2f, Space.World);   //(posit_x * 前方向的Vector3 * -1 + posit_y * 上方向的Vector3)
@@ -222,9 +222,9 @@ public partial class ProductsController : MonoBehaviour
 
             else
             {
-                b = false;
-                bb = false;
-                i = 0;
+                touchesRecorded = false;
+                gestureChosen = false;
+                gestureType = 0;
             }
         }
     }
@@ -304,9 +304,9 @@ public partial class ProductsController : MonoBehaviour
     {
         // The bound is 2π, so the angle covers a full circle.
         float randomradian = (float)GetRandomValue(0, 6.28318548202515);  //生成一个随机数，  计算2pi得到的值，2*圆周率 是一个圆的弧度
-        float sin_y = m_Radius * Mathf.Cos(randomradian);   //半径*cos求得
-        float sin_x = m_Radius * Mathf.Sin(randomradian);   //半径*sin求得
-        Vector2 circlepoint = new Vector2(sin_y, sin_x);    // 圆周点
+        float x = m_Radius * Mathf.Cos(randomradian);   //半径*cos求得
+        float y = m_Radius * Mathf.Sin(randomradian);   //半径*sin求得
+        Vector2 circlepoint = new Vector2(x, y);    // 圆周点
         return circlepoint;  //返回圆周点
     }
     /// <summary>
@@ -485,61 +485,61 @@ public partial class ProductsController : MonoBehaviour
     void RotOrMove()
     {
         //使用v1变量储存第一帧两个触点坐标差的值//
-        if (b == false)  //B的类型是bool。判断b是否是true或者false
+        if (touchesRecorded == false)  //touchesRecorded的类型是bool。判断touchesRecorded是否是true或者false
         {
             // The first two-finger frame only records the finger vector and start points;
             // classification begins on the next frame.
             v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-            v3 = Input.GetTouch(0).position;
-            v4 = Input.GetTouch(1).position;
-            b = true;
+            touch0Start = Input.GetTouch(0).position;
+            touch1Start = Input.GetTouch(1).position;
+            touchesRecorded = true;
             return;
         }
-        //首先是一次判断方法：判断触电围更改   bb含义是是否被确定任务
-        if (bb == false)
+        //首先是一次判断方法：判断触电围更改   gestureChosen含义是是否被确定任务
+        if (gestureChosen == false)
         {
             //两指都移动
-            if (Input.GetTouch(0).position - v3 != Vector2.zero && Input.GetTouch(1).position - v4 != Vector2.zero)
+            if (Input.GetTouch(0).position - touch0Start != Vector2.zero && Input.GetTouch(1).position - touch1Start != Vector2.zero)
             {
                 //判断是否同时向相同方向移动
-                if (Vector3.Angle((Input.GetTouch(0).position - v3), (Input.GetTouch(1).position - v4)) < 90)
+                if (Vector3.Angle((Input.GetTouch(0).position - touch0Start), (Input.GetTouch(1).position - touch1Start)) < 90)
                 {
                     //执行移动函数。
-                    i = 1;
-                    bb = true;
+                    gestureType = 1;
+                    gestureChosen = true;
                     return;
                 }
-                else if (Vector3.Angle((Input.GetTouch(0).position - v3), (Input.GetTouch(1).position - v4)) >= 90)
+                else if (Vector3.Angle((Input.GetTouch(0).position - touch0Start), (Input.GetTouch(1).position - touch1Start)) >= 90)
                 {
                     //执行旋转函数
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 2;
-                    bb = true;
+                    gestureType = 2;
+                    gestureChosen = true;
                     return;
                 }
             }
 
             //判断任意手指是否移动
-            if (Input.GetTouch(0).position - v3 == Vector2.zero && Input.GetTouch(1).position - v4 != Vector2.zero)
+            if (Input.GetTouch(0).position - touch0Start == Vector2.zero && Input.GetTouch(1).position - touch1Start != Vector2.zero)
             {
                 //判断两触点坐标差方向和上一帧进行对比
                 if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
                 {
                     //执行旋转
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 2;
-                    bb = true;
+                    gestureType = 2;
+                    gestureChosen = true;
                     return;
                 }
             }
-            if (Input.GetTouch(0).position - v3 != Vector2.zero && Input.GetTouch(1).position - v4 == Vector2.zero)
+            if (Input.GetTouch(0).position - touch0Start != Vector2.zero && Input.GetTouch(1).position - touch1Start == Vector2.zero)
             {
                 //判断两触点坐标差方向和上一帧进行对比
                 if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
                 {
                     v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                    i = 2;
-                    bb = true;
+                    gestureType = 2;
+                    gestureChosen = true;
                     return;
                 }
             }
@@ -548,12 +548,12 @@ public partial class ProductsController : MonoBehaviour
         //判断部分，执行方法
 
 
-        if (i == 1)
+        if (gestureType == 1)
         {
             ObjectMove();
         }
 
-        if (i == 2)
+        if (gestureType == 2)
         {
             ObjectRot();
         }
@@ -589,36 +589,36 @@ public partial class ProductsController : MonoBehaviour
     /// </summary>
     void RotOrScale()
     {
-        if (b == false)
+        if (touchesRecorded == false)
         {
             v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
             //判断方法
-            b = true;
+            touchesRecorded = true;
         }
-        if (bb == false)
+        if (gestureChosen == false)
         {
             // A spread change over 100 px locks in scaling and the scale at that moment; otherwise
             // a turn over 5° locks in rotation.
             if (Mathf.Abs((Input.GetTouch(1).position - Input.GetTouch(0).position).magnitude - v1.magnitude) > 100)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                i = 1;
+                gestureType = 1;
                 scl = CurrentProduct.localScale;
-                bb = true;
+                gestureChosen = true;
             }
             else if (Vector2.Angle(v1, Input.GetTouch(1).position - Input.GetTouch(0).position) > 5)
             {
                 v1 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-                i = 2;
-                bb = true;
+                gestureType = 2;
+                gestureChosen = true;
             }
         }
         //分类方法
-        if (i == 1)
+        if (gestureType == 1)
         {
             ObjectScl();
         }
-        if (i == 2)
+        if (gestureType == 2)
         {
             ObjectRot();
         }
@@ -645,23 +645,23 @@ public partial class ProductsController : MonoBehaviour
     void ObjectRot()
     {
         v2 = Input.GetTouch(1).position - Input.GetTouch(0).position;
-        float angle2 = Vector2.Angle(v1, v2);
+        float angle = Vector2.Angle(v1, v2);
         // A positive z cross product means a counter-clockwise turn on screen, which is negated
         // here.
         if (Vector3.Cross(new Vector3(v1.x, v1.y, 0), new Vector3(v2.x, v2.y, 0)).z > 0)
         {
-            angle2 = -1 * angle2;
+            angle = -1 * angle;
         }
 
         if (type == 0)
         {
             // Twice the finger angle, about local Y for floor items and local Z (the facing axis)
             // for wall items; ceiling items do not rotate.
-            CurrentProduct.rotation *= Quaternion.Euler(0f, angle2 * 2, 0f);
+            CurrentProduct.rotation *= Quaternion.Euler(0f, angle * 2, 0f);
         }
         else if (type == 1)
         {
-            CurrentProduct.rotation *= Quaternion.Euler(0, 0, angle2 * 2);
+            CurrentProduct.rotation *= Quaternion.Euler(0, 0, angle * 2);
         }
         // The baseline is reset every frame, so each frame adds only that frame's incremental
         // turn.
@@ -672,23 +672,23 @@ public partial class ProductsController : MonoBehaviour
 
     Vector2 v1;
     Vector2 v2;
-    Vector2 v3;
-    Vector2 v4;
+    Vector2 touch0Start;
+    Vector2 touch1Start;
 
     /// <summary>
     /// 是否已记录初始触点
     /// </summary>
-    bool b = false;
+    bool touchesRecorded = false;
 
     /// <summary>
     /// 是否开始进入操作
     /// </summary>
-    bool bb = false;
+    bool gestureChosen = false;
 
     /// <summary>
     /// 当前操作类型
     /// </summary>
-    int i = 0;
+    int gestureType = 0;
 
     #region ar专用判断
     //_______________________________OPERATITION
