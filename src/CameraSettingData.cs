@@ -15,7 +15,7 @@ public class CameraData
 }
 
 /// <summary>
-/// Singleton built lazily on first access to Instace; not guarded for use from several threads.
+/// Singleton built lazily on first access to Instance; not guarded for use from several threads.
 /// </summary>
 public class CameraSettingData
 {
@@ -25,7 +25,7 @@ public class CameraSettingData
 /// 后置摄像头的商品信息
 /// </summary>
     public List<ProductItemData> LoginProductData = new List<ProductItemData>();
-    public static CameraSettingData Instace
+    public static CameraSettingData Instance
     {
         get
         {

@@ -57,7 +57,7 @@ public class DataManager : MonoBehaviour
     }
     private void Awake()
     {
-        LoginProductData = CameraSettingData.Instace.LoginProductData;
+        LoginProductData = CameraSettingData.Instance.LoginProductData;
         Instance = this;
         DontDestroyOnLoad(gameObject);
         GlobalData.GetOne();
@@ -628,9 +628,9 @@ public class DataManager : MonoBehaviour
         camera["fov"] = sceneData.cameraData.fov;
         camera["near"] = sceneData.cameraData.near * 1000;
         camera["far"] = sceneData.cameraData.far * 1000;
-        camera["position"] = CameraSettingData.Instace.ConvertPositionL2R(sceneData.cameraData.position);
+        camera["position"] = CameraSettingData.Instance.ConvertPositionL2R(sceneData.cameraData.position);
         Vector3 temp = sceneData.cameraData.rotation.eulerAngles;
-        camera["rotation"] = CameraSettingData.Instace.ConvertRotaionL2R(new Vector3(90 - temp.x, temp.y, temp.z));
+        camera["rotation"] = CameraSettingData.Instance.ConvertRotaionL2R(new Vector3(90 - temp.x, temp.y, temp.z));
         val["camera"] = camera;
         Hashtable perspective = new Hashtable();
         perspective["proportion"] = sceneData.scale;
@@ -761,7 +761,7 @@ public class DataManager : MonoBehaviour
     IEnumerator IEperfectCameraSettingData()
     {
         long time1 = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
-        foreach (ProductItemData productItemData in CameraSettingData.Instace.LoginProductData)
+        foreach (ProductItemData productItemData in CameraSettingData.Instance.LoginProductData)
         {
             while (Finish == false || ItemFinish == false)
             {

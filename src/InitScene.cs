@@ -19,7 +19,7 @@ public class InitScene : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        if (DataManager.Instance.val != null) CameraSettingData.Instace.InitData(DataManager.Instance.val);
+        if (DataManager.Instance.val != null) CameraSettingData.Instance.InitData(DataManager.Instance.val);
         DataManager.Instance.LoadChoseList();
     }
     /// <summary>
@@ -32,7 +32,7 @@ public class InitScene : MonoBehaviour
 
     void LoadingAllProducts()
     {
-        ModelPool.Instance.AddDaata(CameraSettingData.Instace.LoginProductData);
+        ModelPool.Instance.AddDaata(CameraSettingData.Instance.LoginProductData);
     }
 
     void OnDisable()

@@ -125,7 +125,7 @@ public class Interface : HttpInterface
         {
             // Keys are index strings "0", "1", and so on. Each pointer is scaled by 850, so (1, 0,
             // 0.5) is stored as (850, 0, 425).
-            pointerHashtable[string.Empty + i] = CameraSettingData.Instace.ConvertVector3THashtable(SceneDataController.Instance.pointers[i] * 850f);
+            pointerHashtable[string.Empty + i] = CameraSettingData.Instance.ConvertVector3THashtable(SceneDataController.Instance.pointers[i] * 850f);
         }
         house_page["points"] = pointerHashtable;
         hash["house_page"] = house_page;
@@ -191,10 +191,10 @@ public class Interface : HttpInterface
             ProductItemData productItemData = v.GetComponent<ProductsInfo>().productItemData;
             Hashtable ht = new Hashtable();
 
-            ht["position"] = CameraSettingData.Instace.ConvertPositionL2R(v.position);
-            ht["rotation"] = CameraSettingData.Instace.ConvertRotaionL2R(v.rotation.eulerAngles);
+            ht["position"] = CameraSettingData.Instance.ConvertPositionL2R(v.position);
+            ht["rotation"] = CameraSettingData.Instance.ConvertRotaionL2R(v.rotation.eulerAngles);
             // Zoom is always Vector3.one, so product scale is not saved.
-            ht["zoom"] = CameraSettingData.Instace.ConvertVector3THashtableZ(Vector3.one);
+            ht["zoom"] = CameraSettingData.Instance.ConvertVector3THashtableZ(Vector3.one);
             ht["id"] = productItemData.id;
             ht["name"] = productItemData.name;
             ht["type"] = productItemData.type;

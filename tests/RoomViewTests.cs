@@ -32,7 +32,7 @@ public class RoomViewTests : JobTest
     internal static bool Loaded()
     {
         if (SceneManager.GetActiveScene().buildIndex != 2 || PC == null || GameObject.Find("Down") == null
-            || CameraSettingData.Instace.LoginProductData.Count > 0 || ModelPool.Instance.TheBlueBox.Count > 0) return false;
+            || CameraSettingData.Instance.LoginProductData.Count > 0 || ModelPool.Instance.TheBlueBox.Count > 0) return false;
         foreach (Transform p in PC.products)
             foreach (MeshRenderer r in p.GetComponentsInChildren<MeshRenderer>(true))
                 if (!r.enabled) return false;

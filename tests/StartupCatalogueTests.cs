@@ -44,7 +44,7 @@ public class StartupCatalogueTests : JobTest
             return Scene == 2;
         }, "no room view", 60);
         // the design's products, read from its camera setting as the room view woke (ModelPool empties that list)
-        List<ProductItemData> design = new List<ProductItemData>(CameraSettingData.Instace.LoginProductData);
+        List<ProductItemData> design = new List<ProductItemData>(CameraSettingData.Instance.LoginProductData);
         Assert.True(heldAtNinety, "the room view was not held at 0.9 while the percent climbed");
         Assert.Equal("100%", shown);
         Assert.Null(DataManager.Instance.async);

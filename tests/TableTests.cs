@@ -205,9 +205,9 @@ public class TableTests
             "list", T("0", T("id", "p101", "pic", "p101.png", "anchor", "", "product", "sofa"),
                       "1", T("id", "p203", "pic", "p203.png", "anchor", "3", "product", "lamp")));
 
-        CameraSettingData.Instace.InitData(val);
+        CameraSettingData.Instance.InitData(val);
 
-        var list = CameraSettingData.Instace.LoginProductData;
+        var list = CameraSettingData.Instance.LoginProductData;
         Assert.Equal(2, list.Count);
         Assert.Equal(1, Math.Abs(list[0].uid - list[1].uid));
         ProductItemData sofa = list.Find(d => d.id == "p101"), lamp = list.Find(d => d.id == "p203");
@@ -224,7 +224,7 @@ public class TableTests
     [Fact]
     public void CameraSettingData_converts_unity_axes_to_the_servers()
     {
-        CameraSettingData c = CameraSettingData.Instace;
+        CameraSettingData c = CameraSettingData.Instance;
         Hashtable pos = c.ConvertPositionL2R(new Vector3(1, 2, 3));
         Assert.Equal(new object[] { "1000", "3000", "2000" }, new[] { pos["x"], pos["y"], pos["z"] });
         Hashtable rot = c.ConvertRotaionL2R(new Vector3(10, 20, 30));
