@@ -41,7 +41,7 @@ public class CameraSettingData
     /// <summary>
     /// Linear search of LoginProductData by uid.
     /// </summary>
-    public bool IsContainKsy( long key)
+    public bool IsContainKey( long key)
     {
         foreach (ProductItemData keyValuePair in LoginProductData)
         {
