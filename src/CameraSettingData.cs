@@ -43,9 +43,9 @@ public class CameraSettingData
     /// </summary>
     public bool IsContainKey( long key)
     {
-        foreach (ProductItemData keyValuePair in LoginProductData)
+        foreach (ProductItemData item in LoginProductData)
         {
-            if (keyValuePair.uid == key)
+            if (item.uid == key)
             {
                 return true;
             }
