@@ -64,15 +64,15 @@ public class CameraSettingData
         long index = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
         Hashtable options = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "camerset"), "options");
 
-        Hashtable productLisr = ExtensionMethods.GetHashtable(val, "list");
-        Hashtable productLisrDic = new Hashtable();
-        if (productLisr != null)
+        Hashtable productList = ExtensionMethods.GetHashtable(val, "list");
+        Hashtable productListDic = new Hashtable();
+        if (productList != null)
         {
-            foreach (var key in productLisr.Keys)
+            foreach (var key in productList.Keys)
             {
                 // Indexes the "list" entries by their "id" field so options can find product
                 // details by id.
-                productLisrDic[ExtensionMethods.GetHashtable(productLisr, key)["id"]] = ExtensionMethods.GetHashtable(productLisr, key);
+                productListDic[ExtensionMethods.GetHashtable(productList, key)["id"]] = ExtensionMethods.GetHashtable(productList, key);
             }
         }
         // options must not be null here; a missing "camerset" or "options" entry throws.
@@ -91,12 +91,12 @@ public class CameraSettingData
                 data.id = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(options, key), key1)["id"] as string;
                 data.brand_id = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(options, key), key1)["brand_id"] as string;
                 data.order = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(options, key), key1), "bomorder");
-                // Every option id must exist in productLisrDic, otherwise the cast yields null and
+                // Every option id must exist in productListDic, otherwise the cast yields null and
                 // indexing it throws.
-                data.imageSrc = (productLisrDic[data.id] as Hashtable)["pic"] as string;
+                data.imageSrc = (productListDic[data.id] as Hashtable)["pic"] as string;
                 // An empty "anchor" becomes 0; a null or non-numeric value makes int.Parse throw.
-                data.productsType = int.Parse((productLisrDic[data.id] as Hashtable)["anchor"] as string == string.Empty ? "0" : (productLisrDic[data.id] as Hashtable)["anchor"] as string);
-                data.third_classify = (productLisrDic[data.id] as Hashtable)["product"] as string;
+                data.productsType = int.Parse((productListDic[data.id] as Hashtable)["anchor"] as string == string.Empty ? "0" : (productListDic[data.id] as Hashtable)["anchor"] as string);
+                data.third_classify = (productListDic[data.id] as Hashtable)["product"] as string;
 
                 index++;
 
