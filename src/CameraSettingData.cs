@@ -157,7 +157,7 @@ public class CameraSettingData
     /// <summary>
     /// Swaps y and z and negates both, e.g. (10, 20, 30) gives x "10", y "-30", z "-20".
     /// </summary>
-    public Hashtable ConvertRotaionL2R(Vector3 vector3)
+    public Hashtable ConvertRotationL2R(Vector3 vector3)
     {
         Hashtable hashtable = new Hashtable
         {
@@ -169,7 +169,7 @@ public class CameraSettingData
     }
 
     /// <summary>
-    /// Same mapping as ConvertRotaionL2R but stores floats instead of strings.
+    /// Same mapping as ConvertRotationL2R but stores floats instead of strings.
     /// </summary>
     public Hashtable ConvertVector3THashtable(Vector3 vector3)
     {

@@ -630,7 +630,7 @@ public class DataManager : MonoBehaviour
         camera["far"] = sceneData.cameraData.far * 1000;
         camera["position"] = CameraSettingData.Instance.ConvertPositionL2R(sceneData.cameraData.position);
         Vector3 temp = sceneData.cameraData.rotation.eulerAngles;
-        camera["rotation"] = CameraSettingData.Instance.ConvertRotaionL2R(new Vector3(90 - temp.x, temp.y, temp.z));
+        camera["rotation"] = CameraSettingData.Instance.ConvertRotationL2R(new Vector3(90 - temp.x, temp.y, temp.z));
         val["camera"] = camera;
         Hashtable perspective = new Hashtable();
         perspective["proportion"] = sceneData.scale;

@@ -192,7 +192,7 @@ public class Interface : HttpInterface
             Hashtable ht = new Hashtable();
 
             ht["position"] = CameraSettingData.Instance.ConvertPositionL2R(v.position);
-            ht["rotation"] = CameraSettingData.Instance.ConvertRotaionL2R(v.rotation.eulerAngles);
+            ht["rotation"] = CameraSettingData.Instance.ConvertRotationL2R(v.rotation.eulerAngles);
             // Zoom is always Vector3.one, so product scale is not saved.
             ht["zoom"] = CameraSettingData.Instance.ConvertVector3THashtableZ(Vector3.one);
             ht["id"] = productItemData.id;

@@ -227,7 +227,7 @@ public class TableTests
         CameraSettingData c = CameraSettingData.Instance;
         Hashtable pos = c.ConvertPositionL2R(new Vector3(1, 2, 3));
         Assert.Equal(new object[] { "1000", "3000", "2000" }, new[] { pos["x"], pos["y"], pos["z"] });
-        Hashtable rot = c.ConvertRotaionL2R(new Vector3(10, 20, 30));
+        Hashtable rot = c.ConvertRotationL2R(new Vector3(10, 20, 30));
         Assert.Equal(new object[] { "10", "-30", "-20" }, new[] { rot["x"], rot["y"], rot["z"] });
         Hashtable f = c.ConvertVector3THashtable(new Vector3(10, 20, 30));
         Assert.Equal(new object[] { 10f, -30f, -20f }, new[] { f["x"], f["y"], f["z"] });
