@@ -175,9 +175,9 @@ public class CameraSettingData
     {
         Hashtable hashtable = new Hashtable
         {
-            { "x", (float)vector3.x },
-            { "y", (-1)*(float)vector3.z },
-            { "z", (-1)*(float)vector3.y }
+            { "x", vector3.x },
+            { "y", (-1)*vector3.z },
+            { "z", (-1)*vector3.y }
         };
         return hashtable;
     }
@@ -189,9 +189,9 @@ public class CameraSettingData
     {
         Hashtable hashtable = new Hashtable
         {
-            { "x", (float)vector3.x },
-            { "y", (float)vector3.z},
-            { "z", (float)vector3.y}
+            { "x", vector3.x },
+            { "y", vector3.z},
+            { "z", vector3.y}
         };
         return hashtable;
     }
