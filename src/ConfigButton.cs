@@ -13,14 +13,14 @@ public class ConfigButton : MonoBehaviour
     public string house_option;
     public GameObject littleWindowsController;
     public event Action<Sprite, string> action;
-    private Sprite s;
+    private Sprite picture;
     /// <summary>
     /// Every assignment raises action with the sprite and IDname, cached sprites included.
     /// </summary>
-    public Sprite S
+    public Sprite Picture
     {
-        get { return s; }
-        set { s = value; action(s, IDname); }
+        get { return picture; }
+        set { picture = value; action(picture, IDname); }
     }
 
     void Start()
@@ -40,7 +40,7 @@ public class ConfigButton : MonoBehaviour
             transform.GetChild(1).GetComponent<Text>().color = new Color(0.12f, 0.5f, 255f);
             if (SceneDataController.Instance.dic_Background.ContainsKey(path2))
             {
-                S = SceneDataController.Instance.dic_Background[path2];
+                Picture = SceneDataController.Instance.dic_Background[path2];
             }
             else
             {
@@ -77,8 +77,8 @@ public class ConfigButton : MonoBehaviour
             yield break;
         }
         // The sprite covers the whole texture with a centred pivot.
-        S = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+        Picture = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         // Set, not added: the same swatch turned off and on again may have fetched it twice.
-        SceneDataController.Instance.dic_Background[path1] = S;
+        SceneDataController.Instance.dic_Background[path1] = Picture;
     }
 }
