@@ -36,16 +36,16 @@ public class ConfigButton : MonoBehaviour
     {
         if (b)
         {
-            string path2 = DataManager.Instance.ChangeBackgroundPath(house_option, index);
+            string path = DataManager.Instance.ChangeBackgroundPath(house_option, index);
             transform.GetChild(1).GetComponent<Text>().color = new Color(0.12f, 0.5f, 255f);
-            if (SceneDataController.Instance.dic_Background.ContainsKey(path2))
+            if (SceneDataController.Instance.dic_Background.ContainsKey(path))
             {
-                Picture = SceneDataController.Instance.dic_Background[path2];
+                Picture = SceneDataController.Instance.dic_Background[path];
             }
             else
             {
                 littleWindowsController.GetComponent<LittleWindowsController>().LoadingShow(true, 0);
-                StartCoroutine(LoadTexture(path2));
+                StartCoroutine(LoadTexture(path));
             }
 
         }
