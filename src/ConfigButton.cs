@@ -59,11 +59,11 @@ public class ConfigButton : MonoBehaviour
     /// Fetches the image at size 600 through GetTheHttp. The sprite is cached under the undecorated
     /// path, the same key ButtonClick looks up.
     /// </summary>
-    IEnumerator LoadTexture(string path1)
+    IEnumerator LoadTexture(string path)
     {
         //http下载  
-        string path2 = DataManager.Instance.GetTheHttp(path1, 600);
-        WWW www = new WWW(path2);
+        string url = DataManager.Instance.GetTheHttp(path, 600);
+        WWW www = new WWW(url);
         while (!www.isDone)
         {
             yield return null;
@@ -79,6 +79,6 @@ public class ConfigButton : MonoBehaviour
         // The sprite covers the whole texture with a centred pivot.
         Picture = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         // Set, not added: the same swatch turned off and on again may have fetched it twice.
-        SceneDataController.Instance.dic_Background[path1] = Picture;
+        SceneDataController.Instance.dic_Background[path] = Picture;
     }
 }
