@@ -27,7 +27,7 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
     bool firstTime_ShowFloor = true;
     bool firstTime_ShowWindow = true;
 
-    IEnumerator IEnum1;
+    IEnumerator warningFade;
     // Start is called before the first frame update
     void Start()
     {
@@ -35,9 +35,9 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
         button_Window.onValueChanged.AddListener(ShowWindow);
         button_Wall.onValueChanged.AddListener(ShowWall);
         button_Return.onClick.AddListener(Return);
-        // IEnum1 holds the message fade so it can be stopped and replaced when another swatch is
+        // warningFade holds the message fade so it can be stopped and replaced when another swatch is
         // applied.
-        IEnum1 = Show(warningImage);
+        warningFade = Show(warningImage);
 
 
     }
@@ -158,14 +158,14 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
 
         panal_LittleWindows.GetComponent<LittleWindowsController>().LoadingShow(false, 0);
         // A fresh iterator is built because restarting a stopped one would resume mid-fade.
-        StopCoroutine(IEnum1);
-        IEnum1 = Show(warningImage);
+        StopCoroutine(warningFade);
+        warningFade = Show(warningImage);
         ChangeWarning();
         warningImage.transform.GetChild(0).GetComponent<Text>().text = "更改为  " + s;
     }
     public void ChangeWarning()
     {
-        StartCoroutine(IEnum1);
+        StartCoroutine(warningFade);
     }
     /// <summary>
     /// Fades the backdrop to half black and the text to opaque, holds for 2 s, then fades both out.
