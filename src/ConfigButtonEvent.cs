@@ -152,16 +152,16 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
     /// <summary>
     /// Shows the chosen sprite, hides the loader and restarts the confirmation fade.
     /// </summary>
-    private void ConfigButton_action(Sprite obj, string s)
+    private void ConfigButton_action(Sprite picture, string label)
     {
-        background.sprite = obj;
+        background.sprite = picture;
 
         panal_LittleWindows.GetComponent<LittleWindowsController>().LoadingShow(false, 0);
         // A fresh iterator is built because restarting a stopped one would resume mid-fade.
         StopCoroutine(warningFade);
         warningFade = Show(warningImage);
         ChangeWarning();
-        warningImage.transform.GetChild(0).GetComponent<Text>().text = "更改为  " + s;
+        warningImage.transform.GetChild(0).GetComponent<Text>().text = "更改为  " + label;
     }
     public void ChangeWarning()
     {
