@@ -211,12 +211,12 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
     {
         // Thumbnails are fetched at size 150.
         path = DataManager.Instance.GetTheHttp(path, 150);
-        WWW localFile = new WWW(path);
-        while (!localFile.isDone)
+        WWW www = new WWW(path);
+        while (!www.isDone)
         {
             yield return null;
         }
-        go.transform.GetChild(0).GetComponent<Image>().sprite = Sprite.Create(localFile.texture, new Rect(0, 0, localFile.texture.width, localFile.texture.height), new Vector2(0.5f, 0.5f));
+        go.transform.GetChild(0).GetComponent<Image>().sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         // Clears the material of the first Image found on the button.
         go.GetComponentInChildren<Image>().material = null;
     }
