@@ -66,15 +66,15 @@ public class DataManager : MonoBehaviour
 
     private void GetJsonInfo()
     {
-        string kk = string.Empty;
+        string jsonText = string.Empty;
         Hashtable json = null;
 #if UNITY_ANDROID && !UNITY_EDITOR
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         if (jo != null)
         {
-            kk = jo.Call<string>("GetInterfaceData");
-            json = JsonSerializer.Decode<Hashtable>(kk);
+            jsonText = jo.Call<string>("GetInterfaceData");
+            json = JsonSerializer.Decode<Hashtable>(jsonText);
         }
         else
         {
@@ -141,13 +141,13 @@ public class DataManager : MonoBehaviour
 
     public Hashtable GetInterfaceData()
     {
-        string kk;
+        string jsonText;
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         if (jo != null)
         {
-            kk = jo.Call<string>("GetInterfaceData");
-            Hashtable InterfaceData = JsonSerializer.Decode<Hashtable>(kk);
+            jsonText = jo.Call<string>("GetInterfaceData");
+            Hashtable InterfaceData = JsonSerializer.Decode<Hashtable>(jsonText);
             return InterfaceData;
         }
         else
