@@ -133,8 +133,7 @@ public class DataManager : MonoBehaviour
 
         if (jo != null)
         {
-            string tempPath = jo.Call<string>("GetTexturePath");
-            path = tempPath;
+            path = jo.Call<string>("GetTexturePath");
         }
         return path;
     }
@@ -147,8 +146,7 @@ public class DataManager : MonoBehaviour
         if (jo != null)
         {
             jsonText = jo.Call<string>("GetInterfaceData");
-            Hashtable InterfaceData = JsonSerializer.Decode<Hashtable>(jsonText);
-            return InterfaceData;
+            return JsonSerializer.Decode<Hashtable>(jsonText);
         }
         else
         {
@@ -867,14 +865,12 @@ public class DataManager : MonoBehaviour
     public string GetTheHttp(string path, int size)
     {
         size = size * Screen.width / 2048;
-        string _path = loadingHttp + path + "/size/" + size.ToString();
-        return _path;
+        return loadingHttp + path + "/size/" + size.ToString();
     }
 
     public string GetTheHttp(string path)
     {
-        string _path = loadingHttp + path;
-        return _path;
+        return loadingHttp + path;
     }
 
     public byte[] ConvertPicture(Texture2D t)
