@@ -163,7 +163,7 @@ public class DataManager : MonoBehaviour
         int code = (int)obj;
         if (code != 0 && code != 200)
         {
-            GameObject window = (GameObject)Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
+            Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
             if (UIRoot.Instance.LoadingImage)
             {
                 UIRoot.Instance.LoadingImage.gameObject.SetActive(false);
@@ -548,7 +548,7 @@ public class DataManager : MonoBehaviour
         if (texture.error != null)
         {
             Debug.Log(texture.error);
-            GameObject window = (GameObject)Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
+            Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
             if (UIRoot.Instance.LoadingImage)
             {
                 UIRoot.Instance.LoadingImage.gameObject.SetActive(false);
