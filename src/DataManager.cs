@@ -331,21 +331,21 @@ public class DataManager : MonoBehaviour
             ////Bcamerasetting
             SceneDataController.Instance.cameraset_type = "3";
             List<Vector3> pointers = new List<Vector3>();
-            string str = ExtensionMethods.GetHashtable(val, "perspective")["bottom"].ToString();
-            float high_0 = float.Parse(str) / 1000;
+            string bottom = ExtensionMethods.GetHashtable(val, "perspective")["bottom"].ToString();
+            float high_0 = float.Parse(bottom) / 1000;
 
-            string str1 = ExtensionMethods.GetHashtable(val, "perspective")["top"].ToString();
-            float high_1 = float.Parse(str1) / 1000;
+            string top = ExtensionMethods.GetHashtable(val, "perspective")["top"].ToString();
+            float high_1 = float.Parse(top) / 1000;
 
             float high = high_1 - high_0;
 
             Hashtable table = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point");
             foreach (object _id in table.Keys)
             {
-                string str2 = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["x"];
-                string str3 = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["y"];
-                float x = float.Parse(str2) / 1000;
-                float y = float.Parse(str3) / 1000;
+                string _x = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["x"];
+                string _y = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["y"];
+                float x = float.Parse(_x) / 1000;
+                float y = float.Parse(_y) / 1000;
                 pointers.Add(new Vector3(x, high_0, y));
             }
             SceneDataController.Instance.pointers = pointers;
@@ -356,11 +356,11 @@ public class DataManager : MonoBehaviour
             ////Barlayout
             List<Vector3> pointers = new List<Vector3>();
 
-            string str = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["bottom"].ToString();
-            float high_0 = float.Parse(str) / 1000;
+            string bottom = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["bottom"].ToString();
+            float high_0 = float.Parse(bottom) / 1000;
 
-            string str1 = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["top"].ToString();
-            float high_1 = float.Parse(str1) / 1000;
+            string top = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["top"].ToString();
+            float high_1 = float.Parse(top) / 1000;
 
             float high = high_1 - high_0;
 
