@@ -317,7 +317,7 @@ public class DataManager : MonoBehaviour
 
         ConfigCameraData();
         ConfigPointers();
-        ConfigDefultBackground();
+        ConfigDefaultBackground();
     }
 
     void DownLoadProductsMesh()
@@ -378,7 +378,7 @@ public class DataManager : MonoBehaviour
         }
     }
 
-    void ConfigDefultBackground()
+    void ConfigDefaultBackground()
     {
         dic_Wall_Floor_Curtain.Clear();
         if (val.Contains("house_option") && ExtensionMethods.GetHashtable(val, "house_option").Keys.Count > 0)
