@@ -389,8 +389,7 @@ public class DataManager : MonoBehaviour
             foreach (string key in ExtensionMethods.GetHashtable(val, "house_option").Keys)
             {
                 int default_selected = int.Parse(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), key)["default_selected"].ToString());
-                string default_selected2 = default_selected.ToString();
-                dic_Wall_Floor_Curtain.Add(key, default_selected2);
+                dic_Wall_Floor_Curtain.Add(key, default_selected.ToString());
             }
         }
         else
@@ -417,8 +416,7 @@ public class DataManager : MonoBehaviour
             List<string> list = new List<string>();
             foreach (string key in dic_Wall_Floor_Curtain.Keys)
             {
-                string temp = key + "-" + dic_Wall_Floor_Curtain[key];
-                list.Add(temp);
+                list.Add(key + "-" + dic_Wall_Floor_Curtain[key]);
             }
             list.Sort();
             string _id = list[0];
