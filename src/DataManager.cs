@@ -497,8 +497,8 @@ public class DataManager : MonoBehaviour
     IEnumerator LoadLocalTexture(string path)
     {
         Debug.Log("-----LoadLocalTexture begin----" + path);
-        string path01 = "file://" + path;
-        WWW www = new WWW(path01);
+        string url = "file://" + path;
+        WWW www = new WWW(url);
 
         while (!www.isDone)
         {
@@ -538,9 +538,9 @@ public class DataManager : MonoBehaviour
     /// <returns></returns>
     IEnumerator LoadTexture(string path)
     {
-        string path01 = GetTheHttp(path, 2048);
-        Debug.Log(path01);
-        UnityWebRequest texture = UnityWebRequestTexture.GetTexture(path01);
+        string url = GetTheHttp(path, 2048);
+        Debug.Log(url);
+        UnityWebRequest texture = UnityWebRequestTexture.GetTexture(url);
         texture.timeout = 10;
         yield return texture.SendWebRequest();
         if (texture.error != null)
