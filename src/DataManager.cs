@@ -540,12 +540,12 @@ public class DataManager : MonoBehaviour
     {
         string url = GetTheHttp(path, 2048);
         Debug.Log(url);
-        UnityWebRequest texture = UnityWebRequestTexture.GetTexture(url);
-        texture.timeout = 10;
-        yield return texture.SendWebRequest();
-        if (texture.error != null)
+        UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
+        request.timeout = 10;
+        yield return request.SendWebRequest();
+        if (request.error != null)
         {
-            Debug.Log(texture.error);
+            Debug.Log(request.error);
             Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
             if (UIRoot.Instance.LoadingImage)
             {
@@ -554,12 +554,12 @@ public class DataManager : MonoBehaviour
         }
         else
         {
-            Texture2D t2 = DownloadHandlerTexture.GetContent(texture);
+            Texture2D texture = DownloadHandlerTexture.GetContent(request);
 
-            int width = t2.width;
-            int height = t2.height;
+            int width = texture.width;
+            int height = texture.height;
 
-            SceneDataController.Instance.background = Sprite.Create(t2, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
+            SceneDataController.Instance.background = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
             if (SceneDataController.Instance.dic_Background.ContainsKey(path))
             {
                 SceneDataController.Instance.dic_Background[path] = SceneDataController.Instance.background;
