@@ -583,15 +583,15 @@ public class DataManager : MonoBehaviour
     /// <summary>
     /// 加载orderfromtype的标牌
     /// </summary>
-    /// <param name="s">key</param>
+    /// <param name="house_option">key</param>
     /// <returns></returns>
-    public List<SubMaxFile> LoadSign(string s)
+    public List<SubMaxFile> LoadSign(string house_option)
     {
         List<SubMaxFile> datas = new List<SubMaxFile>();
-        if (ExtensionMethods.GetHashtable(val, "house_option").Contains(s))
+        if (ExtensionMethods.GetHashtable(val, "house_option").Contains(house_option))
         {
-            Hashtable temp = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), s), "sub_max_file");
-            string index = dic_Wall_Floor_Curtain[s];
+            Hashtable temp = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), house_option), "sub_max_file");
+            string index = dic_Wall_Floor_Curtain[house_option];
             foreach (string key in temp.Keys)
             {
                 bool defult = false;
