@@ -599,10 +599,9 @@ public class DataManager : MonoBehaviour
                 {
                     defult = true;
                 }
-                string index_2 = key;
                 string icon = ExtensionMethods.GetHashtable(temp, key)["icon"] as string;
                 string name = ExtensionMethods.GetHashtable(temp, key)["name"] as string;
-                datas.Add(new SubMaxFile { icon = icon, name = name, index = index_2, defult = defult });
+                datas.Add(new SubMaxFile { icon = icon, name = name, index = key, defult = defult });
             }
             return datas;
         }
