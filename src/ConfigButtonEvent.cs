@@ -137,10 +137,10 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
                 configButton.action += ConfigButton_action;
                 // All buttons share the content's ToggleGroup, so only one swatch per panel is on.
                 configButton.GetComponentInChildren<Toggle>(true).group = panal.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ToggleGroup>();
-                configButton.GetComponentInChildren<Toggle>(true).isOn = item.defult;
+                configButton.GetComponentInChildren<Toggle>(true).isOn = item.isDefault;
                 // The default label is coloured here because ButtonClick is only hooked up in the
                 // new button's Start, which has not run yet.
-                if (item.defult)
+                if (item.isDefault)
                 {
                     configButton.transform.GetChild(1).GetComponent<Text>().color = new Color(0.12f, 0.5f, 255f);
                 }

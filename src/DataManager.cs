@@ -594,14 +594,14 @@ public class DataManager : MonoBehaviour
             string index = dic_Wall_Floor_Curtain[house_option];
             foreach (string key in temp.Keys)
             {
-                bool defult = false;
+                bool isDefault = false;
                 if (key == index)
                 {
-                    defult = true;
+                    isDefault = true;
                 }
                 string icon = ExtensionMethods.GetHashtable(temp, key)["icon"] as string;
                 string name = ExtensionMethods.GetHashtable(temp, key)["name"] as string;
-                datas.Add(new SubMaxFile { icon = icon, name = name, index = key, defult = defult });
+                datas.Add(new SubMaxFile { icon = icon, name = name, index = key, isDefault = isDefault });
             }
             return datas;
         }

@@ -1,12 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// Plain data holder. The strings default to null and defult defaults to false.
+/// Plain data holder. The strings default to null and isDefault defaults to false.
 /// </summary>
 public class SubMaxFile
 {
     public string index;
     public string icon;
     public string name;
-    public bool defult;
+    public bool isDefault;
 }
