@@ -624,23 +624,23 @@ public class DataManager : MonoBehaviour
         camera["near"] = sceneData.cameraData.near * 1000;
         camera["far"] = sceneData.cameraData.far * 1000;
         camera["position"] = CameraSettingData.Instance.ConvertPositionL2R(sceneData.cameraData.position);
-        Vector3 temp = sceneData.cameraData.rotation.eulerAngles;
-        camera["rotation"] = CameraSettingData.Instance.ConvertRotationL2R(new Vector3(90 - temp.x, temp.y, temp.z));
+        Vector3 euler = sceneData.cameraData.rotation.eulerAngles;
+        camera["rotation"] = CameraSettingData.Instance.ConvertRotationL2R(new Vector3(90 - euler.x, euler.y, euler.z));
         val["camera"] = camera;
         Hashtable perspective = new Hashtable();
         perspective["proportion"] = sceneData.scale;
-        Hashtable temp1 = new Hashtable();
-        temp1["x"] = 0;
-        temp1["y"] = 0;
-        temp1["z"] = 0;
-        perspective["position"] = temp1;
+        Hashtable position = new Hashtable();
+        position["x"] = 0;
+        position["y"] = 0;
+        position["z"] = 0;
+        perspective["position"] = position;
         if (SceneDataController.Instance.cameraset_type != "6")
         {
-            Hashtable temp2 = new Hashtable();
-            temp2["x"] = 0;
-            temp2["y"] = MeshController.Instance.g1.transform.root.eulerAngles.y * -1;
-            temp2["z"] = 0;
-            perspective["rotation"] = temp2;
+            Hashtable rotation = new Hashtable();
+            rotation["x"] = 0;
+            rotation["y"] = MeshController.Instance.g1.transform.root.eulerAngles.y * -1;
+            rotation["z"] = 0;
+            perspective["rotation"] = rotation;
         }
         Hashtable point = new Hashtable();
         {
