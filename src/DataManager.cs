@@ -708,8 +708,8 @@ public class DataManager : MonoBehaviour
         else
         {
             print("IaddUserPhoto return: " + w.text);
-            Msg socereturn = JsonSerializer.Decode<Msg>(w.text);
-            SceneDataController.Instance._id = socereturn.val["$id"].ToString();
+            Msg reply = JsonSerializer.Decode<Msg>(w.text);
+            SceneDataController.Instance._id = reply.val["$id"].ToString();
             slide_page_id = string.Empty;
         }
         if (_callback != null)
