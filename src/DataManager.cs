@@ -755,7 +755,7 @@ public class DataManager : MonoBehaviour
 
     IEnumerator IEperfectCameraSettingData()
     {
-        long time1 = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
+        long startTime = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
         foreach (ProductItemData productItemData in CameraSettingData.Instance.LoginProductData)
         {
             while (Finish == false || ItemFinish == false)
@@ -783,7 +783,7 @@ public class DataManager : MonoBehaviour
                 yield return null;
             }
         }
-        DebugGUIManager.Instance.jiekou = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - time1;
+        DebugGUIManager.Instance.jiekou = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - startTime;
         if (OnCameraSettingDataFinish != null)
         {
             OnCameraSettingDataFinish();
