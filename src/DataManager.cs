@@ -273,7 +273,7 @@ public class DataManager : MonoBehaviour
                 searchStyle = string.Empty,
                 page = string.Empty,
                 cmd = "bcamerasettingmax",
-                subsmd = "getCameraSettingbyid"
+                subcmd = "getCameraSettingbyid"
             };
             CreateInterface().getCameraSettingHouseOptionbyid(_callback, signal);
         }

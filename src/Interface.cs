@@ -19,7 +19,7 @@ public class Signal
     public string page = "";
 
     public string cmd = "bcamerasettingmax";
-    public string subsmd = "getCameraSettingbyid";
+    public string subcmd = "getCameraSettingbyid";
 }
 
 /// <summary>
@@ -41,7 +41,7 @@ public class Interface : HttpInterface
         hash["page"] = signal.page;       //页码
         // Sent as "soft" on every call, whatever the Signal holds.
         hash["add_type"] = "soft";
-        PrepareParam(signal.cmd, signal.subsmd, hash);
+        PrepareParam(signal.cmd, signal.subcmd, hash);
         SendAsyn(_callback);
     }
     public void getproductcategory(Action<object> _callback, string model)

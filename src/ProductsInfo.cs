@@ -121,7 +121,7 @@ public class ProductsInfo : MonoBehaviour
                 searchStyle = string.Empty,
                 page = string.Empty,
                 cmd = "hickorycommon",
-                subsmd = "getSection"
+                subcmd = "getSection"
             });
         }
     }
