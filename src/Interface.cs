@@ -44,10 +44,10 @@ public class Interface : HttpInterface
         PrepareParam(signal.cmd, signal.subcmd, hash);
         SendAsyn(_callback);
     }
-    public void getproductcategory(Action<object> _callback, string model)
+    public void getproductcategory(Action<object> _callback, string module)
     {
         Hashtable hash = new Hashtable();
-        hash["module"] = model;
+        hash["module"] = module;
         PrepareParam("hickorycommon", "productcategory", hash);
         SendAsyn(_callback);
     }
