@@ -15,10 +15,10 @@ public class ProductIntroduceController : MonoBehaviour, IPointerClickHandler
     {
         transform.parent.gameObject.SetActive(false);
 
-        var corg = ProductsController.Instance.CurrentProduct.GetComponent<ProductsInfo>().i_GetLogoImage;
-        var corg2 = ProductsController.Instance.CurrentProduct.GetComponent<ProductsInfo>().i_GetProductImage;
-        StopCoroutine(corg);
-        StopCoroutine(corg2);
+        var logoImageLoad = ProductsController.Instance.CurrentProduct.GetComponent<ProductsInfo>().i_GetLogoImage;
+        var productImageLoad = ProductsController.Instance.CurrentProduct.GetComponent<ProductsInfo>().i_GetProductImage;
+        StopCoroutine(logoImageLoad);
+        StopCoroutine(productImageLoad);
     }
 
     // Use this for initialization
