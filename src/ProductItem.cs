@@ -110,8 +110,8 @@ public class ProductItem : MonoBehaviour
             productItemData.productsType = !((Hashtable)data).ContainsKey("anchor") ? 0 : ((Hashtable)data)["anchor"] == null || ((Hashtable)data)["anchor"].ToString() == string.Empty ? 0 : int.Parse(((Hashtable)data)["anchor"].ToString());
             ResourceManager.Instance.LoadFile(productItemData.imageSrc, ResourceType.ImageZip, (file) =>
             {
-                Texture2D tt = ResourceManager.Instance.MTextures[file];
-                Sprite s = Sprite.Create(tt, new Rect(0, 0, tt.width, tt.height), new Vector2(0.5f, 0.5f));
+                Texture2D texture = ResourceManager.Instance.MTextures[file];
+                Sprite s = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 image.sprite = s;
                 zhanwei.SetActive(false);
             });
