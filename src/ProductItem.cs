@@ -111,8 +111,7 @@ public class ProductItem : MonoBehaviour
             ResourceManager.Instance.LoadFile(productItemData.imageSrc, ResourceType.ImageZip, (file) =>
             {
                 Texture2D texture = ResourceManager.Instance.MTextures[file];
-                Sprite s = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                image.sprite = s;
+                image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 zhanwei.SetActive(false);
             });
             // This reports success before the image arrives, since LoadFile completes through its
