@@ -256,7 +256,7 @@ public class ProductItem : MonoBehaviour
             ResourceManager.Instance.LoadFile(item.Key, item.Value ? ResourceType.ImageZip : ResourceType.ObjZip, (file) =>
             {
                 finishnum++;
-                DownTip.SetValue(((float)(finishnum * 1f) / TempLoadFile.Count));
+                DownTip.SetValue((finishnum * 1f) / TempLoadFile.Count);
                 oneover = true;
             });
 
