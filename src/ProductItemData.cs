@@ -138,10 +138,10 @@ public partial class ProductItemData
                 {
                     if (platforms[key].GetType() == typeof(Hashtable))
                     {
-                        var item_platftrom = (Hashtable)platforms[key];
-                        if (item_platftrom.ContainsKey("units"))
+                        var item_platform = (Hashtable)platforms[key];
+                        if (item_platform.ContainsKey("units"))
                         {
-                            var units = item_platftrom.GetHashtable("units");
+                            var units = item_platform.GetHashtable("units");
                             foreach (var keyitems in units.Keys)
                             {
                                 var item_unit = units.GetHashtable(keyitems);
