@@ -8,19 +8,19 @@ public class BaseItemInfo
 {
     public ProductItemType productItemType;
 
-    private static Dictionary<ProductItemType, IList> prentities = new Dictionary<ProductItemType, IList>();
+    private static Dictionary<ProductItemType, IList> entities = new Dictionary<ProductItemType, IList>();
 
     /// <summary>
     /// The shared registry of one item type, made on first use: a List&lt;ProductItemInfo&gt; for
     /// ProductItem.
     /// </summary>
-    public static IList GetPrentityByType(ProductItemType productItemType)
+    public static IList GetEntitiesByType(ProductItemType productItemType)
     {
         IList list;
-        if (!prentities.TryGetValue(productItemType, out list))
+        if (!entities.TryGetValue(productItemType, out list))
         {
             list = productItemType == ProductItemType.ProductItem ? (IList)new List<ProductItemInfo>() : new List<BaseItemInfo>();
-            prentities.Add(productItemType, list);
+            entities.Add(productItemType, list);
         }
         return list;
     }

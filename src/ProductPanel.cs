@@ -427,7 +427,7 @@ public class ProductPanel : MonoBehaviour
             foreach (Hashtable ht in data)
             {
                 Debug.Log("----20---" + ht["pics"]);
-                List<ProductItemInfo> infos = BaseItemInfo.GetPrentityByType(ProductItemType.ProductItem) as List<ProductItemInfo>;
+                List<ProductItemInfo> infos = BaseItemInfo.GetEntitiesByType(ProductItemType.ProductItem) as List<ProductItemInfo>;
                 ProductItemInfo info = new ProductItemInfo(ht);
                 infos.Add(info);
 
