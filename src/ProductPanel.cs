@@ -568,29 +568,29 @@ public class ProductPanel : MonoBehaviour
     public void InitList(MToggle mToggle)
     {
 
-        float distabce_x_one = perfab_button_one.GetComponent<RectTransform>().sizeDelta.x;
-        float distabce_x_two = perfab_button_two.GetComponent<RectTransform>().sizeDelta.x;
+        float distance_x_one = perfab_button_one.GetComponent<RectTransform>().sizeDelta.x;
+        float distance_x_two = perfab_button_two.GetComponent<RectTransform>().sizeDelta.x;
 
         if (mToggle == Btn_Type)
         {
             PanelButtons_One.SetActive(true);
             PanelButtons_Two.SetActive(false);
             PanelButtons_Three.SetActive(false);
-            ChangeToggle(perfab_button_one, distabce_x_one, -100, 8, ProductPanelData.Instance.hashtable_type, button_one_parent, 3, button_one_all, mToggle, OnSelectItem);
+            ChangeToggle(perfab_button_one, distance_x_one, -100, 8, ProductPanelData.Instance.hashtable_type, button_one_parent, 3, button_one_all, mToggle, OnSelectItem);
         }
         if (mToggle == Btn_BrandList)
         {
             PanelButtons_One.SetActive(true);
             PanelButtons_Two.SetActive(false);
             PanelButtons_Three.SetActive(false);
-            ChangeToggle(perfab_button_one, distabce_x_one, -100, 8, ProductPanelData.Instance.hashtable_brandList, button_one_parent, 3, button_one_all, mToggle, OnSelectItem);
+            ChangeToggle(perfab_button_one, distance_x_one, -100, 8, ProductPanelData.Instance.hashtable_brandList, button_one_parent, 3, button_one_all, mToggle, OnSelectItem);
         }
         if (mToggle == Btn_ProductCustomList)
         {
             PanelButtons_One.SetActive(true);
             PanelButtons_Two.SetActive(false);
             PanelButtons_Three.SetActive(false);
-            ChangeToggle(perfab_button_one, distabce_x_one, -100, 8, ProductPanelData.Instance.hashtable_product_custom, button_one_parent, 3, button_one_all, mToggle, OnSelectItem);
+            ChangeToggle(perfab_button_one, distance_x_one, -100, 8, ProductPanelData.Instance.hashtable_product_custom, button_one_parent, 3, button_one_all, mToggle, OnSelectItem);
         }
 
         if (mToggle == Btn_FunctionList)
@@ -598,7 +598,7 @@ public class ProductPanel : MonoBehaviour
             PanelButtons_One.SetActive(false);
             PanelButtons_Two.SetActive(true);
             PanelButtons_Three.SetActive(true);
-            ChangeToggle(perfab_button_two, distabce_x_two, -100, 8, ProductPanelData.Instance.hashtable_functionList, button_two_parent, 2, button_two_all, mToggle, SecondClick);
+            ChangeToggle(perfab_button_two, distance_x_two, -100, 8, ProductPanelData.Instance.hashtable_functionList, button_two_parent, 2, button_two_all, mToggle, SecondClick);
         }
     }
 
@@ -677,7 +677,7 @@ public class ProductPanel : MonoBehaviour
     /// Reuses pooled buttons in order and instantiates only when the pool is shorter than the key
     /// count; surplus pooled buttons stay hidden because all are deactivated first.
     /// </summary>
-    void ChangeToggle(GameObject button_prefab, float distabce_x, float distabce_y, int coutx, Hashtable hashtable, Transform button_parent, int _level, List<GameObject> button_control, MToggle PToggle, Func<MToggle, bool, bool> clickCallBack)
+    void ChangeToggle(GameObject button_prefab, float distance_x, float distance_y, int coutx, Hashtable hashtable, Transform button_parent, int _level, List<GameObject> button_control, MToggle PToggle, Func<MToggle, bool, bool> clickCallBack)
     {
         foreach (GameObject tem in button_control)
         {
@@ -739,13 +739,13 @@ public class ProductPanel : MonoBehaviour
             button.GetComponent<MToggle>().level = _level;
             button.GetComponent<MToggle>().parentToggle = PToggle;
             button.GetComponent<MToggle>().onClick = clickCallBack;
-            _position = _position + new Vector3(distabce_x, 0, 0);
+            _position = _position + new Vector3(distance_x, 0, 0);
             // Wraps every coutx buttons: with coutx 8 and a 230 wide button, the ninth button
             // returns to the prefab's x and drops 100 units.
             if ((index + 1) % coutx == 0)
             {
                 _position.x = old_position.x;
-                _position = _position + new Vector3(0, distabce_y, 0);
+                _position = _position + new Vector3(0, distance_y, 0);
             }
             index++;
         }
