@@ -677,7 +677,7 @@ public class ProductPanel : MonoBehaviour
     /// Reuses pooled buttons in order and instantiates only when the pool is shorter than the key
     /// count; surplus pooled buttons stay hidden because all are deactivated first.
     /// </summary>
-    void ChangeToggle(GameObject button_prefab, float distance_x, float distance_y, int coutx, Hashtable hashtable, Transform button_parent, int _level, List<GameObject> button_control, MToggle PToggle, Func<MToggle, bool, bool> clickCallBack)
+    void ChangeToggle(GameObject button_prefab, float distance_x, float distance_y, int count_x, Hashtable hashtable, Transform button_parent, int _level, List<GameObject> button_control, MToggle PToggle, Func<MToggle, bool, bool> clickCallBack)
     {
         foreach (GameObject tem in button_control)
         {
@@ -740,9 +740,9 @@ public class ProductPanel : MonoBehaviour
             button.GetComponent<MToggle>().parentToggle = PToggle;
             button.GetComponent<MToggle>().onClick = clickCallBack;
             _position = _position + new Vector3(distance_x, 0, 0);
-            // Wraps every coutx buttons: with coutx 8 and a 230 wide button, the ninth button
+            // Wraps every count_x buttons: with count_x 8 and a 230 wide button, the ninth button
             // returns to the prefab's x and drops 100 units.
-            if ((index + 1) % coutx == 0)
+            if ((index + 1) % count_x == 0)
             {
                 _position.x = old_position.x;
                 _position = _position + new Vector3(0, distance_y, 0);
