@@ -116,25 +116,25 @@ public class CameraSettingData
         string x = value["x"].ToString();
         string y = value["y"].ToString();
         string z = value["z"].ToString();
-        float result1 = 0;
-        float result2 = 0;
-        float result3 = 0;
-        float.TryParse(x, out result1);
-        float.TryParse(y, out result2);
-        float.TryParse(z, out result3);
-        if (float.IsNaN(result1))
+        float valueX = 0;
+        float valueY = 0;
+        float valueZ = 0;
+        float.TryParse(x, out valueX);
+        float.TryParse(y, out valueY);
+        float.TryParse(z, out valueZ);
+        if (float.IsNaN(valueX))
         {
-            result1 = 0;
+            valueX = 0;
         }
-        if (float.IsNaN(result2))
+        if (float.IsNaN(valueY))
         {
-            result2 = 0;
+            valueY = 0;
         }
-        if (float.IsNaN(result3))
+        if (float.IsNaN(valueZ))
         {
-            result3 = 0;
+            valueZ = 0;
         }
-        return new Vector3(result1, result2, result3);
+        return new Vector3(valueX, valueY, valueZ);
 
     }
 
