@@ -590,17 +590,17 @@ public class DataManager : MonoBehaviour
         List<SubMaxFile> datas = new List<SubMaxFile>();
         if (ExtensionMethods.GetHashtable(val, "house_option").Contains(house_option))
         {
-            Hashtable temp = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), house_option), "sub_max_file");
+            Hashtable swatches = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), house_option), "sub_max_file");
             string index = dic_Wall_Floor_Curtain[house_option];
-            foreach (string key in temp.Keys)
+            foreach (string key in swatches.Keys)
             {
                 bool isDefault = false;
                 if (key == index)
                 {
                     isDefault = true;
                 }
-                string icon = ExtensionMethods.GetHashtable(temp, key)["icon"] as string;
-                string name = ExtensionMethods.GetHashtable(temp, key)["name"] as string;
+                string icon = ExtensionMethods.GetHashtable(swatches, key)["icon"] as string;
+                string name = ExtensionMethods.GetHashtable(swatches, key)["name"] as string;
                 datas.Add(new SubMaxFile { icon = icon, name = name, index = key, isDefault = isDefault });
             }
             return datas;
