@@ -15,7 +15,7 @@ public class CameraData
 }
 
 /// <summary>
-/// Singleton built lazily on first access to Instace; not guarded for use from several threads.
+/// Singleton built lazily on first access to Instance; not guarded for use from several threads.
 /// </summary>
 public class CameraSettingData
 {
@@ -25,7 +25,7 @@ public class CameraSettingData
 /// 后置摄像头的商品信息
 /// </summary>
     public List<ProductItemData> LoginProductData = new List<ProductItemData>();
-    public static CameraSettingData Instace
+    public static CameraSettingData Instance
     {
         get
         {
@@ -41,11 +41,11 @@ public class CameraSettingData
     /// <summary>
     /// Linear search of LoginProductData by uid.
     /// </summary>
-    public bool IsContainKsy( long key)
+    public bool IsContainKey( long key)
     {
-        foreach (ProductItemData keyValuePair in LoginProductData)
+        foreach (ProductItemData item in LoginProductData)
         {
-            if (keyValuePair.uid == key)
+            if (item.uid == key)
             {
                 return true;
             }
@@ -64,15 +64,15 @@ public class CameraSettingData
         long index = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
         Hashtable options = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "camerset"), "options");
 
-        Hashtable productLisr = ExtensionMethods.GetHashtable(val, "list");
-        Hashtable productLisrDic = new Hashtable();
-        if (productLisr != null)
+        Hashtable productList = ExtensionMethods.GetHashtable(val, "list");
+        Hashtable productListDic = new Hashtable();
+        if (productList != null)
         {
-            foreach (var key in productLisr.Keys)
+            foreach (var key in productList.Keys)
             {
                 // Indexes the "list" entries by their "id" field so options can find product
                 // details by id.
-                productLisrDic[ExtensionMethods.GetHashtable(productLisr, key)["id"]] = ExtensionMethods.GetHashtable(productLisr, key);
+                productListDic[ExtensionMethods.GetHashtable(productList, key)["id"]] = ExtensionMethods.GetHashtable(productList, key);
             }
         }
         // options must not be null here; a missing "camerset" or "options" entry throws.
@@ -91,12 +91,12 @@ public class CameraSettingData
                 data.id = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(options, key), key1)["id"] as string;
                 data.brand_id = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(options, key), key1)["brand_id"] as string;
                 data.order = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(options, key), key1), "bomorder");
-                // Every option id must exist in productLisrDic, otherwise the cast yields null and
+                // Every option id must exist in productListDic, otherwise the cast yields null and
                 // indexing it throws.
-                data.imageSrc = (productLisrDic[data.id] as Hashtable)["pic"] as string;
+                data.imageSrc = (productListDic[data.id] as Hashtable)["pic"] as string;
                 // An empty "anchor" becomes 0; a null or non-numeric value makes int.Parse throw.
-                data.productsType = int.Parse((productLisrDic[data.id] as Hashtable)["anchor"] as string == string.Empty ? "0" : (productLisrDic[data.id] as Hashtable)["anchor"] as string);
-                data.third_classify = (productLisrDic[data.id] as Hashtable)["product"] as string;
+                data.productsType = int.Parse((productListDic[data.id] as Hashtable)["anchor"] as string == string.Empty ? "0" : (productListDic[data.id] as Hashtable)["anchor"] as string);
+                data.third_classify = (productListDic[data.id] as Hashtable)["product"] as string;
 
                 index++;
 
@@ -116,25 +116,25 @@ public class CameraSettingData
         string x = value["x"].ToString();
         string y = value["y"].ToString();
         string z = value["z"].ToString();
-        float result1 = 0;
-        float result2 = 0;
-        float result3 = 0;
-        float.TryParse(x, out result1);
-        float.TryParse(y, out result2);
-        float.TryParse(z, out result3);
-        if (float.IsNaN(result1))
+        float valueX = 0;
+        float valueY = 0;
+        float valueZ = 0;
+        float.TryParse(x, out valueX);
+        float.TryParse(y, out valueY);
+        float.TryParse(z, out valueZ);
+        if (float.IsNaN(valueX))
         {
-            result1 = 0;
+            valueX = 0;
         }
-        if (float.IsNaN(result2))
+        if (float.IsNaN(valueY))
         {
-            result2 = 0;
+            valueY = 0;
         }
-        if (float.IsNaN(result3))
+        if (float.IsNaN(valueZ))
         {
-            result3 = 0;
+            valueZ = 0;
         }
-        return new Vector3(result1, result2, result3);
+        return new Vector3(valueX, valueY, valueZ);
 
     }
 
@@ -157,7 +157,7 @@ public class CameraSettingData
     /// <summary>
     /// Swaps y and z and negates both, e.g. (10, 20, 30) gives x "10", y "-30", z "-20".
     /// </summary>
-    public Hashtable ConvertRotaionL2R(Vector3 vector3)
+    public Hashtable ConvertRotationL2R(Vector3 vector3)
     {
         Hashtable hashtable = new Hashtable
         {
@@ -169,15 +169,15 @@ public class CameraSettingData
     }
 
     /// <summary>
-    /// Same mapping as ConvertRotaionL2R but stores floats instead of strings.
+    /// Same mapping as ConvertRotationL2R but stores floats instead of strings.
     /// </summary>
     public Hashtable ConvertVector3THashtable(Vector3 vector3)
     {
         Hashtable hashtable = new Hashtable
         {
-            { "x", (float)vector3.x },
-            { "y", (-1)*(float)vector3.z },
-            { "z", (-1)*(float)vector3.y }
+            { "x", vector3.x },
+            { "y", (-1)*vector3.z },
+            { "z", (-1)*vector3.y }
         };
         return hashtable;
     }
@@ -189,9 +189,9 @@ public class CameraSettingData
     {
         Hashtable hashtable = new Hashtable
         {
-            { "x", (float)vector3.x },
-            { "y", (float)vector3.z},
-            { "z", (float)vector3.y}
+            { "x", vector3.x },
+            { "y", vector3.z},
+            { "z", vector3.y}
         };
         return hashtable;
     }

@@ -13,14 +13,14 @@ public class ConfigButton : MonoBehaviour
     public string house_option;
     public GameObject littleWindowsController;
     public event Action<Sprite, string> action;
-    private Sprite s;
+    private Sprite picture;
     /// <summary>
     /// Every assignment raises action with the sprite and IDname, cached sprites included.
     /// </summary>
-    public Sprite S
+    public Sprite Picture
     {
-        get { return s; }
-        set { s = value; action(s, IDname); }
+        get { return picture; }
+        set { picture = value; action(picture, IDname); }
     }
 
     void Start()
@@ -36,16 +36,16 @@ public class ConfigButton : MonoBehaviour
     {
         if (b)
         {
-            string path2 = DataManager.Instance.ChangeBackgroundPath(house_option, index);
+            string path = DataManager.Instance.ChangeBackgroundPath(house_option, index);
             transform.GetChild(1).GetComponent<Text>().color = new Color(0.12f, 0.5f, 255f);
-            if (SceneDataController.Instance.dic_Background.ContainsKey(path2))
+            if (SceneDataController.Instance.dic_Background.ContainsKey(path))
             {
-                S = SceneDataController.Instance.dic_Background[path2];
+                Picture = SceneDataController.Instance.dic_Background[path];
             }
             else
             {
                 littleWindowsController.GetComponent<LittleWindowsController>().LoadingShow(true, 0);
-                StartCoroutine(LoadTexture(path2));
+                StartCoroutine(LoadTexture(path));
             }
 
         }
@@ -59,11 +59,11 @@ public class ConfigButton : MonoBehaviour
     /// Fetches the image at size 600 through GetTheHttp. The sprite is cached under the undecorated
     /// path, the same key ButtonClick looks up.
     /// </summary>
-    IEnumerator LoadTexture(string path1)
+    IEnumerator LoadTexture(string path)
     {
         //http下载  
-        string path2 = DataManager.Instance.GetTheHttp(path1, 600);
-        WWW www = new WWW(path2);
+        string url = DataManager.Instance.GetTheHttp(path, 600);
+        WWW www = new WWW(url);
         while (!www.isDone)
         {
             yield return null;
@@ -77,8 +77,8 @@ public class ConfigButton : MonoBehaviour
             yield break;
         }
         // The sprite covers the whole texture with a centred pivot.
-        S = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
+        Picture = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         // Set, not added: the same swatch turned off and on again may have fetched it twice.
-        SceneDataController.Instance.dic_Background[path1] = S;
+        SceneDataController.Instance.dic_Background[path] = Picture;
     }
 }

@@ -27,7 +27,7 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
     bool firstTime_ShowFloor = true;
     bool firstTime_ShowWindow = true;
 
-    IEnumerator IEnum1;
+    IEnumerator warningFade;
     // Start is called before the first frame update
     void Start()
     {
@@ -35,9 +35,9 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
         button_Window.onValueChanged.AddListener(ShowWindow);
         button_Wall.onValueChanged.AddListener(ShowWall);
         button_Return.onClick.AddListener(Return);
-        // IEnum1 holds the message fade so it can be stopped and replaced when another swatch is
+        // warningFade holds the message fade so it can be stopped and replaced when another swatch is
         // applied.
-        IEnum1 = Show(warningImage);
+        warningFade = Show(warningImage);
 
 
     }
@@ -137,10 +137,10 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
                 configButton.action += ConfigButton_action;
                 // All buttons share the content's ToggleGroup, so only one swatch per panel is on.
                 configButton.GetComponentInChildren<Toggle>(true).group = panal.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<ToggleGroup>();
-                configButton.GetComponentInChildren<Toggle>(true).isOn = item.defult;
+                configButton.GetComponentInChildren<Toggle>(true).isOn = item.isDefault;
                 // The default label is coloured here because ButtonClick is only hooked up in the
                 // new button's Start, which has not run yet.
-                if (item.defult)
+                if (item.isDefault)
                 {
                     configButton.transform.GetChild(1).GetComponent<Text>().color = new Color(0.12f, 0.5f, 255f);
                 }
@@ -152,20 +152,20 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
     /// <summary>
     /// Shows the chosen sprite, hides the loader and restarts the confirmation fade.
     /// </summary>
-    private void ConfigButton_action(Sprite obj, string s)
+    private void ConfigButton_action(Sprite picture, string label)
     {
-        background.sprite = obj;
+        background.sprite = picture;
 
         panal_LittleWindows.GetComponent<LittleWindowsController>().LoadingShow(false, 0);
         // A fresh iterator is built because restarting a stopped one would resume mid-fade.
-        StopCoroutine(IEnum1);
-        IEnum1 = Show(warningImage);
+        StopCoroutine(warningFade);
+        warningFade = Show(warningImage);
         ChangeWarning();
-        warningImage.transform.GetChild(0).GetComponent<Text>().text = "更改为  " + s;
+        warningImage.transform.GetChild(0).GetComponent<Text>().text = "更改为  " + label;
     }
     public void ChangeWarning()
     {
-        StartCoroutine(IEnum1);
+        StartCoroutine(warningFade);
     }
     /// <summary>
     /// Fades the backdrop to half black and the text to opaque, holds for 2 s, then fades both out.
@@ -211,12 +211,12 @@ public class ConfigButtonEvent : MonoBehaviour, IPointerDownHandler
     {
         // Thumbnails are fetched at size 150.
         path = DataManager.Instance.GetTheHttp(path, 150);
-        WWW localFile = new WWW(path);
-        while (!localFile.isDone)
+        WWW www = new WWW(path);
+        while (!www.isDone)
         {
             yield return null;
         }
-        go.transform.GetChild(0).GetComponent<Image>().sprite = Sprite.Create(localFile.texture, new Rect(0, 0, localFile.texture.width, localFile.texture.height), new Vector2(0.5f, 0.5f));
+        go.transform.GetChild(0).GetComponent<Image>().sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f));
         // Clears the material of the first Image found on the button.
         go.GetComponentInChildren<Image>().material = null;
     }

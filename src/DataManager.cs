@@ -57,7 +57,7 @@ public class DataManager : MonoBehaviour
     }
     private void Awake()
     {
-        LoginProductData = CameraSettingData.Instace.LoginProductData;
+        LoginProductData = CameraSettingData.Instance.LoginProductData;
         Instance = this;
         DontDestroyOnLoad(gameObject);
         GlobalData.GetOne();
@@ -66,15 +66,15 @@ public class DataManager : MonoBehaviour
 
     private void GetJsonInfo()
     {
-        string kk = string.Empty;
+        string jsonText = string.Empty;
         Hashtable json = null;
 #if UNITY_ANDROID && !UNITY_EDITOR
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         if (jo != null)
         {
-            kk = jo.Call<string>("GetInterfaceData");
-            json = JsonSerializer.Decode<Hashtable>(kk);
+            jsonText = jo.Call<string>("GetInterfaceData");
+            json = JsonSerializer.Decode<Hashtable>(jsonText);
         }
         else
         {
@@ -133,22 +133,20 @@ public class DataManager : MonoBehaviour
 
         if (jo != null)
         {
-            string tempPath = jo.Call<string>("GetTexturePath");
-            path = tempPath;
+            path = jo.Call<string>("GetTexturePath");
         }
         return path;
     }
 
     public Hashtable GetInterfaceData()
     {
-        string kk;
+        string jsonText;
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         if (jo != null)
         {
-            kk = jo.Call<string>("GetInterfaceData");
-            Hashtable InterfaceData = JsonSerializer.Decode<Hashtable>(kk);
-            return InterfaceData;
+            jsonText = jo.Call<string>("GetInterfaceData");
+            return JsonSerializer.Decode<Hashtable>(jsonText);
         }
         else
         {
@@ -165,7 +163,7 @@ public class DataManager : MonoBehaviour
         int code = (int)obj;
         if (code != 0 && code != 200)
         {
-            GameObject window = (GameObject)Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
+            Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
             if (UIRoot.Instance.LoadingImage)
             {
                 UIRoot.Instance.LoadingImage.gameObject.SetActive(false);
@@ -275,7 +273,7 @@ public class DataManager : MonoBehaviour
                 searchStyle = string.Empty,
                 page = string.Empty,
                 cmd = "bcamerasettingmax",
-                subsmd = "getCameraSettingbyid"
+                subcmd = "getCameraSettingbyid"
             };
             CreateInterface().getCameraSettingHouseOptionbyid(_callback, signal);
         }
@@ -319,7 +317,7 @@ public class DataManager : MonoBehaviour
 
         ConfigCameraData();
         ConfigPointers();
-        ConfigDefultBackground();
+        ConfigDefaultBackground();
     }
 
     void DownLoadProductsMesh()
@@ -333,21 +331,21 @@ public class DataManager : MonoBehaviour
             ////Bcamerasetting
             SceneDataController.Instance.cameraset_type = "3";
             List<Vector3> pointers = new List<Vector3>();
-            string str = ExtensionMethods.GetHashtable(val, "perspective")["bottom"].ToString();
-            float high_0 = float.Parse(str) / 1000;
+            string bottom = ExtensionMethods.GetHashtable(val, "perspective")["bottom"].ToString();
+            float high_0 = float.Parse(bottom) / 1000;
 
-            string str1 = ExtensionMethods.GetHashtable(val, "perspective")["top"].ToString();
-            float high_1 = float.Parse(str1) / 1000;
+            string top = ExtensionMethods.GetHashtable(val, "perspective")["top"].ToString();
+            float high_1 = float.Parse(top) / 1000;
 
             float high = high_1 - high_0;
 
             Hashtable table = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point");
             foreach (object _id in table.Keys)
             {
-                string str2 = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["x"];
-                string str3 = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["y"];
-                float x = float.Parse(str2) / 1000;
-                float y = float.Parse(str3) / 1000;
+                string _x = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["x"];
+                string _y = (string)ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "perspective"), "point"), _id)["y"];
+                float x = float.Parse(_x) / 1000;
+                float y = float.Parse(_y) / 1000;
                 pointers.Add(new Vector3(x, high_0, y));
             }
             SceneDataController.Instance.pointers = pointers;
@@ -358,11 +356,11 @@ public class DataManager : MonoBehaviour
             ////Barlayout
             List<Vector3> pointers = new List<Vector3>();
 
-            string str = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["bottom"].ToString();
-            float high_0 = float.Parse(str) / 1000;
+            string bottom = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["bottom"].ToString();
+            float high_0 = float.Parse(bottom) / 1000;
 
-            string str1 = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["top"].ToString();
-            float high_1 = float.Parse(str1) / 1000;
+            string top = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "arlayout"), "perspective")["top"].ToString();
+            float high_1 = float.Parse(top) / 1000;
 
             float high = high_1 - high_0;
 
@@ -380,7 +378,7 @@ public class DataManager : MonoBehaviour
         }
     }
 
-    void ConfigDefultBackground()
+    void ConfigDefaultBackground()
     {
         dic_Wall_Floor_Curtain.Clear();
         if (val.Contains("house_option") && ExtensionMethods.GetHashtable(val, "house_option").Keys.Count > 0)
@@ -391,8 +389,7 @@ public class DataManager : MonoBehaviour
             foreach (string key in ExtensionMethods.GetHashtable(val, "house_option").Keys)
             {
                 int default_selected = int.Parse(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), key)["default_selected"].ToString());
-                string default_selected2 = default_selected.ToString();
-                dic_Wall_Floor_Curtain.Add(key, default_selected2);
+                dic_Wall_Floor_Curtain.Add(key, default_selected.ToString());
             }
         }
         else
@@ -419,8 +416,7 @@ public class DataManager : MonoBehaviour
             List<string> list = new List<string>();
             foreach (string key in dic_Wall_Floor_Curtain.Keys)
             {
-                string temp = key + "-" + dic_Wall_Floor_Curtain[key];
-                list.Add(temp);
+                list.Add(key + "-" + dic_Wall_Floor_Curtain[key]);
             }
             list.Sort();
             string _id = list[0];
@@ -501,8 +497,8 @@ public class DataManager : MonoBehaviour
     IEnumerator LoadLocalTexture(string path)
     {
         Debug.Log("-----LoadLocalTexture begin----" + path);
-        string path01 = "file://" + path;
-        WWW www = new WWW(path01);
+        string url = "file://" + path;
+        WWW www = new WWW(url);
 
         while (!www.isDone)
         {
@@ -542,15 +538,15 @@ public class DataManager : MonoBehaviour
     /// <returns></returns>
     IEnumerator LoadTexture(string path)
     {
-        string path01 = GetTheHttp(path, 2048);
-        Debug.Log(path01);
-        UnityWebRequest texture = UnityWebRequestTexture.GetTexture(path01);
-        texture.timeout = 10;
-        yield return texture.SendWebRequest();
-        if (texture.error != null)
+        string url = GetTheHttp(path, 2048);
+        Debug.Log(url);
+        UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
+        request.timeout = 10;
+        yield return request.SendWebRequest();
+        if (request.error != null)
         {
-            Debug.Log(texture.error);
-            GameObject window = (GameObject)Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
+            Debug.Log(request.error);
+            Instantiate(Resources.Load("Prefabs/Panel_Warning"), UIRoot.Instance.transform);
             if (UIRoot.Instance.LoadingImage)
             {
                 UIRoot.Instance.LoadingImage.gameObject.SetActive(false);
@@ -558,12 +554,12 @@ public class DataManager : MonoBehaviour
         }
         else
         {
-            Texture2D t2 = DownloadHandlerTexture.GetContent(texture);
+            Texture2D texture = DownloadHandlerTexture.GetContent(request);
 
-            int width = t2.width;
-            int height = t2.height;
+            int width = texture.width;
+            int height = texture.height;
 
-            SceneDataController.Instance.background = Sprite.Create(t2, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
+            SceneDataController.Instance.background = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
             if (SceneDataController.Instance.dic_Background.ContainsKey(path))
             {
                 SceneDataController.Instance.dic_Background[path] = SceneDataController.Instance.background;
@@ -587,26 +583,25 @@ public class DataManager : MonoBehaviour
     /// <summary>
     /// 加载orderfromtype的标牌
     /// </summary>
-    /// <param name="s">key</param>
+    /// <param name="house_option">key</param>
     /// <returns></returns>
-    public List<SubMaxFile> LoadSign(string s)
+    public List<SubMaxFile> LoadSign(string house_option)
     {
         List<SubMaxFile> datas = new List<SubMaxFile>();
-        if (ExtensionMethods.GetHashtable(val, "house_option").Contains(s))
+        if (ExtensionMethods.GetHashtable(val, "house_option").Contains(house_option))
         {
-            Hashtable temp = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), s), "sub_max_file");
-            string index = dic_Wall_Floor_Curtain[s];
-            foreach (string key in temp.Keys)
+            Hashtable swatches = ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(ExtensionMethods.GetHashtable(val, "house_option"), house_option), "sub_max_file");
+            string index = dic_Wall_Floor_Curtain[house_option];
+            foreach (string key in swatches.Keys)
             {
-                bool defult = false;
+                bool isDefault = false;
                 if (key == index)
                 {
-                    defult = true;
+                    isDefault = true;
                 }
-                string index_2 = key;
-                string icon = ExtensionMethods.GetHashtable(temp, key)["icon"] as string;
-                string name = ExtensionMethods.GetHashtable(temp, key)["name"] as string;
-                datas.Add(new SubMaxFile { icon = icon, name = name, index = index_2, defult = defult });
+                string icon = ExtensionMethods.GetHashtable(swatches, key)["icon"] as string;
+                string name = ExtensionMethods.GetHashtable(swatches, key)["name"] as string;
+                datas.Add(new SubMaxFile { icon = icon, name = name, index = key, isDefault = isDefault });
             }
             return datas;
         }
@@ -628,24 +623,24 @@ public class DataManager : MonoBehaviour
         camera["fov"] = sceneData.cameraData.fov;
         camera["near"] = sceneData.cameraData.near * 1000;
         camera["far"] = sceneData.cameraData.far * 1000;
-        camera["position"] = CameraSettingData.Instace.ConvertPositionL2R(sceneData.cameraData.position);
-        Vector3 temp = sceneData.cameraData.rotation.eulerAngles;
-        camera["rotation"] = CameraSettingData.Instace.ConvertRotaionL2R(new Vector3(90 - temp.x, temp.y, temp.z));
+        camera["position"] = CameraSettingData.Instance.ConvertPositionL2R(sceneData.cameraData.position);
+        Vector3 euler = sceneData.cameraData.rotation.eulerAngles;
+        camera["rotation"] = CameraSettingData.Instance.ConvertRotationL2R(new Vector3(90 - euler.x, euler.y, euler.z));
         val["camera"] = camera;
         Hashtable perspective = new Hashtable();
         perspective["proportion"] = sceneData.scale;
-        Hashtable temp1 = new Hashtable();
-        temp1["x"] = 0;
-        temp1["y"] = 0;
-        temp1["z"] = 0;
-        perspective["position"] = temp1;
+        Hashtable position = new Hashtable();
+        position["x"] = 0;
+        position["y"] = 0;
+        position["z"] = 0;
+        perspective["position"] = position;
         if (SceneDataController.Instance.cameraset_type != "6")
         {
-            Hashtable temp2 = new Hashtable();
-            temp2["x"] = 0;
-            temp2["y"] = MeshController.Instance.g1.transform.root.eulerAngles.y * -1;
-            temp2["z"] = 0;
-            perspective["rotation"] = temp2;
+            Hashtable rotation = new Hashtable();
+            rotation["x"] = 0;
+            rotation["y"] = MeshController.Instance.g1.transform.root.eulerAngles.y * -1;
+            rotation["z"] = 0;
+            perspective["rotation"] = rotation;
         }
         Hashtable point = new Hashtable();
         {
@@ -713,8 +708,8 @@ public class DataManager : MonoBehaviour
         else
         {
             print("IaddUserPhoto return: " + w.text);
-            Msg socereturn = JsonSerializer.Decode<Msg>(w.text);
-            SceneDataController.Instance._id = socereturn.val["$id"].ToString();
+            Msg reply = JsonSerializer.Decode<Msg>(w.text);
+            SceneDataController.Instance._id = reply.val["$id"].ToString();
             slide_page_id = string.Empty;
         }
         if (_callback != null)
@@ -760,8 +755,8 @@ public class DataManager : MonoBehaviour
 
     IEnumerator IEperfectCameraSettingData()
     {
-        long time1 = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
-        foreach (ProductItemData productItemData in CameraSettingData.Instace.LoginProductData)
+        long startTime = ObnenixUtils.ConvertDateTimeInt(DateTime.Now);
+        foreach (ProductItemData productItemData in CameraSettingData.Instance.LoginProductData)
         {
             while (Finish == false || ItemFinish == false)
             {
@@ -788,7 +783,7 @@ public class DataManager : MonoBehaviour
                 yield return null;
             }
         }
-        DebugGUIManager.Instance.jiekou = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - time1;
+        DebugGUIManager.Instance.jiekou = ObnenixUtils.ConvertDateTimeInt(DateTime.Now) - startTime;
         if (OnCameraSettingDataFinish != null)
         {
             OnCameraSettingDataFinish();
@@ -867,14 +862,12 @@ public class DataManager : MonoBehaviour
     public string GetTheHttp(string path, int size)
     {
         size = size * Screen.width / 2048;
-        string _path = loadingHttp + path + "/size/" + size.ToString();
-        return _path;
+        return loadingHttp + path + "/size/" + size.ToString();
     }
 
     public string GetTheHttp(string path)
     {
-        string _path = loadingHttp + path;
-        return _path;
+        return loadingHttp + path;
     }
 
     public byte[] ConvertPicture(Texture2D t)

@@ -110,9 +110,8 @@ public class ProductItem : MonoBehaviour
             productItemData.productsType = !((Hashtable)data).ContainsKey("anchor") ? 0 : ((Hashtable)data)["anchor"] == null || ((Hashtable)data)["anchor"].ToString() == string.Empty ? 0 : int.Parse(((Hashtable)data)["anchor"].ToString());
             ResourceManager.Instance.LoadFile(productItemData.imageSrc, ResourceType.ImageZip, (file) =>
             {
-                Texture2D tt = ResourceManager.Instance.MTextures[file];
-                Sprite s = Sprite.Create(tt, new Rect(0, 0, tt.width, tt.height), new Vector2(0.5f, 0.5f));
-                image.sprite = s;
+                Texture2D texture = ResourceManager.Instance.MTextures[file];
+                image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
                 zhanwei.SetActive(false);
             });
             // This reports success before the image arrives, since LoadFile completes through its
@@ -257,7 +256,7 @@ public class ProductItem : MonoBehaviour
             ResourceManager.Instance.LoadFile(item.Key, item.Value ? ResourceType.ImageZip : ResourceType.ObjZip, (file) =>
             {
                 finishnum++;
-                DownTip.SetValue(((float)(finishnum * 1f) / TempLoadFile.Count));
+                DownTip.SetValue((finishnum * 1f) / TempLoadFile.Count);
                 oneover = true;
             });
 
